@@ -1,0 +1,23 @@
+using System;
+using System.Threading.Tasks;
+
+namespace IxroMex.ELRANIX.Helper
+{
+    public static class LogException
+    {
+        /// <summary>
+        /// Observing Exception marks a faulted task's error as handled, so it is not raised as
+        /// unobserved.
+        /// </summary>
+        public static void LogExceptions(this Task task)
+        {
+
+            task.ContinueWith(t =>
+           {
+               foreach (var ex in t.Exception.Flatten().InnerExceptions)
+               {
+               }
+           }, TaskContinuationOptions.OnlyOnFaulted);
+        }
+    }
+}

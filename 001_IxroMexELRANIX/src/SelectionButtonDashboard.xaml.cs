@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Newtonsoft.Json;
+using SQLite;
+using Plugin.Connectivity;
+
+namespace IxroMex.ELRANIX
+{
+    public partial class SelectionButtonDashboard : ContentPage
+    {
+        public SelectionButtonDashboard()
+        {
+            InitializeComponent();
+
+        }
+
+        async void OnManpowerClicked(object sender, EventArgs e)
+        {
+
+            Parameter main1 = new Parameter();
+            Dictionary <string, object> insdic = new Dictionary<string, object>();
+            insdic.Add("", "");
+
+            main1.action_name = "dashboard.manpower_headcount";
+            main1.tokenid = App.token;//id
+            main1.access_key_id = main.access_key_id;//id
+            // This is local time in the current culture's format; the same string goes in the hash
+            // and the request.
+            main1.timestamp = DateTime.Now.ToString();
+            // The signature covers token, action name, timestamp and access key id in this order,
+            // keyed with the secret key followed by the token, so every field must be set before
+            // hashing.
+            main1.signature = Encode.GenerateHash(main1.tokenid + main1.action_name + main1.timestamp + main1.access_key_id, main.secretkey + App.token);//sig
+            main1.input = insdic;
+            GETWebRequest gr = new GETWebRequest();
+            try
+            {
+                Dictionary<string, object> ret = gr.sendRequest(main1);
+
+                object handling = "";
+                if (ret.TryGetValue("results", out handling))
+                {
+                    handling = ret["results"];
+                }
+                else
+                {
+                    // With neither key present, or a value that is not a JSON object, an exception
+                    // sends control to the alert below.
+                    handling = ret["error_msg"];
+                }
+                List<CDashboard> css = new List<CDashboard>();
+                ret = JsonConvert.DeserializeObject<Dictionary<string, object>>(handling.ToString());
+                foreach (KeyValuePair<string, object> ss in ret)
+                {
+                    CDashboard cs = new CDashboard();
+                    string key = ss.Key;
+                    // Each value of the results object becomes one dashboard item; its key is not
+                    // used.
+                    cs = JsonConvert.DeserializeObject<CDashboard>(ss.Value.ToString());
+                    css.Add(cs);
+                }
+
+                Dashboard rs = new Dashboard(css);
+                await Navigation.PushAsync(rs);
+
+            }
+
+            catch (Exception ex)
+            {
+                string error = "";
+                ExceptionExtensions.GetOriginalException(ex, ref error);
+                await DisplayAlert("Error!", error + Environment.NewLine + "Please try again!", "OK");
+                return;
+            }
+
+        }
+
+    }
+
+}

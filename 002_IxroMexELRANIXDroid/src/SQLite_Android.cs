@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+using Environment = System.Environment;
+
+
+namespace IxroMex.ELRANIX.Droid
+{
+    public class SQLite_Android : SQLiteInterface
+    {
+        public SQLite_Android()
+        {
+        }
+
+        /// <summary>
+        /// Each call opens a new connection to the same file in the personal folder, and the caller
+        /// is responsible for closing it.
+        /// </summary>
+        public SQLite.SQLiteConnection GetConnection()
+        {
+            var fileName = "MySQLiteDB.db3";
+            var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), fileName);
+            var conn = new SQLite.SQLiteConnection(path, true);
+            return conn;
+        }
+    }
+}
