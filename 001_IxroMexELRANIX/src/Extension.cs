@@ -94,4 +94,21 @@ namespace IxroMex.ELRANIX
             
         }
     }
+
+    /// <summary>
+    /// The out form of GetOriginalException, for callers that have no message yet. It sits in a
+    /// class of its own, because an overload that differs from the ref one only by out is not
+    /// allowed.
+    /// </summary>
+    public static class ExceptionExtensionsOut
+    {
+        /// <summary>
+        /// Same as the ref form, with the text starting empty.
+        /// </summary>
+        public static Exception GetOriginalException(this Exception ex, out string AllMsg)
+        {
+            AllMsg = "";
+            return ExceptionExtensions.GetOriginalException(ex, ref AllMsg);
+        }
+    }
 }

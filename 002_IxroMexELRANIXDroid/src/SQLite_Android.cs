@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Environment = System.Environment;
 
+[assembly: Xamarin.Forms.Dependency(typeof(IxroMex.ELRANIX.Droid.SQLite_Android))]
 
 namespace IxroMex.ELRANIX.Droid
 {

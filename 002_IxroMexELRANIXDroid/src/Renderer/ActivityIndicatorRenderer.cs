@@ -4,6 +4,7 @@ using Xamarin.Forms.Platform.Android;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
+using ProgressBar = Android.Widget.ProgressBar;
 
 namespace IxroMex.ELRANIX.Droid.Renderer
 {

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json;
+
+namespace IxroMex.ELRANIX
+{
+    /// <summary>
+    /// Sends an already signed Parameter to the HR portal and waits for the answer. Nothing in the
+    /// request is changed here, so the signature still matches. A failed call or an answer that
+    /// is not a JSON object throws; no call returns null.
+    /// </summary>
+    public class GETWebRequest
+    {
+        internal static readonly HttpClient client = new HttpClient();
+
+        public Dictionary<string, object> sendRequest(Parameter param)
+        {
+            string answer = Encoding.UTF8.GetString(post(main.webserviceurl, param));
+            Dictionary<string, object> res = JsonConvert.DeserializeObject<Dictionary<string, object>>(answer);
+            if (res == null)
+            {
+                throw new InvalidDataException("The server gave an empty answer.");
+            }
+            return res;
+        }
+
+        public Dictionary<string, object> sendRequest2(Parameter2 param)
+        {
+            return sendRequest(param);
+        }
+
+        /// <summary>
+        /// action_name holds the photo's full address; the answer is the picture itself.
+        /// </summary>
+        public byte[] sendPhotoRequest(Parameter param)
+        {
+            return post(main.webservicephotourl, param);
+        }
+
+        internal static byte[] post(string url, object body)
+        {
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url)
+            {
+                Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json")
+            };
+            return read(client.Send(request));
+        }
+
+        internal static byte[] read(HttpResponseMessage response)
+        {
+            response.EnsureSuccessStatusCode();
+            MemoryStream ms = new MemoryStream();
+            response.Content.ReadAsStream().CopyTo(ms);
+            return ms.ToArray();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace IxroMex.ELRANIX.Model
+{
+    // Only gives the IxroMex.ELRANIX.Model namespace, which UpdateStaffNextOfKin.cs imports, a type.
+    public class ModelNamespace
+    {
+    }
+}

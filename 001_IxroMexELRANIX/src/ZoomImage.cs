@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace IxroMex.ELRANIX
+{
+    /// <summary>
+    /// An attachment picture that the user can zoom into.
+    /// </summary>
+    public class ZoomImage : Image
+    {
+    }
+}

@@ -1,0 +1,58 @@
+using IxroMex.ELRANIX;
+using IxroMex.ELRANIX.Droid;
+using Microsoft.AspNetCore.Builder;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IxroMex.ELRANIX.Tests;
+
+/// <summary>
+/// The HR portal stand-in on a free loopback port, and the app started on a new phone pointed at
+/// it, as example/Program.cs does; the phone keeps its files in a home folder of its own.
+/// </summary>
+public sealed class AppOnPhone : IDisposable
+{
+    readonly SynchronizationContext outer = SynchronizationContext.Current;
+    public WebApplication Portal { get; }
+    public Phone.Phone Phone { get; private set; }
+    public string Home { get; } = Directory.CreateTempSubdirectory("phone").FullName;
+
+    public AppOnPhone(params string[] portalSettings)
+    {
+        Environment.SetEnvironmentVariable("HOME", Home);
+        Portal = HrPortalServer.Create(new[] { "--urls", "http://127.0.0.1:0" }.Concat(portalSettings).ToArray());
+        Portal.StartAsync().GetAwaiter().GetResult();
+        string url = Portal.Urls.First().TrimEnd('/') + "/hrms/";
+        main.webserviceurl = url + "webservice_json";
+        main.webserviceattachmenturl = url + "webservice_json_attachment";
+        main.webservicephotourl = url + "webservice_json_photo_attachment";
+        main.photourl = url;
+        StartPhone();
+    }
+
+    /// <summary>A cold start: a new process, so the app's statics start over; the phone's files stay.</summary>
+    public void StartPhone()
+    {
+        App.IsUserLoggedIn = false;
+        App.token = null;
+        Phone = new Phone.Phone();
+        Phone.Start(typeof(MainActivity).Assembly);
+    }
+
+    public string Screen => Phone.Screen();
+    public Xamarin.Forms.Page Page => Phone.CurrentPage;
+
+    public void LogIn(string user, string password = null)
+    {
+        Phone.Type("Username", user);
+        Phone.Type("Password", password ?? user + "123");
+        Phone.Tap("LOGIN");
+    }
+
+    public void Dispose()
+    {
+        SynchronizationContext.SetSynchronizationContext(outer);
+        Portal.StopAsync().GetAwaiter().GetResult();
+        try { Directory.Delete(Home, true); } catch (IOException) { }
+    }
+}
