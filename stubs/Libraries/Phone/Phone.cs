@@ -262,7 +262,7 @@ namespace Phone
                 if (ActionSheet != null) { Answer(ActionSheet.Cancel ?? ""); return; }
                 if (filePick != null) { Answer("Cancel"); return; }
                 Activity?.OnBackPressed();
-            });
+            }, answersDialog: true);
         }
 
         /// <summary>Answers the open alert or action sheet with one of its buttons, or cancels a file pick.</summary>
@@ -293,7 +293,7 @@ namespace Phone
                     pick.SetResult(null);
                 }
                 else throw new PhoneException("Nothing is asking for an answer.");
-            });
+            }, answersDialog: true);
         }
 
         /// <summary>Asked by the photo picker: the phone waits for `file PATH` or `answer Cancel`.</summary>
@@ -313,7 +313,7 @@ namespace Phone
                 var pick = filePick;
                 filePick = null;
                 pick.SetResult(Path.GetFullPath(path));
-            });
+            }, answersDialog: true);
         }
 
         /// <summary>The user sends the app to the background (the home button).</summary>
@@ -340,9 +340,10 @@ namespace Phone
         }
 
         /// <summary>A touch on the screen: Android tells the activity first, then the view handles it.</summary>
-        void Touch(Action action)
+        void Touch(Action action, bool answersDialog = false)
         {
             if (paused) throw new PhoneException("The app is in the background; 'resume' first.");
+            if (WaitingForUser && !answersDialog) throw new PhoneException("The phone is waiting for an answer first ('answer BUTTON', 'file PATH' or 'back').");
             OnMain(() =>
             {
                 Activity?.OnUserInteraction();

@@ -41,7 +41,8 @@ namespace Phone
             var sb = new StringBuilder();
             var page = CurrentPage;
             if (page == null) return "(the app shows nothing)";
-            sb.AppendLine("== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title) + " ==");
+            // A page that hides the navigation bar shows no title of its own.
+            sb.AppendLine(NavigationPage.GetHasNavigationBar(page) && !string.IsNullOrEmpty(page.Title) ? "== " + page.Title + " ==" : "==========");
             Walk(page, null);
             foreach (var item in items) sb.AppendLine(item.ToString());
             if (Alert != null)
