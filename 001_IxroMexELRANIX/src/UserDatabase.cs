@@ -11,17 +11,11 @@ namespace IxroMex.ELRANIX
     /// </summary>
     public class UserDatabase
     {
-        SQLiteConnection database;
-
-        public UserDatabase()
-        {
-            database = DependencyService.Get<SQLiteInterface>().GetConnection();
-            database.CreateTable<User>();
-        }
-
         public User GetUser(int id)
         {
-            return database.Table<User>().FirstOrDefault(u => u.ID == id);
+            SQLiteConnection conn = DependencyService.Get<SQLiteInterface>().GetConnection();
+            conn.CreateTable<User>();
+            return conn.Table<User>().FirstOrDefault(u => u.ID == id);
         }
 
         /// <summary>
@@ -58,12 +52,13 @@ namespace IxroMex.ELRANIX
                 int gender = Convert.ToInt32(results["gender"]);
                 int stafftype = Convert.ToInt32(results["stafftype"]);
 
-                database.CreateTable<Token>();
-                database.DeleteAll<Token>();
-                database.Insert(new Token { token = token, timeCreated = DateTime.Now });
-                database.CreateTable<UserProfile>();
-                database.DeleteAll<UserProfile>();
-                database.Insert(new UserProfile { gender = gender, stafftype = stafftype });
+                SQLiteConnection conn = DependencyService.Get<SQLiteInterface>().GetConnection();
+                conn.CreateTable<Token>();
+                conn.DeleteAll<Token>();
+                conn.Insert(new Token { token = token, timeCreated = DateTime.Now });
+                conn.CreateTable<UserProfile>();
+                conn.DeleteAll<UserProfile>();
+                conn.Insert(new UserProfile { gender = gender, stafftype = stafftype });
 
                 App.token = token;
                 App.gender = gender;

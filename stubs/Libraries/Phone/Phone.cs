@@ -69,6 +69,10 @@ namespace Phone
         {
             mainThread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(context);
+            // The app's personal folder (SpecialFolder.Personal) is the phone user's home folder.
+            string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile, Environment.SpecialFolderOption.DoNotVerify);
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
             AppVersion = app.GetName().Version;
             PackageName = ReadPackageName(app);
             AppContext = new Android.App.Application();

@@ -146,7 +146,8 @@ namespace Phone
             {
                 case Label label:
                     var text = label.FormattedText?.ToString() ?? label.Text;
-                    return string.IsNullOrEmpty(text) ? (null, null) : (Flat(text), text);
+                    if (string.IsNullOrEmpty(text)) return (null, null);
+                    return ((label.FontAttributes & FontAttributes.Bold) != 0 ? "*" + Flat(text) + "*" : Flat(text), text);
                 case Button button:
                     return ("<" + button.Text + ">" + (button.IsEnabled ? "" : " (disabled)"), button.Text);
                 case Entry entry:
@@ -197,7 +198,8 @@ namespace Phone
                     {
                         try
                         {
-                            using var s = ((IStreamImageSource)stream).GetStreamAsync(CancellationToken.None).GetAwaiter().GetResult();
+                            // Off the main thread: the source's own awaits would otherwise wait for it.
+                            using var s = System.Threading.Tasks.Task.Run(() => ((IStreamImageSource)stream).GetStreamAsync(CancellationToken.None)).GetAwaiter().GetResult();
                             var ms = new MemoryStream();
                             s?.CopyTo(ms);
                             loaded = ms.Length > 0 ? "(" + ms.Length + " bytes)" : "(empty)";
