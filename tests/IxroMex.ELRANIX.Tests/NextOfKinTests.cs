@@ -1,0 +1,112 @@
+using Xunit;
+
+namespace IxroMex.ELRANIX.Tests;
+
+/// <summary>K1–K3: the next-of-kin list, adding one with a picture, managing one.</summary>
+public class NextOfKinTests
+{
+    static AppOnPhone NextOfKin(string user)
+    {
+        var app = new AppOnPhone();
+        app.LogIn(user);
+        app.Phone.Tap("imgPersonnel.png");
+        app.Phone.Tap("Next Of Kin");
+        return app;
+    }
+
+    /// <summary>The input on the line after the field's label.</summary>
+    static string Field(AppOnPhone app, string label) => (app.Phone.Items.First(i => i.Text == label).Number + 1).ToString();
+
+    [Fact]
+    public void The_list_shows_each_next_of_kin_with_its_action()
+    {
+        using var app = NextOfKin("alice");
+
+        Assert.IsType<StaffNextOfKin>(app.Page);
+        Assert.Contains("Name: DANIEL TAN WEI MING / Relationship: SPOUSE", app.Screen);
+        Assert.Contains("Name: EMILY TAN XIN YI / Relationship: CHILD", app.Screen);
+        Assert.Equal(2, app.Phone.Items.Count(i => i.Text == "<MANAGE>"));
+    }
+
+    [Fact]
+    public void A_new_next_of_kin_with_a_picture_is_sent_and_listed_as_pending()
+    {
+        using var app = NextOfKin("alice");
+        string picture = Path.Combine(app.Home, "father.png");
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "files", "PHOTO", "S1000.png"), picture);
+        app.Phone.Tap("ADD NEW");
+
+        app.Phone.Type(Field(app, "Name"), "LIM AH KOW");
+        app.Phone.Pick(Field(app, "Gender"), "Male");
+        app.Phone.Type(Field(app, "IC No."), "550101-10-5511");
+        Assert.Contains("[date 01/01/1955]", app.Screen);
+        app.Phone.Pick(Field(app, "Relationship"), "FATHER");
+        app.Phone.Pick(Field(app, "Marital Status"), "MARRIED");
+        app.Phone.Tap("attachmentIcon.png");
+        app.Phone.File(picture);
+        Assert.Contains("father.png", app.Screen);
+        app.Phone.Tap("SUBMIT");
+        app.Phone.Answer("Yes");
+
+        Assert.Equal("Submitted!", app.Phone.Alert.Title);
+        Assert.Contains("with attachment", app.Phone.Alert.Message);
+        app.Phone.Answer("OK");
+        Assert.IsType<StaffNextOfKin>(app.Page);
+        var row = app.Phone.Items.First(i => i.Text == "Name: LIM AH KOW / Relationship: FATHER");
+        Assert.Equal("Pending with HR Admin", app.Phone.Items[row.Number].Text);
+    }
+
+    [Fact]
+    public void The_add_form_checks_required_fields_and_the_IC_before_sending()
+    {
+        using var app = NextOfKin("alice");
+        app.Phone.Tap("ADD NEW");
+
+        app.Phone.Tap("SUBMIT");
+        app.Phone.Answer("Yes");
+        Assert.Equal("Invalid input(s).", app.Phone.Alert.Title);
+        foreach (var error in new[] { " - No Relationship selected.", " - No Name specified.", " - No IC No. specified.", "No Gender selected.", "No Marital Status selected." })
+            Assert.Contains(error, app.Phone.Alert.Message);
+        app.Phone.Answer("OK");
+
+        app.Phone.Type(Field(app, "IC No."), "12345");
+        app.Phone.Tap("SUBMIT");
+        app.Phone.Answer("Yes");
+        Assert.Contains(" - No IC No. specified.", app.Phone.Alert.Message);
+        app.Phone.Answer("OK");
+
+        app.Phone.Type(Field(app, "IC No."), "550101105511");
+        app.Phone.Date(Field(app, "Date of Birth"), "02/01/1955");
+        app.Phone.Tap("SUBMIT");
+        app.Phone.Answer("Yes");
+        Assert.Contains(" - The Date of Birth specified is not same with IC No. specified.", app.Phone.Alert.Message);
+        app.Phone.Answer("OK");
+
+        app.Phone.Type(Field(app, "IC No."), "850312145567");
+        app.Phone.Tap("SUBMIT");
+        app.Phone.Answer("Yes");
+        Assert.Contains(" - Same IC No. found in your Next of Kin list.", app.Phone.Alert.Message);
+    }
+
+    [Fact]
+    public void Managing_a_next_of_kin_sends_a_pending_change_which_then_opens_view_only()
+    {
+        using var app = NextOfKin("bob");
+        app.Phone.Tap("MANAGE");
+        Assert.IsType<UpdateStaffNextOfKin>(app.Page);
+        Assert.Contains("[: LAKSHMI A/P MUTHU]", app.Screen);
+
+        app.Phone.Type(Field(app, "Name"), "LAKSHMI MUTHU");
+        app.Phone.Tap("UPDATE");
+        app.Phone.Answer("Yes");
+        Assert.Equal("Submitted!", app.Phone.Alert.Title);
+        app.Phone.Answer("OK");
+
+        Assert.Contains("Name: LAKSHMI MUTHU / Relationship: MOTHER", app.Screen);
+        Assert.Contains("Pending with HR Admin", app.Screen);
+        app.Phone.Tap("VIEW");
+        Assert.IsType<UpdateStaffNextOfKin>(app.Page);
+        Assert.DoesNotContain("<UPDATE>", app.Screen);
+        Assert.DoesNotContain("attachmentIcon.png", app.Screen);
+    }
+}
