@@ -16,31 +16,36 @@ public sealed class AppOnPhone : IDisposable
     public WebApplication Portal { get; }
     public Phone.Phone Phone { get; private set; }
     public string Home { get; } = Directory.CreateTempSubdirectory("phone").FullName;
+    readonly string portalUrl;
 
     public AppOnPhone(params string[] portalSettings)
     {
         Environment.SetEnvironmentVariable("HOME", Home);
         Portal = HrPortalServer.Create(new[] { "--urls", "http://127.0.0.1:0" }.Concat(portalSettings).ToArray());
         Portal.StartAsync().GetAwaiter().GetResult();
-        string url = Portal.Urls.First().TrimEnd('/') + "/hrms/";
-        main.webserviceurl = url + "webservice_json";
-        main.webserviceattachmenturl = url + "webservice_json_attachment";
-        main.webservicephotourl = url + "webservice_json_photo_attachment";
-        main.photourl = url;
+        portalUrl = Portal.Urls.First().TrimEnd('/') + "/hrms/";
         StartPhone();
     }
 
     /// <summary>A cold start: a new process, so the app's statics start over; the phone's files stay.</summary>
     public void StartPhone()
     {
+        typeof(main).TypeInitializer.Invoke(null, null);
         App.IsUserLoggedIn = false;
         App.token = null;
+        main.webserviceurl = portalUrl + "webservice_json";
+        main.webserviceattachmenturl = portalUrl + "webservice_json_attachment";
+        main.webservicephotourl = portalUrl + "webservice_json_photo_attachment";
+        main.photourl = portalUrl;
         Phone = new Phone.Phone();
         Phone.Start(typeof(MainActivity).Assembly);
     }
 
     public string Screen => Phone.Screen();
     public Xamarin.Forms.Page Page => Phone.CurrentPage;
+
+    /// <summary>The element on the line after a field's label, as its number.</summary>
+    public string Field(string label) => (Phone.Items.First(i => i.Text == label).Number + 1).ToString();
 
     public void LogIn(string user, string password = null)
     {

@@ -14,9 +14,6 @@ public class NextOfKinTests
         return app;
     }
 
-    /// <summary>The input on the line after the field's label.</summary>
-    static string Field(AppOnPhone app, string label) => (app.Phone.Items.First(i => i.Text == label).Number + 1).ToString();
-
     [Fact]
     public void The_list_shows_each_next_of_kin_with_its_action()
     {
@@ -36,12 +33,12 @@ public class NextOfKinTests
         File.Copy(Path.Combine(AppContext.BaseDirectory, "files", "PHOTO", "S1000.png"), picture);
         app.Phone.Tap("ADD NEW");
 
-        app.Phone.Type(Field(app, "Name"), "LIM AH KOW");
-        app.Phone.Pick(Field(app, "Gender"), "Male");
-        app.Phone.Type(Field(app, "IC No."), "550101-10-5511");
+        app.Phone.Type(app.Field("Name"), "LIM AH KOW");
+        app.Phone.Pick(app.Field("Gender"), "Male");
+        app.Phone.Type(app.Field("IC No."), "550101-10-5511");
         Assert.Contains("[date 01/01/1955]", app.Screen);
-        app.Phone.Pick(Field(app, "Relationship"), "FATHER");
-        app.Phone.Pick(Field(app, "Marital Status"), "MARRIED");
+        app.Phone.Pick(app.Field("Relationship"), "FATHER");
+        app.Phone.Pick(app.Field("Marital Status"), "MARRIED");
         app.Phone.Tap("attachmentIcon.png");
         app.Phone.File(picture);
         Assert.Contains("father.png", app.Screen);
@@ -69,20 +66,20 @@ public class NextOfKinTests
             Assert.Contains(error, app.Phone.Alert.Message);
         app.Phone.Answer("OK");
 
-        app.Phone.Type(Field(app, "IC No."), "12345");
+        app.Phone.Type(app.Field("IC No."), "12345");
         app.Phone.Tap("SUBMIT");
         app.Phone.Answer("Yes");
         Assert.Contains(" - No IC No. specified.", app.Phone.Alert.Message);
         app.Phone.Answer("OK");
 
-        app.Phone.Type(Field(app, "IC No."), "550101105511");
-        app.Phone.Date(Field(app, "Date of Birth"), "02/01/1955");
+        app.Phone.Type(app.Field("IC No."), "550101105511");
+        app.Phone.Date(app.Field("Date of Birth"), "02/01/1955");
         app.Phone.Tap("SUBMIT");
         app.Phone.Answer("Yes");
         Assert.Contains(" - The Date of Birth specified is not same with IC No. specified.", app.Phone.Alert.Message);
         app.Phone.Answer("OK");
 
-        app.Phone.Type(Field(app, "IC No."), "850312145567");
+        app.Phone.Type(app.Field("IC No."), "850312145567");
         app.Phone.Tap("SUBMIT");
         app.Phone.Answer("Yes");
         Assert.Contains(" - Same IC No. found in your Next of Kin list.", app.Phone.Alert.Message);
@@ -96,7 +93,7 @@ public class NextOfKinTests
         Assert.IsType<UpdateStaffNextOfKin>(app.Page);
         Assert.Contains("[: LAKSHMI A/P MUTHU]", app.Screen);
 
-        app.Phone.Type(Field(app, "Name"), "LAKSHMI MUTHU");
+        app.Phone.Type(app.Field("Name"), "LAKSHMI MUTHU");
         app.Phone.Tap("UPDATE");
         app.Phone.Answer("Yes");
         Assert.Equal("Submitted!", app.Phone.Alert.Title);

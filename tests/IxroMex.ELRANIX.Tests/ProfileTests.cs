@@ -39,9 +39,6 @@ public class ProfileTests
         return app;
     }
 
-    /// <summary>The entry on the line after the field's label.</summary>
-    static string Field(AppOnPhone app, string label) => (app.Phone.Items.First(i => i.Text == label).Number + 1).ToString();
-
     [Fact]
     public void An_update_is_stored_by_the_server_and_shows_when_the_profile_is_viewed_again()
     {
@@ -49,8 +46,8 @@ public class ProfileTests
         Assert.IsType<UpdateMyProfile>(app.Page);
         Assert.Contains("[pick: SELANGOR v]", app.Screen);
 
-        app.Phone.Type(Field(app, "City"), "SHAH ALAM");
-        app.Phone.Pick(Field(app, "State"), "JOHOR");
+        app.Phone.Type(app.Field("City"), "SHAH ALAM");
+        app.Phone.Pick(app.Field("State"), "JOHOR");
         app.Phone.Tap("UPDATE MY PROFILE");
         Assert.Equal("Submitted!", app.Phone.Alert.Title);
         app.Phone.Answer("OK");
@@ -66,7 +63,7 @@ public class ProfileTests
     public void A_refused_update_shows_the_servers_message_and_stays()
     {
         using var app = UpdateMyProfile();
-        app.Phone.Type(Field(app, "Post Code"), "4730");
+        app.Phone.Type(app.Field("Post Code"), "4730");
         app.Phone.Tap("UPDATE MY PROFILE");
 
         Assert.Equal("Error", app.Phone.Alert.Title);

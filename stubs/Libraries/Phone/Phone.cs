@@ -29,7 +29,7 @@ namespace Phone
         int pendingOperations;
         DateTime lastActivity = DateTime.UtcNow;
         Page appearedPage;
-        bool paused, quit;
+        bool paused, covered, quit;
         TaskCompletionSource<string> filePick;
 
         /// <summary>Root signs on a rooted phone; an unrooted phone has none of them.</summary>
@@ -206,6 +206,7 @@ namespace Phone
         void CheckPageChange()
         {
             EnablePlatform(App?.MainPage);
+            if (covered) return;
             for (int guard = 0; guard < 10; guard++)
             {
                 var page = CurrentPage;
@@ -213,16 +214,21 @@ namespace Phone
                 var old = appearedPage;
                 appearedPage = page;
                 ((IPageController)old)?.SendDisappearing();
-                if (page != null && !paused) LayOut(page);
+                if (page != null) LayOut(page);
                 ((IPageController)page)?.SendAppearing();
             }
         }
 
         /// <summary>Marks every element of the app as shown by the platform, as its renderers would; Forms holds page alerts back until then.</summary>
-        static void EnablePlatform(Element element)
+        void EnablePlatform(Element element)
         {
             if (element == null) return;
-            if (element is VisualElement visual && !visual.IsPlatformEnabled) visual.IsPlatformEnabled = true;
+            if (element is VisualElement visual && !visual.IsPlatformEnabled)
+            {
+                visual.IsPlatformEnabled = true;
+                // Scrolling is immediate on the phone: a scroll request finishes as it is made.
+                if (visual is ScrollView scroll) ((IScrollViewController)scroll).ScrollToRequested += (s, e) => ((IScrollViewController)scroll).SendScrollFinished();
+            }
             foreach (var child in ((IElementController)element).LogicalChildren) EnablePlatform(child);
         }
 
@@ -295,6 +301,7 @@ namespace Phone
                     var pick = filePick;
                     filePick = null;
                     pick.SetResult(null);
+                    ReturnToApp();
                 }
                 else throw new PhoneException("Nothing is asking for an answer.");
             }, answersDialog: true);
@@ -303,6 +310,7 @@ namespace Phone
         /// <summary>Asked by the photo picker: the phone waits for `file PATH` or `answer Cancel`.</summary>
         public Task<string> PickFile()
         {
+            LeaveApp(userLeaving: false);
             filePick = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
             output.WriteLine("(the phone asks for a picture: 'file PATH', or 'answer Cancel')");
             return filePick.Task;
@@ -317,18 +325,18 @@ namespace Phone
                 var pick = filePick;
                 filePick = null;
                 pick.SetResult(Path.GetFullPath(path));
+                ReturnToApp();
             }, answersDialog: true);
         }
 
         /// <summary>The user sends the app to the background (the home button).</summary>
         public void Pause()
         {
-            if (paused || Activity == null) return;
+            if (covered || Activity == null) return;
             OnMain(() =>
             {
                 paused = true;
-                Activity.PerformUserLeaveHint();
-                Activity.PerformPause();
+                LeaveApp(userLeaving: true);
             });
         }
 
@@ -339,8 +347,25 @@ namespace Phone
             OnMain(() =>
             {
                 paused = false;
-                Activity.PerformResume();
+                ReturnToApp();
             });
+        }
+
+        /// <summary>The app's activity leaves the screen, for the home screen or another activity (the picture picker); its page disappears.</summary>
+        void LeaveApp(bool userLeaving)
+        {
+            covered = true;
+            if (userLeaving) Activity.PerformUserLeaveHint();
+            Activity.PerformPause();
+            ((IPageController)appearedPage)?.SendDisappearing();
+            appearedPage = null;
+        }
+
+        /// <summary>The activity comes back; its page appears again once this work item is done.</summary>
+        void ReturnToApp()
+        {
+            covered = false;
+            Activity.PerformResume();
         }
 
         /// <summary>A touch on the screen: Android tells the activity first, then the view handles it.</summary>
