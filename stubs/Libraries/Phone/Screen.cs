@@ -242,10 +242,10 @@ namespace Phone
         Item Find(string target)
         {
             var list = Items;
-            target = target?.Trim() ?? "";
+            target = target?.Trim().Trim('"') ?? "";
             if (int.TryParse(target, out int n))
                 return n >= 1 && n <= list.Count ? list[n - 1] : throw new PhoneException("There is no element " + n + " on the screen.");
-            bool Match(Item i, Func<string, bool> test) => i.Keys.Any(k => k != null && test(k.Trim()));
+            bool Match(Item i, Func<string, bool> test) => i.Keys.Any(k => k != null && (test(k.Trim()) || test(Flat(k).Trim())));
             return list.FirstOrDefault(i => Match(i, k => string.Equals(k, target, StringComparison.OrdinalIgnoreCase)))
                 ?? list.FirstOrDefault(i => Match(i, k => k.StartsWith(target, StringComparison.OrdinalIgnoreCase)))
                 ?? list.FirstOrDefault(i => Match(i, k => k.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0))
