@@ -5,13 +5,6 @@ namespace IxroMex.ELRANIX.Tests;
 /// <summary>A1–A3: the announcement list, reading one, and its attachments.</summary>
 public class AnnouncementTests
 {
-    static AppOnPhone Announcements()
-    {
-        var app = new AppOnPhone();
-        app.LogIn("alice");
-        app.Phone.Tap("imgAnnouncement.png");
-        return app;
-    }
 
     /// <summary>Taps the VIEW button under the announcement with this title.</summary>
     static void View(AppOnPhone app, string title)
@@ -23,7 +16,7 @@ public class AnnouncementTests
     [Fact]
     public void Unread_announcements_are_bold_and_reading_one_marks_it_read()
     {
-        using var app = Announcements();
+        using var app = AppOnPhone.LoggedIn("alice", "imgAnnouncement.png");
         Assert.IsType<AllAnnouncements>(app.Page);
         Assert.Contains("*Title: Staff Handbook 2.0 / Announcement Type: HR POLICY*", app.Screen);
         Assert.Contains("\n  6  Title: Town Hall Meeting", app.Screen);
@@ -38,9 +31,9 @@ public class AnnouncementTests
     }
 
     [Fact]
-    public void A_PDF_attachment_is_downloaded_once_and_shown_from_the_local_file()
+    public void A_PDF_attachment_is_downloaded_only_when_missing_and_shown_from_the_local_file()
     {
-        using var app = Announcements();
+        using var app = AppOnPhone.LoggedIn("alice", "imgAnnouncement.png");
         View(app, "Staff Handbook 2.0");
         app.Phone.Tap("View Attachment");
 
@@ -49,12 +42,17 @@ public class AnnouncementTests
         Assert.Equal(path, web.Uri);
         Assert.StartsWith("%PDF", File.ReadAllText(path));
         Assert.Contains("[web file " + path + " (" + new FileInfo(path).Length + " bytes)]", app.Screen);
+
+        File.WriteAllText(path, "kept");
+        app.Phone.Back();
+        app.Phone.Tap("View Attachment");
+        Assert.Equal("kept", File.ReadAllText(path));
     }
 
     [Fact]
     public void An_image_attachment_is_fetched_and_shown_in_the_zoom_image()
     {
-        using var app = Announcements();
+        using var app = AppOnPhone.LoggedIn("alice", "imgAnnouncement.png");
         View(app, "Town Hall Meeting");
         app.Phone.Tap("View Attachment");
 

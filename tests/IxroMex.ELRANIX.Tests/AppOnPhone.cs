@@ -41,6 +41,15 @@ public sealed class AppOnPhone : IDisposable
         Phone.Start(typeof(MainActivity).Assembly);
     }
 
+    /// <summary>A new app with the user logged in and the given elements tapped in turn.</summary>
+    public static AppOnPhone LoggedIn(string user, params string[] taps)
+    {
+        var app = new AppOnPhone();
+        app.LogIn(user);
+        foreach (var tap in taps) app.Phone.Tap(tap);
+        return app;
+    }
+
     public string Screen => Phone.Screen();
     public Xamarin.Forms.Page Page => Phone.CurrentPage;
 
@@ -54,10 +63,13 @@ public sealed class AppOnPhone : IDisposable
         Phone.Tap("LOGIN");
     }
 
+    /// <summary>Stops the portal, off the phone's main thread so nothing waits for it.</summary>
+    public void StopPortal() => Task.Run(() => Portal.StopAsync()).GetAwaiter().GetResult();
+
     public void Dispose()
     {
         SynchronizationContext.SetSynchronizationContext(outer);
-        Portal.StopAsync().GetAwaiter().GetResult();
+        StopPortal();
         try { Directory.Delete(Home, true); } catch (IOException) { }
     }
 }

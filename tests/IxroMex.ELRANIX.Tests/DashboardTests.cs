@@ -8,9 +8,7 @@ public class DashboardTests
     [Fact]
     public void The_dashboard_expands_its_sections_and_its_leave_shortcuts_open_status_and_approvals()
     {
-        using var app = new AppOnPhone();
-        app.LogIn("manager");
-        app.Phone.Tap("imgDashboard.png");
+        using var app = AppOnPhone.LoggedIn("manager", "imgDashboard.png");
 
         Assert.IsType<DashboardNotification>(app.Page);
         Assert.Contains("(tap) Workforce", app.Screen);

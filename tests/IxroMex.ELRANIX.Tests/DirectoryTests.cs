@@ -5,18 +5,11 @@ namespace IxroMex.ELRANIX.Tests;
 /// <summary>E1 and E2: the employee directory and one employee's details.</summary>
 public class DirectoryTests
 {
-    static AppOnPhone Directory()
-    {
-        var app = new AppOnPhone();
-        app.LogIn("alice");
-        app.Phone.Tap("imgEmployeeDirectory.png");
-        return app;
-    }
 
     [Fact]
     public void The_directory_filters_by_unit_and_pages_the_results()
     {
-        using var app = Directory();
+        using var app = AppOnPhone.LoggedIn("alice", "imgEmployeeDirectory.png");
         Assert.IsType<SearchEmployee>(app.Page);
 
         app.Phone.Pick("All", "FINANCE DIVISION");
@@ -37,7 +30,7 @@ public class DirectoryTests
     [Fact]
     public void An_employees_details_show_their_photo_and_dial_or_mail_them()
     {
-        using var app = Directory();
+        using var app = AppOnPhone.LoggedIn("alice", "imgEmployeeDirectory.png");
         app.Phone.Type("Staff No / Name", "nurul");
         app.Phone.Tap("SEARCH");
         app.Phone.Tap(app.Phone.Items.First(i => i.Text == "<>").Number.ToString());

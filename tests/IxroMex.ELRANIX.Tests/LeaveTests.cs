@@ -6,13 +6,6 @@ namespace IxroMex.ELRANIX.Tests;
 /// <summary>L1–L6: leave balances, applying, status, and the approver's side.</summary>
 public class LeaveTests
 {
-    static AppOnPhone Leave(string user)
-    {
-        var app = new AppOnPhone();
-        app.LogIn(user);
-        app.Phone.Tap("imgLeave.png");
-        return app;
-    }
 
     /// <summary>The next working day after today plus the given days, as the date picker takes it.</summary>
     static string WorkingDay(int days)
@@ -35,7 +28,7 @@ public class LeaveTests
     [Fact]
     public void The_leave_page_shows_the_annual_and_sick_balances_and_the_balance_list_every_type()
     {
-        using var app = Leave("alice");
+        using var app = AppOnPhone.LoggedIn("alice", "imgLeave.png");
         Assert.IsType<LeaveMenuDashboard>(app.Page);
         Assert.Contains("(tap) Annual Leave Balance 14 Days Sick Leave Balance 14 Days", app.Screen);
 
@@ -49,7 +42,7 @@ public class LeaveTests
     [Fact]
     public void Applying_with_a_backup_person_and_a_picture_creates_a_pending_application()
     {
-        using var app = Leave("alice");
+        using var app = AppOnPhone.LoggedIn("alice", "imgLeave.png");
         string picture = Path.Combine(app.Home, "ticket.png");
         File.Copy(Path.Combine(AppContext.BaseDirectory, "files", "PHOTO", "S1000.png"), picture);
         app.Phone.Tap("APPLY LEAVE");
@@ -79,7 +72,7 @@ public class LeaveTests
     [Fact]
     public void Sick_leave_takes_a_panel_clinic_picked_from_the_clinic_search()
     {
-        using var app = Leave("bob");
+        using var app = AppOnPhone.LoggedIn("bob", "imgLeave.png");
         app.Phone.Tap("APPLY LEAVE");
         app.Phone.Pick(app.Field("Leave Type"), "Sick Leave");
         Dates(app, WorkingDay(1), WorkingDay(1));
@@ -99,7 +92,7 @@ public class LeaveTests
     [Fact]
     public void The_form_checks_dates_and_each_types_mandatory_fields_before_sending()
     {
-        using var app = Leave("alice");
+        using var app = AppOnPhone.LoggedIn("alice", "imgLeave.png");
         app.Phone.Tap("APPLY LEAVE");
 
         app.Phone.Pick(app.Field("Leave Type"), "Maternity Leave");
@@ -119,12 +112,37 @@ public class LeaveTests
         app.Phone.Pick(app.Field("Leave Type"), "Sick Leave");
         app.Phone.Tap("APPLY");
         Assert.Contains(" - No Clinic type selected.", app.Phone.Alert.Message);
+        app.Phone.Answer("OK");
+
+        string big = Path.Combine(app.Home, "big.jpg");
+        File.WriteAllBytes(big, new byte[main.attachmentFileSize + 1]);
+        app.Phone.Tap("attachmentIcon.png");
+        app.Phone.File(big);
+        Assert.StartsWith("Unable to attach the selected image file as the file size is more than the allowed size.", app.Phone.Alert.Message);
+    }
+
+    [Fact]
+    public void A_picture_the_server_refuses_still_submits_the_leave_and_says_why()
+    {
+        using var app = AppOnPhone.LoggedIn("alice", "imgLeave.png", "APPLY LEAVE");
+        string notes = Path.Combine(app.Home, "notes.txt");
+        File.WriteAllText(notes, "not a picture");
+        Dates(app, WorkingDay(1), WorkingDay(1));
+        app.Phone.Tap("attachmentIcon.png");
+        app.Phone.File(notes);
+        app.Phone.Tap("APPLY");
+
+        Assert.Equal("Attachment Submission File type not allowed", app.Phone.Alert.Message);
+        app.Phone.Answer("OK");
+        Assert.Equal("Leave application successfully submitted! However, unable to submit the attachment.", app.Phone.Alert.Message);
+        app.Phone.Answer("OK");
+        Assert.IsType<LeaveMenuDashboard>(app.Page);
     }
 
     [Fact]
     public void The_server_refuses_a_leave_that_overlaps_one_already_applied_for()
     {
-        using var app = Leave("alice");
+        using var app = AppOnPhone.LoggedIn("alice", "imgLeave.png");
         for (int attempt = 0; attempt < 2; attempt++)
         {
             app.Phone.Tap("APPLY LEAVE");
@@ -142,7 +160,7 @@ public class LeaveTests
     [Fact]
     public void Leave_status_filters_by_status_and_type()
     {
-        using var app = Leave("alice");
+        using var app = AppOnPhone.LoggedIn("alice", "imgLeave.png");
         app.Phone.Tap("LEAVE STATUS");
         Assert.IsType<ViewLeaveStatus>(app.Page);
         Assert.Contains("Pending with Approver NURUL AIN BINTI HASSAN", app.Screen);
@@ -165,7 +183,7 @@ public class LeaveTests
     [Fact]
     public void The_approver_approves_selected_applications_in_bulk_and_rejects_one_after_confirming()
     {
-        using var app = Leave("manager");
+        using var app = AppOnPhone.LoggedIn("manager", "imgLeave.png");
         app.Phone.Tap("PENDING MY APPROVAL");
         Assert.IsType<Approval>(app.Page);
 
@@ -196,7 +214,7 @@ public class LeaveTests
     [Fact]
     public void One_application_shows_its_attachment_and_is_approved_with_a_comment()
     {
-        using var app = Leave("manager");
+        using var app = AppOnPhone.LoggedIn("manager", "imgLeave.png");
         app.Phone.Tap("PENDING MY APPROVAL");
         app.Phone.Tap("BOB KUMAR A/L RAJAN");
         Assert.IsType<Approval_MoreInfo>(app.Page);

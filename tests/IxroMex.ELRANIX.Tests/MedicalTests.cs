@@ -5,18 +5,11 @@ namespace IxroMex.ELRANIX.Tests;
 /// <summary>M1 and M2: the medical balance and the clinic search.</summary>
 public class MedicalTests
 {
-    static AppOnPhone Medical()
-    {
-        var app = new AppOnPhone();
-        app.LogIn("alice");
-        app.Phone.Tap("imgMedical.png");
-        return app;
-    }
 
     [Fact]
     public void The_medical_balance_shows_each_type_with_its_balance_after_claims()
     {
-        using var app = Medical();
+        using var app = AppOnPhone.LoggedIn("alice", "imgMedical.png");
 
         Assert.IsType<ViewMedicalBalance>(app.Page);
         Assert.Equal("1294.50", app.Phone.Items[int.Parse(app.Field("OUTPATIENT")) - 1].Text);
@@ -27,7 +20,7 @@ public class MedicalTests
     [Fact]
     public void The_clinic_search_pages_its_results_and_opens_phone_numbers_and_addresses()
     {
-        using var app = Medical();
+        using var app = AppOnPhone.LoggedIn("alice", "imgMedical.png");
         app.Phone.Tap("CLINIC/HOSPITAL LIST");
         Assert.IsType<SearchPanelClinics>(app.Page);
 

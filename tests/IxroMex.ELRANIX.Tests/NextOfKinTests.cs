@@ -5,19 +5,11 @@ namespace IxroMex.ELRANIX.Tests;
 /// <summary>K1–K3: the next-of-kin list, adding one with a picture, managing one.</summary>
 public class NextOfKinTests
 {
-    static AppOnPhone NextOfKin(string user)
-    {
-        var app = new AppOnPhone();
-        app.LogIn(user);
-        app.Phone.Tap("imgPersonnel.png");
-        app.Phone.Tap("Next Of Kin");
-        return app;
-    }
 
     [Fact]
     public void The_list_shows_each_next_of_kin_with_its_action()
     {
-        using var app = NextOfKin("alice");
+        using var app = AppOnPhone.LoggedIn("alice", "imgPersonnel.png", "Next Of Kin");
 
         Assert.IsType<StaffNextOfKin>(app.Page);
         Assert.Contains("Name: DANIEL TAN WEI MING / Relationship: SPOUSE", app.Screen);
@@ -28,7 +20,7 @@ public class NextOfKinTests
     [Fact]
     public void A_new_next_of_kin_with_a_picture_is_sent_and_listed_as_pending()
     {
-        using var app = NextOfKin("alice");
+        using var app = AppOnPhone.LoggedIn("alice", "imgPersonnel.png", "Next Of Kin");
         string picture = Path.Combine(app.Home, "father.png");
         File.Copy(Path.Combine(AppContext.BaseDirectory, "files", "PHOTO", "S1000.png"), picture);
         app.Phone.Tap("ADD NEW");
@@ -56,7 +48,7 @@ public class NextOfKinTests
     [Fact]
     public void The_add_form_checks_required_fields_and_the_IC_before_sending()
     {
-        using var app = NextOfKin("alice");
+        using var app = AppOnPhone.LoggedIn("alice", "imgPersonnel.png", "Next Of Kin");
         app.Phone.Tap("ADD NEW");
 
         app.Phone.Tap("SUBMIT");
@@ -88,7 +80,7 @@ public class NextOfKinTests
     [Fact]
     public void Managing_a_next_of_kin_sends_a_pending_change_which_then_opens_view_only()
     {
-        using var app = NextOfKin("bob");
+        using var app = AppOnPhone.LoggedIn("bob", "imgPersonnel.png", "Next Of Kin");
         app.Phone.Tap("MANAGE");
         Assert.IsType<UpdateStaffNextOfKin>(app.Page);
         Assert.Contains("[: LAKSHMI A/P MUTHU]", app.Screen);

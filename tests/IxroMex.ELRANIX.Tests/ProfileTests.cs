@@ -8,9 +8,7 @@ public class ProfileTests
     [Fact]
     public void My_profile_shows_my_details_organisation_and_the_photo_from_the_photo_endpoint()
     {
-        using var app = new AppOnPhone();
-        app.LogIn("alice");
-        app.Phone.Tap("imgPersonnel.png");
+        using var app = AppOnPhone.LoggedIn("alice", "imgPersonnel.png");
 
         Assert.IsType<Profile>(app.Page);
         foreach (var text in new[] { "S1002", "ALICE TAN MEI LING", "alice@ixromex.example", "INFORMATION TECHNOLOGY DIVISION", "APPLICATION DEVELOPMENT DEPARTMENT" })
@@ -21,28 +19,17 @@ public class ProfileTests
     [Fact]
     public void A_profile_without_a_photo_shows_the_gender_placeholder_from_the_side_menu()
     {
-        using var app = new AppOnPhone();
-        app.LogIn("bob");
-        app.Phone.Tap("menu.png");
-        app.Phone.Tap("PROFILE");
+        using var app = AppOnPhone.LoggedIn("bob", "menu.png", "PROFILE");
 
         Assert.IsType<Profile>(app.Page);
         Assert.Contains("[image profilepic.png]", app.Screen);
     }
 
-    static AppOnPhone UpdateMyProfile()
-    {
-        var app = new AppOnPhone();
-        app.LogIn("alice");
-        app.Phone.Tap("imgPersonnel.png");
-        app.Phone.Tap("UPDATE MY PROFILE");
-        return app;
-    }
 
     [Fact]
     public void An_update_is_stored_by_the_server_and_shows_when_the_profile_is_viewed_again()
     {
-        using var app = UpdateMyProfile();
+        using var app = AppOnPhone.LoggedIn("alice", "imgPersonnel.png", "UPDATE MY PROFILE");
         Assert.IsType<UpdateMyProfile>(app.Page);
         Assert.Contains("[pick: SELANGOR v]", app.Screen);
 
@@ -62,7 +49,7 @@ public class ProfileTests
     [Fact]
     public void A_refused_update_shows_the_servers_message_and_stays()
     {
-        using var app = UpdateMyProfile();
+        using var app = AppOnPhone.LoggedIn("alice", "imgPersonnel.png", "UPDATE MY PROFILE");
         app.Phone.Type(app.Field("Post Code"), "4730");
         app.Phone.Tap("UPDATE MY PROFILE");
 

@@ -53,6 +53,25 @@ public class SessionTests
     }
 
     [Fact]
+    public void When_the_portal_cannot_be_reached_login_and_the_tiles_report_the_error()
+    {
+        using var app = new AppOnPhone();
+        app.LogIn("alice");
+        app.StopPortal();
+
+        app.Phone.Tap("imgLeave.png");
+        Assert.Equal("Error!", app.Phone.Alert.Title);
+        Assert.EndsWith("Please try again!", app.Phone.Alert.Message);
+        app.Phone.Answer("OK");
+        Assert.IsType<MainPage>(app.Page);
+
+        app.StartPhone();
+        app.LogIn("alice");
+        Assert.Equal("Login Failed", app.Phone.Alert.Title);
+        Assert.NotEqual("Login failed!", app.Phone.Alert.Message);
+    }
+
+    [Fact]
     public void Resuming_after_the_token_is_an_hour_old_goes_back_to_the_login_page()
     {
         using var app = new AppOnPhone();
