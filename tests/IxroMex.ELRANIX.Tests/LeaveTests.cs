@@ -7,11 +7,15 @@ namespace IxroMex.ELRANIX.Tests;
 public class LeaveTests
 {
 
-    /// <summary>The next working day after today plus the given days, as the date picker takes it.</summary>
+    /// <summary>The portal's public holidays (dd/MM, every year).</summary>
+    static readonly string[] holidays = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")))!["holidays"]!
+        .AsArray().Select(h => (string)h!["date"]!).ToArray();
+
+    /// <summary>The first working day on or after today plus the given days, as the date picker takes it.</summary>
     static string WorkingDay(int days)
     {
         var d = DateTime.Today.AddDays(days);
-        while (d.DayOfWeek == DayOfWeek.Saturday || d.DayOfWeek == DayOfWeek.Sunday) d = d.AddDays(1);
+        while (d.DayOfWeek == DayOfWeek.Saturday || d.DayOfWeek == DayOfWeek.Sunday || holidays.Contains(d.ToString("dd/MM", CultureInfo.InvariantCulture))) d = d.AddDays(1);
         return d.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
     }
 
