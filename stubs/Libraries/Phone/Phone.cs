@@ -424,11 +424,25 @@ namespace Phone
                 {
                     var command = commands.Dequeue();
                     output.WriteLine("> " + command);
-                    string answer = Run(command);
-                    if (answer != null) output.WriteLine(answer);
-                    if (!quit) Print(force: true);
+                    try
+                    {
+                        string answer = Run(command);
+                        if (answer != null) output.WriteLine(answer);
+                        if (!quit) Print(force: true);
+                    }
+                    catch (Exception ex)
+                    {
+                        output.WriteLine("(the phone could not do that: " + ex.GetType().Name + ": " + ex.Message + ")");
+                    }
                 }
-                if (!quit && queue.Count == 0 && (Volatile.Read(ref pendingOperations) <= 0 || WaitingForUser)) Print();
+                try
+                {
+                    if (!quit && queue.Count == 0 && (Volatile.Read(ref pendingOperations) <= 0 || WaitingForUser)) Print();
+                }
+                catch (Exception ex)
+                {
+                    output.WriteLine("(the phone could not show the screen: " + ex.Message + ")");
+                }
             }
         }
 
