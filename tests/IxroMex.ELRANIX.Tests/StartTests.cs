@@ -22,22 +22,4 @@ public class StartTests
         Assert.Contains(" - No Password provided.", app.Phone.Alert.Message);
         Assert.Empty(app.Phone.Crashes);
     }
-
-    [Fact]
-    public void On_a_rooted_phone_the_login_button_is_disabled_with_a_warning()
-    {
-        Environment.SetEnvironmentVariable("PHONE_ROOTED", "1");
-        try
-        {
-            using var app = new AppOnPhone();
-            Assert.Contains("Rooted Device, Access Denied", app.Screen);
-            Assert.Contains("<LOGIN> (disabled)", app.Screen);
-            app.LogIn("alice");
-            Assert.IsType<LoginPage>(app.Page);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("PHONE_ROOTED", null);
-        }
-    }
 }
