@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Text;
-using Newtonsoft.Json;
 
 namespace IxroMex.ELRANIX
 {
@@ -15,8 +13,7 @@ namespace IxroMex.ELRANIX
         public Dictionary<string, object> sendRequest(MultipartFormDataContent content)
         {
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, main.webserviceattachmenturl) { Content = content };
-            string answer = Encoding.UTF8.GetString(GETWebRequest.read(GETWebRequest.client.Send(request)));
-            return JsonConvert.DeserializeObject<Dictionary<string, object>>(answer) ?? new Dictionary<string, object>();
+            return GETWebRequest.answer(GETWebRequest.read(GETWebRequest.client.Send(request)));
         }
 
         /// <summary>

@@ -18,13 +18,7 @@ namespace IxroMex.ELRANIX
 
         public Dictionary<string, object> sendRequest(Parameter param)
         {
-            string answer = Encoding.UTF8.GetString(post(main.webserviceurl, param));
-            Dictionary<string, object> res = JsonConvert.DeserializeObject<Dictionary<string, object>>(answer);
-            if (res == null)
-            {
-                throw new InvalidDataException("The server gave an empty answer.");
-            }
-            return res;
+            return answer(post(main.webserviceurl, param));
         }
 
         public Dictionary<string, object> sendRequest2(Parameter2 param)
@@ -47,6 +41,19 @@ namespace IxroMex.ELRANIX
                 Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json")
             };
             return read(client.Send(request));
+        }
+
+        /// <summary>
+        /// The server's JSON object; an empty answer throws like any other bad one.
+        /// </summary>
+        internal static Dictionary<string, object> answer(byte[] body)
+        {
+            Dictionary<string, object> res = JsonConvert.DeserializeObject<Dictionary<string, object>>(Encoding.UTF8.GetString(body));
+            if (res == null)
+            {
+                throw new InvalidDataException("The server gave an empty answer.");
+            }
+            return res;
         }
 
         internal static byte[] read(HttpResponseMessage response)

@@ -53,8 +53,11 @@ public sealed class AppOnPhone : IDisposable
     public string Screen => Phone.Screen();
     public Xamarin.Forms.Page Page => Phone.CurrentPage;
 
+    /// <summary>The line the given number of lines after a label's.</summary>
+    public Phone.Phone.Item After(string label, int lines = 1) => Phone.Items[Phone.Items.First(i => i.Text == label).Number - 1 + lines];
+
     /// <summary>The element on the line after a field's label, as its number.</summary>
-    public string Field(string label) => (Phone.Items.First(i => i.Text == label).Number + 1).ToString();
+    public string Field(string label) => After(label).Number.ToString();
 
     public void LogIn(string user, string password = null)
     {

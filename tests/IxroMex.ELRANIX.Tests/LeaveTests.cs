@@ -38,9 +38,9 @@ public class LeaveTests
 
         app.Phone.Tap("Annual Leave Balance");
         Assert.IsType<ViewLeaveBalance>(app.Page);
-        Assert.Equal("14", app.Phone.Items[int.Parse(app.Field("ANNUAL LEAVE")) - 1].Text);
-        Assert.Equal("98", app.Phone.Items[int.Parse(app.Field("MATERNITY LEAVE")) - 1].Text);
-        Assert.Equal("0.0", app.Phone.Items[int.Parse(app.Field("UNPAID LEAVE")) - 1].Text);
+        Assert.Equal("14", app.After("ANNUAL LEAVE").Text);
+        Assert.Equal("98", app.After("MATERNITY LEAVE").Text);
+        Assert.Equal("0.0", app.After("UNPAID LEAVE").Text);
     }
 
     [Fact]

@@ -12,8 +12,8 @@ public class MedicalTests
         using var app = AppOnPhone.LoggedIn("alice", "imgMedical.png");
 
         Assert.IsType<ViewMedicalBalance>(app.Page);
-        Assert.Equal("1294.50", app.Phone.Items[int.Parse(app.Field("OUTPATIENT")) - 1].Text);
-        Assert.Equal("350.00", app.Phone.Items[int.Parse(app.Field("DENTAL")) - 1].Text);
+        Assert.Equal("1294.50", app.After("OUTPATIENT").Text);
+        Assert.Equal("350.00", app.After("DENTAL").Text);
         Assert.Contains(app.Phone.Items, i => i.Text == "EXECUTIVE PROFILE/SCREENING");
     }
 
@@ -36,9 +36,8 @@ public class MedicalTests
         Assert.Contains("Page 2 of 2", app.Screen);
         Assert.Contains("KLINIK WANGSA MAJU", app.Screen);
 
-        var clinic = app.Phone.Items.First(i => i.Text == "KLINIK WANGSA MAJU");
-        app.Phone.Tap((clinic.Number + 1).ToString());
-        app.Phone.Tap((clinic.Number + 2).ToString());
+        app.Phone.Tap(app.Field("KLINIK WANGSA MAJU"));
+        app.Phone.Tap(app.After("KLINIK WANGSA MAJU", 2).Number.ToString());
         Assert.Contains("tel:0341429999", app.Phone.Opened);
         Assert.Contains(app.Phone.Opened, o => o.StartsWith("geo:0,0?q=") && o.Contains("Jalan 1/27A"));
 

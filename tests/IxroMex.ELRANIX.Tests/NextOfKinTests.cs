@@ -41,8 +41,7 @@ public class NextOfKinTests
         Assert.Contains("with attachment", app.Phone.Alert.Message);
         app.Phone.Answer("OK");
         Assert.IsType<StaffNextOfKin>(app.Page);
-        var row = app.Phone.Items.First(i => i.Text == "Name: LIM AH KOW / Relationship: FATHER");
-        Assert.Equal("Pending with HR Admin", app.Phone.Items[row.Number].Text);
+        Assert.Equal("Pending with HR Admin", app.After("Name: LIM AH KOW / Relationship: FATHER").Text);
     }
 
     [Fact]

@@ -60,7 +60,6 @@ namespace Phone
         public List<Exception> Crashes { get; } = new List<Exception>();
         public AlertArguments Alert { get; private set; }
         public ActionSheetArguments ActionSheet { get; private set; }
-        public bool IsAskingForFile => filePick != null;
 
         internal bool IsMainThread => Thread.CurrentThread == mainThread;
 
@@ -95,13 +94,13 @@ namespace Phone
         void Launch(Type activityType)
         {
             var previous = Activity;
-            if (previous != null && !paused) previous.PerformPause();
+            if (previous != null && !covered) previous.PerformPause();
             var activity = (Activity)Activator.CreateInstance(activityType);
             activities.Add(activity);
             activity.PerformCreate(null);
             activity.PerformStart();
             activity.PerformResume();
-            paused = false;
+            covered = false;
             if (previous != null)
             {
                 previous.PerformStop();
