@@ -55,11 +55,13 @@ namespace IxroMex.ELRANIX.Droid
                 // Reports all pages written, whatever page ranges were requested.
                 callback.OnWriteFinished(new[] { PageRange.AllPages });
             }
-            catch (FileNotFoundException)
+            catch (FileNotFoundException e)
             {
+                callback.OnWriteFailed(e.Message);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                callback.OnWriteFailed(e.Message);
             }
         }
     }

@@ -16,8 +16,8 @@ namespace IxroMex.ELRANIX.Droid.Renderer
             var label = Element;
 
             // Only exact matches pick a font, so Bold combined with Italic matches no branch and
-            // keeps the typeface the base renderer set.
-            if (e.OldElement != null || e.NewElement != null)
+            // keeps the typeface the base renderer set. A detach (no new element) picks none.
+            if (e.NewElement != null)
             {
                 // Each font file must ship under Assets, because CreateFromAsset throws if the
                 // name is not found.
