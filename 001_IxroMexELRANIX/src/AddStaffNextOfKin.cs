@@ -1225,7 +1225,9 @@ namespace IxroMex.ELRANIX
                             {
                                 foreach (var val in childDisable)
                                 {
-                                    if (val.Key == childDisablePicker.Items[childDisablePicker.SelectedIndex])
+                                    // The guard skips the lookup when nothing is selected, leaving
+                                    // the code at 0 ("No").
+                                    if (childDisablePicker.SelectedIndex >= 0 && val.Key == childDisablePicker.Items[childDisablePicker.SelectedIndex])
                                     {
                                         chldDisable = val.Value;
                                     }
@@ -1547,7 +1549,8 @@ namespace IxroMex.ELRANIX
                 // database.
                 cnn.CreateTable<Token>();
                 Token usr = cnn.Table<Token>().FirstOrDefault();
-                cnn.Delete(usr);
+                if (usr != null)
+                    cnn.Delete(usr);
                 SQLiteConnection cnn2 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 cnn2.CreateTable<UserProfile>();
                 UserProfile uprof = cnn2.Table<UserProfile>().FirstOrDefault();

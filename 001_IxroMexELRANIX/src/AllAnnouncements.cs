@@ -631,7 +631,8 @@ namespace IxroMex.ELRANIX
                 SQLiteConnection theConnection0 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 theConnection0.CreateTable<Token>();
                 Token tUser = theConnection0.Table<Token>().FirstOrDefault();
-                theConnection0.Delete(tUser);
+                if (tUser != null)
+                    theConnection0.Delete(tUser);
 
                 SQLiteConnection theConnection = DependencyService.Get<SQLiteInterface>().GetConnection();
                 theConnection.CreateTable<UserProfile>();

@@ -413,12 +413,13 @@ namespace IxroMex.ELRANIX
                 var connection = DependencyService.Get<SQLiteInterface>().GetConnection();
                 // load user data
                 connection.CreateTable<Token>();
-                // FirstOrDefault returns null when the Token table is empty; that null is passed
-                // to Delete without a check, unlike the UserProfile row below.
+                // FirstOrDefault returns null when the Token table is empty, and then there is
+                // nothing to delete, as with the UserProfile row below.
                 var lisoftoken = connection.Table<Token>().FirstOrDefault();
 
                 // delete user data
-                connection.Delete(lisoftoken);
+                if (lisoftoken != null)
+                    connection.Delete(lisoftoken);
 
                 var connection2 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 // load user data

@@ -35,7 +35,11 @@ namespace IxroMex.ELRANIX
             main.versionName = versionName;
             main.platform = platform;
             main.isRooted = isRooted;
+            // A cold start restores a session whose stored token is still within the hour, so the
+            // flag is raised for this check and kept only if the token is accepted.
+            IsUserLoggedIn = true;
             var tokenchecked = checkToken();
+            IsUserLoggedIn = !(tokenchecked.Equals("expired") || tokenchecked.Equals(""));
             main.loadCount = 0;
             // Both platform branches do the same thing, so a change to the start-up routing has to
             // be made in both.
@@ -84,9 +88,8 @@ namespace IxroMex.ELRANIX
         /// <summary>
         /// Returns the stored token only if it was created no more than 60 minutes ago. For
         /// example, a token saved at 09:00 is still used at 10:00 and is deleted at 10:01. It is
-        /// also discarded whenever IsUserLoggedIn is false. On a cold start that static still has
-        /// its default value of false, so any saved row is deleted unless something sets the flag
-        /// earlier.
+        /// also discarded whenever IsUserLoggedIn is false. A cold start raises the flag before
+        /// the check, so a saved row within the hour is kept there.
         /// </summary>
         public static string checkToken()
         {

@@ -256,9 +256,6 @@ namespace IxroMex.ELRANIX
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Content = typePicker
             };
-            // Counts only the types that pass the access and gender filter, so that the "AL"
-            // entry's position can become the picker's initial SelectedIndex.
-            int counter = 0;
             // Items are added in mobiledescription order. Later lookups match on mobiledescription
             // text, not on position, so the other sort orders used elsewhere do not affect which
             // type is found.
@@ -284,18 +281,18 @@ namespace IxroMex.ELRANIX
                     else
                         typePicker.Items.Add(cl.mobiledescription.ToString());
 
-                    // "AL" is preselected. Its flags seed the reason, attachment and half-day
-                    // settings before the controls that read them are built below.
-                    if (cl.leavetypecode == ("AL"))
+                    // "AL" is preselected when it was listed. Its flags seed the reason,
+                    // attachment and half-day settings before the controls that read them are
+                    // built below.
+                    if (cl.leavetypecode == ("AL") && typePicker.Items.Contains(cl.mobiledescription.ToString()))
                     {
-                        typePicker.SelectedIndex = counter;
+                        typePicker.SelectedIndex = typePicker.Items.IndexOf(cl.mobiledescription.ToString());
                         hidereason = cl.hidereason;
                         attachmentmandatory = cl.attachmentmandatory;
                         reasoncompulsory = cl.reasoncompulsory;
                         showattachment = cl.showattachment;
                         halfdayaccess = cl.halfdayaccess;
                     }
-                    counter++;
                 }
             }
 
@@ -2177,7 +2174,8 @@ namespace IxroMex.ELRANIX
                 SQLite.SQLiteConnection database1 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 database1.CreateTable<Token>();
                 Token u1 = database1.Table<Token>().FirstOrDefault();
-                database1.Delete(u1);
+                if (u1 != null)
+                    database1.Delete(u1);
 
                 SQLite.SQLiteConnection database2 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 database2.CreateTable<UserProfile>();

@@ -126,9 +126,10 @@ namespace IxroMex.ELRANIX
             try
             {
                 main.ex_error_msg = "";
-                // sendRequest runs synchronously on the UI thread, and indicator is never shown
-                // while it runs.
-                Dictionary<string, Object> getresult = gtr.sendRequest(param);
+                // The request runs off the UI thread while indicator is shown.
+                indicator.IsVisible = true;
+                Dictionary<string, Object> getresult = await System.Threading.Tasks.Task.Run(() => gtr.sendRequest(param));
+                indicator.IsVisible = false;
                 Object rlist = "";
                 if (getresult.TryGetValue("results", out rlist))
                 {
@@ -170,6 +171,7 @@ namespace IxroMex.ELRANIX
             }
             catch (Exception exc)
             {
+                indicator.IsVisible = false;
                 string error_msg = "";
                 exc.GetOriginalException(ref error_msg);
                 await DisplayAlert("Error!", error_msg + System.Environment.NewLine + "Please try again!", "OK");
@@ -195,7 +197,9 @@ namespace IxroMex.ELRANIX
             try
             {
                 main.ex_error_msg = "";
-                Dictionary<string, Object> getresult = gtr.sendRequest(param);
+                indicator.IsVisible = true;
+                Dictionary<string, Object> getresult = await System.Threading.Tasks.Task.Run(() => gtr.sendRequest(param));
+                indicator.IsVisible = false;
                 Object rlist = "";
                 if (getresult.TryGetValue("results", out rlist))
                 {
@@ -230,6 +234,7 @@ namespace IxroMex.ELRANIX
             }
             catch (Exception exc)
             {
+                indicator.IsVisible = false;
                 string error_msg = "";
                 exc.GetOriginalException(ref error_msg);
                 await DisplayAlert("Error!", error_msg + System.Environment.NewLine + "Please try again!", "OK");

@@ -1296,7 +1296,8 @@ namespace IxroMex.ELRANIX
                 // works on a fresh database.
                 connection1.CreateTable<Token>();
                 Token row1 = connection1.Table<Token>().FirstOrDefault();
-                connection1.Delete(row1);
+                if (row1 != null)
+                    connection1.Delete(row1);
 
                 SQLiteConnection connection2 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 connection2.CreateTable<UserProfile>();

@@ -553,7 +553,8 @@ namespace IxroMex.ELRANIX
                 var database = DependencyService.Get<SQLiteInterface>().GetConnection();
                 database.CreateTable<Token>();
                 var token = database.Table<Token>().FirstOrDefault();
-                database.Delete(token);
+                if (token != null)
+                    database.Delete(token);
 
                 // The local token and profile rows are removed before the logout request is sent,
                 // so they are gone whatever the server answers.

@@ -157,9 +157,9 @@ namespace IxroMex.ELRANIX
 
 			SfChart chart2 = new SfChart() {HeightRequest=250,};
 			chart2.ChartBehaviors.Add(chartZoomPanBehavior2);
-			chart.VerticalOptions = LayoutOptions.FillAndExpand;
-			chart.HorizontalOptions = LayoutOptions.FillAndExpand;
-			chart.Title = new ChartTitle()
+			chart2.VerticalOptions = LayoutOptions.FillAndExpand;
+			chart2.HorizontalOptions = LayoutOptions.FillAndExpand;
+			chart2.Title = new ChartTitle()
 			{
 				Text = "Chart 2"
 			};
@@ -169,16 +169,16 @@ namespace IxroMex.ELRANIX
 				Text = "Months"
 			};
 
-			chart.PrimaryAxis = CategoryObj;
+			chart2.PrimaryAxis = CategoryObj;
 
 			NumaricalObj.Title = new ChartAxisTitle()
 			{
 				Text = "Counts"
 			};
-			chart.SecondaryAxis = NumaricalObj;
+			chart2.SecondaryAxis = NumaricalObj;
 
 			DataModel viewModel1 = new DataModel(c);
-			chart.Series.Add(new ColumnSeries()
+			chart2.Series.Add(new ColumnSeries()
 			{
 				ItemsSource = viewModel.prevYear,
 				Label = DateTime.Now.Year-1+"",
@@ -188,7 +188,7 @@ namespace IxroMex.ELRANIX
 				AnimationDuration = 0.8,
 
 			});
-			chart.Series.Add(new ColumnSeries()
+			chart2.Series.Add(new ColumnSeries()
 			{
 				ItemsSource = viewModel.currYear,
 				Label =  DateTime.Now.Year+"",
@@ -206,9 +206,9 @@ namespace IxroMex.ELRANIX
 
 			SfChart chart3 = new SfChart() {HeightRequest=250,};
 			chart3.ChartBehaviors.Add(chartZoomPanBehavior2);
-			chart.VerticalOptions = LayoutOptions.FillAndExpand;
-			chart.HorizontalOptions = LayoutOptions.FillAndExpand;
-			chart.Title = new ChartTitle()
+			chart3.VerticalOptions = LayoutOptions.FillAndExpand;
+			chart3.HorizontalOptions = LayoutOptions.FillAndExpand;
+			chart3.Title = new ChartTitle()
 			{
 				Text = "Manpower Head Count"
 			};
@@ -218,16 +218,16 @@ namespace IxroMex.ELRANIX
 				Text = "Months"
 			};
 
-			chart.PrimaryAxis = CategoryObj;
+			chart3.PrimaryAxis = CategoryObj;
 
 			NumaricalObj.Title = new ChartAxisTitle()
 			{
 				Text = "Counts"
 			};
-			chart.SecondaryAxis = NumaricalObj;
+			chart3.SecondaryAxis = NumaricalObj;
 
 			DataModel viewModel12 = new DataModel(c);
-			chart.Series.Add(new ColumnSeries()
+			chart3.Series.Add(new ColumnSeries()
 			{
 				ItemsSource = viewModel.prevYear,
 				Label = DateTime.Now.Year - 1+"",
@@ -237,7 +237,7 @@ namespace IxroMex.ELRANIX
 				AnimationDuration = 0.8,
 
 			});
-			chart.Series.Add(new ColumnSeries()
+			chart3.Series.Add(new ColumnSeries()
 			{
 				ItemsSource = viewModel.currYear,
 				Label = DateTime.Now.Year+"",

@@ -476,7 +476,8 @@ namespace IxroMex.ELRANIX
 				cloginToken.CreateTable<Token>();
 				Token token = cloginToken.Table<Token>().FirstOrDefault();
 				// Only the first Token row is removed.
-				cloginToken.Delete(token);
+				if (token != null)
+					cloginToken.Delete(token);
 
 				SQLiteConnection cUserProfile = DependencyService.Get<SQLiteInterface>().GetConnection();
 				cUserProfile.CreateTable<UserProfile>();

@@ -52,12 +52,12 @@ namespace IxroMex.ELRANIX
 			centerPicker.WidthRequest = mainFrame.WidthRequest;
 			centerPicker.HeightRequest = mainFrame.HeightRequest;
 
-			// Items are added but the picker is never placed in the layout or the frame's Content,
-			// so it is not on screen.
+			// The picker is the frame's Content, so it shows inside the rounded frame.
 			foreach (string keys in options.Keys)
 			{
 				centerPicker.Items.Add(keys);
 			}
+			mainFrame.Content = centerPicker;
 
 
 

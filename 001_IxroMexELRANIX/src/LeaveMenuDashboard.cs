@@ -550,8 +550,8 @@ namespace IxroMex.ELRANIX
                     {
                         // Only the "leavetypelist" value is deserialized into CLeave items.
                         getLeaveList = JsonConvert.DeserializeObject<List<CLeave>>(obj.Value.ToString());
+                        getleaveDetails = getLeaveList;
                     }
-                    getleaveDetails = getLeaveList;
                 }
 
 
@@ -680,8 +680,8 @@ namespace IxroMex.ELRANIX
                     if (obj.Key == "leavetypelist")
                     {
                         getLeaveList = JsonConvert.DeserializeObject<List<CLeave>>(obj.Value.ToString());
+                        getleaveDetails = getLeaveList;
                     }
-                    getleaveDetails = getLeaveList;
                 }
 
                 // ViewLeaveStatus gets the list from the same leave.compose_leave request that

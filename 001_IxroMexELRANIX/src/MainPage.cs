@@ -892,7 +892,8 @@ namespace IxroMex.ELRANIX
 				// fresh database.
 				db.CreateTable<Token> ();
 				var todelete = db.Table<Token> ().FirstOrDefault ();
-				db.Delete (todelete);
+				if (todelete != null)
+					db.Delete (todelete);
 
 				//delete all saved userprofile
 				SQLiteConnection db2 = DependencyService.Get<SQLiteInterface> ().GetConnection ();
@@ -905,6 +906,7 @@ namespace IxroMex.ELRANIX
 				Parameter param = new Parameter ();
 
 				param.action_name = "logout";
+				param.tokenid = App.token;
 				param.access_key_id = main.access_key_id;
 				param.timestamp = DateTime.Now.ToString ();
 				param.signature = Encode.GenerateHash (param.tokenid + param.action_name + param.timestamp + param.access_key_id, (main.secretkey + App.token));

@@ -158,11 +158,11 @@ namespace IxroMex.ELRANIX
             };
 
 
-            // Only the last element's appraisallist survives this loop, so earlier entries in lst
-            // are overwritten. An empty lst leaves capplist null and the next loop throws.
+            // Every element's appraisallist is gathered; an empty lst leaves capplist empty.
+            capplist = new List<CAppraisalList>();
             foreach (var a  in lst)
             {
-                capplist = a.appraisallist;
+                capplist.AddRange(a.appraisallist);
 
             }
 

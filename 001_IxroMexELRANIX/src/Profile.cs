@@ -349,7 +349,7 @@ namespace IxroMex.ELRANIX
             var orgLevel = new Dictionary<int, string> { { 0, "Company" }, { 1, "Division" }, { 2, "Dept" }, { 3, "Cost Center" }, { 4, "Unit" }, { 5, "Sub Unit" }, { 6, "Minor Unit" } };
             // The keys of orgUnit match those of orgLevel, so index i pairs the level caption with
             // the unit name at depth i + 1 (olevel1name to olevel7name).
-            var orgUnit = new Dictionary<int, string> { { 0, op.olevel1name.ToString() }, { 1, op.olevel2name.ToString() }, { 2, op.olevel3name.ToString() }, { 3, op.olevel4name.ToString() }, { 4, op.olevel5name.ToString() }, { 5, op.olevel6name.ToString() }, { 6, op.olevel7name.ToString() } };
+            var orgUnit = new Dictionary<int, string> { { 0, op.olevel1name }, { 1, op.olevel2name }, { 2, op.olevel3name }, { 3, op.olevel4name }, { 4, op.olevel5name }, { 5, op.olevel6name }, { 6, op.olevel7name } };
 
 
             // rowStart counts only the rows actually added. Levels that are skipped leave no empty
@@ -634,7 +634,8 @@ namespace IxroMex.ELRANIX
                 // device where it was never created.
                 connection1.CreateTable<Token>();
                 var ct = connection1.Table<Token>().FirstOrDefault();
-                connection1.Delete(ct);
+                if (ct != null)
+                    connection1.Delete(ct);
 
                 //remove user profile
                 var connection2 = DependencyService.Get<SQLiteInterface>().GetConnection();

@@ -263,9 +263,10 @@ namespace IxroMex.ELRANIX
                 profile_c.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.TopBarHeight, GridUnitType.Absolute) });
             }
             profile_c.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.headerfooterBarHeight, GridUnitType.Absolute) });
-            // Only the search row takes the star height. The results scroll view gets an Auto row.
-            profile_c.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+            // The search row sizes to its content. Only the results scroll view takes the star
+            // height, so it scrolls within the space left.
             profile_c.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
+            profile_c.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
             profile_c.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.headerfooterBarHeight, GridUnitType.Absolute) });
             profile_c.RowDefinitions.Add(new RowDefinition { Height = new GridLength(60, GridUnitType.Absolute) });
             if (Device.RuntimePlatform == Device.iOS)
@@ -445,7 +446,8 @@ namespace IxroMex.ELRANIX
                 // CreateTable makes sure the table exists before it is queried.
                 conn.CreateTable<Token>();
                 var Token = conn.Table<Token>().FirstOrDefault();
-                conn.Delete(Token);
+                if (Token != null)
+                    conn.Delete(Token);
 
                 var conn2 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 conn2.CreateTable<UserProfile>();

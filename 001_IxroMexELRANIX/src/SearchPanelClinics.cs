@@ -880,7 +880,8 @@ namespace IxroMex.ELRANIX
                 SQLiteConnection dbConnection = DependencyService.Get<SQLiteInterface>().GetConnection();
                 dbConnection.CreateTable<Token>();
                 var token = dbConnection.Table<Token>().FirstOrDefault();
-                dbConnection.Delete(token);
+                if (token != null)
+                    dbConnection.Delete(token);
                 
                 SQLiteConnection dbConnection1 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 dbConnection1.CreateTable<UserProfile>();

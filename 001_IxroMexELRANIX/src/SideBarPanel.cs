@@ -394,7 +394,8 @@ namespace IxroMex.ELRANIX
 
             Token t = conn.Table<Token>().FirstOrDefault();
 
-            conn.Delete(t);
+            if (t != null)
+                conn.Delete(t);
 
             SQLiteConnection conn1 = DependencyService.Get<SQLiteInterface>().GetConnection();
             conn1.CreateTable<UserProfile>();

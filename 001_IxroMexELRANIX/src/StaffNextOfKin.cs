@@ -957,8 +957,9 @@ namespace IxroMex.ELRANIX
                 var conn1 = platform1.GetConnection();
                 conn1.CreateTable<Token>();
                 var tokens = conn1.Table<Token>().FirstOrDefault();
-                // This deletes the first Token row without a null check.
-                conn1.Delete(tokens);
+                // This deletes the first Token row, if there is one.
+                if (tokens != null)
+                    conn1.Delete(tokens);
 
                 var platform = DependencyService.Get<SQLiteInterface>();
                 var conn = platform.GetConnection();

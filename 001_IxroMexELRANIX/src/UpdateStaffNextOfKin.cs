@@ -1353,11 +1353,12 @@ namespace IxroMex.ELRANIX
                                         childDisableSelectedItem = cd.Value;
                                     }
                                 }
-                                // Value 1 is "Yes". disableDesc exists only after that choice, so
-                                // the description is read only in this case.
+                                // Value 1 is "Yes". disableDesc exists only after that choice is
+                                // made here; a stored "Yes" left as it is keeps its stored
+                                // description.
                                 if (childDisableSelectedItem == 1)
                                 {
-                                    childDesc = disableDesc.Text;
+                                    childDesc = disableDesc != null ? disableDesc.Text : c.disabilityDesc;
                                 }
                                 foreach (var te in tertEducation)
                                 {
@@ -1671,7 +1672,8 @@ namespace IxroMex.ELRANIX
                 var token = conn.Table<Token>().FirstOrDefault();
                 // The local token and profile are removed before the server logout. A failed
                 // request therefore still leaves the device signed out locally.
-                conn.Delete(token);
+                if (token != null)
+                    conn.Delete(token);
 
                 SQLiteConnection con = DependencyService.Get<SQLiteInterface>().GetConnection();
 

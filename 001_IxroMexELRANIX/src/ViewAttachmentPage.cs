@@ -296,7 +296,8 @@ namespace IxroMex.ELRANIX
 				// CreateTable makes sure the table exists before it is queried.
 				db.CreateTable<Token>();
 				Token tk = db.Table<Token>().FirstOrDefault();
-				db.Delete(tk);
+				if (tk != null)
+					db.Delete(tk);
 
 				SQLiteInterface SQLite2 = DependencyService.Get<SQLiteInterface>();
 				var db2 = SQLite2.GetConnection();

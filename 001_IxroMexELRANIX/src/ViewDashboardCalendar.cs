@@ -517,6 +517,10 @@ namespace IxroMex.ELRANIX
                     {
                         ListDashboardCalendarLeave = JsonConvert.DeserializeObject<List<CDashboardCalendarLeave>>(item.Value.ToString());
                     }
+                    if (item.Key.ToString() == "traininglist")
+                    {
+                        ListDashboardCalendarTraining = JsonConvert.DeserializeObject<List<CDashboardCalendarTraining>>(item.Value.ToString());
+                    }
                     if (item.Key.ToString() == "publicholidaylist")
                     {
                         ListDashboardCalendarPublicHoliday = JsonConvert.DeserializeObject<List<CDashboardCalendarPublicHoliday>>(item.Value.ToString());
@@ -884,7 +888,8 @@ namespace IxroMex.ELRANIX
                 // even on a first run with no table.
                 conn.CreateTable<Token>();
                 Token token = conn.Table<Token>().FirstOrDefault();
-                conn.Delete(token);
+                if (token != null)
+                    conn.Delete(token);
                 SQLiteConnection conn2 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 conn2.CreateTable<UserProfile>();
                 UserProfile profile = conn2.Table<UserProfile>().FirstOrDefault();

@@ -574,7 +574,8 @@ namespace IxroMex.ELRANIX
                 // CreateTable makes sure the table exists before it is queried.
                 connection0.CreateTable<Token>();
                 Token _token = connection0.Table<Token>().FirstOrDefault();
-                connection0.Delete(_token);
+                if (_token != null)
+                    connection0.Delete(_token);
 
                 var connection1 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 connection1.CreateTable<UserProfile>();

@@ -347,7 +347,8 @@ namespace IxroMex.ELRANIX
                 // Only the first stored token row is removed.
                 var uToken = connection.Table<Token>().FirstOrDefault();
 
-                connection.Delete(uToken);
+                if (uToken != null)
+                    connection.Delete(uToken);
 
                 var connection1 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 connection1.CreateTable<UserProfile>();

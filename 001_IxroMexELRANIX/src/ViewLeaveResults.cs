@@ -159,7 +159,7 @@ namespace IxroMex.ELRANIX
                     VerticalTextAlignment = TextAlignment.Center
                 };
 
-                if (v.halfdaytype == "" || v.halfdaytype == "-")
+                if (v.halfdaytype == "" || v.halfdaytype == "-" || v.halfdaytype == null)
                 {
                     // The "/" in this custom format is replaced by the current culture's date
                     // separator, so the text can read 05.03.2024 rather than 05/03/2024.
@@ -468,7 +468,8 @@ namespace IxroMex.ELRANIX
                 // also works on a fresh database.
                 db.CreateTable<Token>();
                 var tDelete = db.Table<Token>().FirstOrDefault();
-                db.Delete(tDelete);
+                if (tDelete != null)
+                    db.Delete(tDelete);
 
                 var db2 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 db2.CreateTable<UserProfile>();

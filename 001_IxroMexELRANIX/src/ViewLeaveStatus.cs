@@ -556,9 +556,9 @@ namespace IxroMex.ELRANIX {
                             lduration.HorizontalTextAlignment = TextAlignment.Start;
                             lduration.VerticalTextAlignment = TextAlignment.Center;
 
-                            // When halfdaytype is empty or "-" the end date is shown. Otherwise
+                            // When halfdaytype is empty, "-" or null the end date is shown. Otherwise
                             // the start date is used, because a half day covers one day.
-                            if (cvl.halfdaytype == "" || cvl.halfdaytype == "-") {
+                            if (cvl.halfdaytype == "" || cvl.halfdaytype == "-" || cvl.halfdaytype == null) {
                                 end = cvl.edDate.ToString("dd/MM/yyyy");
                             }
                             else {
@@ -698,7 +698,8 @@ namespace IxroMex.ELRANIX {
                 // row is then deleted.
                 conn.CreateTable<Token>();
                 var t = conn.Table<Token>().FirstOrDefault();
-                conn.Delete(t);
+                if (t != null)
+                    conn.Delete(t);
 
                 var conn2 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 conn2.CreateTable<UserProfile>();

@@ -157,9 +157,9 @@ namespace IxroMex.ELRANIX
 
                 gHistory.Children.Add(label1, 0, rowIndex);
                 gHistory.Children.Add(label2, 1, rowIndex);
-                gSchedule.Children.Add(gHistory);
                 rowIndex++;
             }
+            gSchedule.Children.Add(gHistory);
 
             Button btnClinics = new Button()
             {
@@ -398,7 +398,8 @@ namespace IxroMex.ELRANIX
                 // the query below run on a fresh database.
                 cT.CreateTable<Token>();
                 var s = cT.Table<Token>().FirstOrDefault();
-                cT.Delete(s);
+                if (s != null)
+                    cT.Delete(s);
 
                 // A second connection is taken from the same service for the profile table.
                 SQLiteConnection db = DependencyService.Get<SQLiteInterface>().GetConnection();

@@ -161,14 +161,14 @@ namespace IxroMex.ELRANIX
             {
                 StackLayoutStructure.Children.Add(new TopBarStack(), 0, 0);
                 StackLayoutStructure.Children.Add(head, 0, 1);
-                StackLayoutStructure.Children.Add(scbody, 0, 2);
-                StackLayoutStructure.Children.Add(foot, 0, 3);
+                StackLayoutStructure.Children.Add(scbody, 0, 3);
+                StackLayoutStructure.Children.Add(foot, 0, 4);
             }
             else
             {
                 StackLayoutStructure.Children.Add(head, 0, 0);
-                StackLayoutStructure.Children.Add(scbody, 0, 1);
-                StackLayoutStructure.Children.Add(foot, 0, 2);
+                StackLayoutStructure.Children.Add(scbody, 0, 2);
+                StackLayoutStructure.Children.Add(foot, 0, 3);
             }
             #endregion
 

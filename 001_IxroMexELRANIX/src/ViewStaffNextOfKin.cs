@@ -837,7 +837,8 @@ namespace IxroMex.ELRANIX
                 var dsEmployee = Xamarin.Forms.DependencyService.Get<SQLiteInterface>().GetConnection();
                 dsEmployee.CreateTable<Token>();
                 Token viewData1 = dsEmployee.Table<Token>().FirstOrDefault();
-                dsEmployee.Delete(viewData1);
+                if (viewData1 != null)
+                    dsEmployee.Delete(viewData1);
 
                 var sqllogin1 = Xamarin.Forms.DependencyService.Get<SQLiteInterface>().GetConnection();
                 sqllogin1.CreateTable<UserProfile>();

@@ -209,7 +209,8 @@ public class LeaveTests
         app.Phone.Answer("OK");
         Assert.DoesNotContain("BOB KUMAR", app.Screen);
 
-        app.StartPhone();
+        app.Phone.Tap("menu.png");
+        app.Phone.Tap("LOGOUT");
         app.LogIn("alice");
         app.Phone.Tap("imgLeave.png");
         Assert.Contains("Annual Leave Balance 12 Days", app.Screen);
@@ -232,7 +233,8 @@ public class LeaveTests
         app.Phone.Answer("OK");
         Assert.IsType<Approval>(app.Page);
 
-        app.StartPhone();
+        app.Phone.Tap("menu.png");
+        app.Phone.Tap("LOGOUT");
         app.LogIn("bob");
         app.Phone.Tap("imgLeave.png");
         app.Phone.Tap("LEAVE STATUS");

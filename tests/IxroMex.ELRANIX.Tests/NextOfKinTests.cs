@@ -77,6 +77,29 @@ public class NextOfKinTests
     }
 
     [Fact]
+    public void A_childs_disability_answer_left_as_it_is_is_sent_when_adding_and_when_updating()
+    {
+        using var app = AppOnPhone.LoggedIn("alice", "imgPersonnel.png", "Next Of Kin");
+        app.Phone.Tap("ADD NEW");
+        app.Phone.Type(app.Field("Name"), "TAN JUN HAO");
+        app.Phone.Pick(app.Field("Gender"), "Male");
+        app.Phone.Type(app.Field("IC No."), "200101-14-1235");
+        app.Phone.Pick(app.Field("Relationship"), "CHILD");
+        app.Phone.Pick(app.Field("Marital Status"), "SINGLE");
+        app.Phone.Tap("SUBMIT");
+        app.Phone.Answer("Yes");
+        Assert.Equal("Submitted!", app.Phone.Alert.Title);
+        app.Phone.Answer("OK");
+
+        app.Phone.Tap(app.Field("Name: EMILY TAN XIN YI / Relationship: CHILD"));
+        Assert.Contains("[pick: Yes v]", app.Screen);
+        app.Phone.Tap("UPDATE");
+        app.Phone.Answer("Yes");
+        Assert.Equal("Submitted!", app.Phone.Alert.Title);
+        Assert.Empty(app.Phone.Crashes);
+    }
+
+    [Fact]
     public void Managing_a_next_of_kin_sends_a_pending_change_which_then_opens_view_only()
     {
         using var app = AppOnPhone.LoggedIn("bob", "imgPersonnel.png", "Next Of Kin");

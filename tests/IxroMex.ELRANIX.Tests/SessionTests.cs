@@ -10,15 +10,24 @@ public class SessionTests
     static SQLite.SQLiteConnection Database() => new SQLite_Android().GetConnection();
 
     [Fact]
-    public void A_cold_start_discards_a_stored_token_and_opens_the_login_page()
+    public void A_cold_start_restores_a_session_within_the_hour_and_discards_an_older_one()
     {
         using var app = new AppOnPhone();
         app.LogIn("alice");
-        Assert.Single(Database().Table<Token>());
+        string token = App.token;
 
         app.StartPhone();
+        Assert.IsType<MainPage>(app.Page);
+        Assert.True(App.IsUserLoggedIn);
+        Assert.Equal(token, App.token);
 
+        var db = Database();
+        var row = db.Table<Token>().Single();
+        row.timeCreated = DateTime.Now.AddMinutes(-61);
+        db.Update(row);
+        app.StartPhone();
         Assert.IsType<LoginPage>(app.Page);
+        Assert.False(App.IsUserLoggedIn);
         Assert.Empty(Database().Table<Token>());
     }
 
@@ -63,6 +72,12 @@ public class SessionTests
         Assert.Equal("Error!", app.Phone.Alert.Title);
         Assert.EndsWith("Please try again!", app.Phone.Alert.Message);
         app.Phone.Answer("OK");
+        Assert.IsType<MainPage>(app.Page);
+
+        app.Phone.Tap("menu.png");
+        app.Phone.Tap("LOGOUT");
+        app.Phone.Tap("LOGOUT");
+        Assert.Empty(app.Phone.Crashes);
         Assert.IsType<MainPage>(app.Page);
 
         app.StartPhone();
