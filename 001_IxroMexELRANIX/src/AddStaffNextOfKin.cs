@@ -432,7 +432,7 @@ namespace IxroMex.ELRANIX
                 BackgroundColor = Color.Transparent,
                 TextColor = main.inputTextColor,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                Date = DateTime.Parse("31 December" + DateTime.Today.Year.ToString()),
+                Date = DateTime.Parse("31 December" + DateTime.Today.Year.ToString(), System.Globalization.CultureInfo.InvariantCulture),
                 Margin = new Thickness(10, 0, 10, 0),
             };
 
@@ -882,6 +882,7 @@ namespace IxroMex.ELRANIX
         {
             relationChildrenStack.Children.Clear();
             tertEducationStack.Children.Clear();
+            disabilityStack.Children.Clear();
             foreach (var item in relationshipLst)
             {
                 // The relationship is matched by its display text rather than by its index. Two
@@ -993,7 +994,7 @@ namespace IxroMex.ELRANIX
                                 TextColor = main.inputTextColor,
                                 HorizontalOptions = LayoutOptions.FillAndExpand,
                                 Margin = new Thickness(10, 5, 10, 5),
-                                Date = DateTime.Parse("31 December" + DateTime.Today.Year.ToString())
+                                Date = DateTime.Parse("31 December" + DateTime.Today.Year.ToString(), System.Globalization.CultureInfo.InvariantCulture)
                             };
 
                             AdvancedFrame nokTertEdu = new AdvancedFrame
@@ -1092,7 +1093,7 @@ namespace IxroMex.ELRANIX
             if (file == null)
                 return;
             string filePath = file.Path.ToString();
-            Stream stream = file.GetStream();
+            using Stream stream = file.GetStream();
 
             HRHelper.printMsg("File Size   >>>>>>>>>>>>>>>> " + stream.Length.ToString());
 
@@ -1101,6 +1102,8 @@ namespace IxroMex.ELRANIX
             // division, so 5242880 is shown as 5.
             if (stream.Length > main.attachmentFileSize)
             {
+                file.Dispose();
+                media1.Text = "No file chosen";
                 await DisplayAlert("Error!", "Attachment must not exceed " + (main.attachmentFileSize / 1024 / 1024).ToString() + " MB in size." + Environment.NewLine + main.try_again, "OK");
                 return;
             }
@@ -1108,8 +1111,8 @@ namespace IxroMex.ELRANIX
             {
                 // A second stream is opened for the upload content. The first stream is used only
                 // to read the length. The MIME type is "image/" followed by the extension
-                // including its dot, for example "image/.jpg".
-                streamContentList.Add(GETMultipartWebRequest.CreateFileContent(file.GetStream(), System.IO.Path.GetFileName(filePath), "image/" + System.IO.Path.GetExtension(filePath)));
+                // without its dot, for example "image/jpg".
+                streamContentList.Add(GETMultipartWebRequest.CreateFileContent(file.GetStream(), System.IO.Path.GetFileName(filePath), "image/" + System.IO.Path.GetExtension(filePath).TrimStart('.')));
             }
             // Disposes the picked file after its content has been queued. The queued StreamContent
             // is what gets sent on submit.
@@ -1126,7 +1129,7 @@ namespace IxroMex.ELRANIX
             if (await DisplayAlert("Information", "Are you sure?", "Yes", "No"))
             {
                 //check validation null
-                string s_nokDOBSelectedDate = nokDOB.Date.ToString("dd/MM/yyyy");
+                string s_nokDOBSelectedDate = nokDOB.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                 string s_nokICNo = nokICNo.Text;
                 bool icinMylist = false;
                 List<String> er = new List<String>();
@@ -1158,7 +1161,7 @@ namespace IxroMex.ELRANIX
                     {
                         er.Add(" - No IC No. specified.");
                     }
-                    else if (s_nokICNo.Replace("-", "").Replace(" ", "").Substring(0, 6) != nokDOB.Date.ToString("yyMMdd"))
+                    else if (s_nokICNo.Replace("-", "").Replace(" ", "").Substring(0, 6) != nokDOB.Date.ToString("yyMMdd", System.Globalization.CultureInfo.InvariantCulture))
                     {
                         er.Add(" - The Date of Birth specified is not same with IC No. specified.");
                     }
@@ -1248,7 +1251,7 @@ namespace IxroMex.ELRANIX
                                     }
                                 }
 
-                                tertiaryEducDate = tertEduDate.Date.ToString("dd/MM/yyyy");
+                                tertiaryEducDate = tertEduDate.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                             }
                         }
                     }
@@ -1309,15 +1312,15 @@ namespace IxroMex.ELRANIX
                         dict = resultSubmit;
                         HRHelper.printMsg(resultSubmit.ToString());
                         Object o = "";
-                        // The payload is taken from "results" when it is present, otherwise from
-                        // "error_msg". Either one is then parsed as a JSON object.
+                        // The payload is taken from "results" and parsed as a JSON object. Without
+                        // it, the "error_msg" text is shown by the catch below.
                         if (resultSubmit.TryGetValue("results", out o))
                         {
                             o = resultSubmit["results"];
                         }
                         else
                         {
-                            o = resultSubmit["error_msg"];
+                            throw new Exception(resultSubmit["error_msg"].ToString());
                         }
                         HRHelper.printMsg(o.ToString());
                         resultSubmit = JsonConvert.DeserializeObject<Dictionary<string, object>>(o.ToString());
@@ -1453,9 +1456,9 @@ namespace IxroMex.ELRANIX
                                                     string error = "";
                                                     eear.GetOriginalException(ref error);
                                                     await DisplayAlert("Remark", error + Environment.NewLine + "Please try again!", "OK");
-                                                    // Returning here leaves the page open after the
-                                                    // record itself may already have been created.
-                                                    return;
+                                                    // The record itself was created, so it is
+                                                    // reported as submitted without the attachment.
+                                                    isSubmit = true;
                                                 }
                                             }
                                             else

@@ -478,9 +478,10 @@ namespace IxroMex.ELRANIX
             }
             catch (Exception e)
             {
-                // Any failure while loading ends here silently, leaving whatever rows were added
-                // before the failure.
+                // Any failure while loading is reported, leaving whatever rows were added before
+                // the failure.
                 e.ToString();
+                DisplayAlert("Error!", e.Message + Environment.NewLine + "Please try again!", "OK");
             }
         }
 

@@ -102,9 +102,8 @@ namespace IxroMex.ELRANIX
             gridHeader.Children.Add(advancedFrameHeader, 0, 0);
 
 
-            // String.Replace returns a new string, so this call leaves ann_desc unchanged and the
-            // label below still shows any line breaks.
-            l.ann_desc.Replace("\r\n", "");
+            // Line breaks are taken out of the description before the label below shows it.
+            l.ann_desc = l.ann_desc.Replace("\r\n", "");
             Label LlannDesc = new Label
             {
                 Text = l.ann_desc,

@@ -123,8 +123,8 @@ namespace IxroMex.ELRANIX
                 BackgroundColor = Color.Transparent,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Margin = new Thickness(10, 0, 10, 0),
-                MinimumDate = DateTime.Parse("1 January" + (DateTime.Today.Year - 1).ToString()),
-                MaximumDate = DateTime.Parse("31 December" + (DateTime.Today.Year + 1).ToString())
+                MinimumDate = DateTime.Parse("1 January" + (DateTime.Today.Year - 1).ToString(), System.Globalization.CultureInfo.InvariantCulture),
+                MaximumDate = DateTime.Parse("31 December" + (DateTime.Today.Year + 1).ToString(), System.Globalization.CultureInfo.InvariantCulture)
             };
 
             AdvancedFrame frame1 = new AdvancedFrame
@@ -159,8 +159,8 @@ namespace IxroMex.ELRANIX
                 BackgroundColor = Color.Transparent,
                 Margin = new Thickness(10, 0, 10, 0),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                MinimumDate = DateTime.Parse("1 January" + (DateTime.Today.Year - 1).ToString()),
-                MaximumDate = DateTime.Parse("31 December" + (DateTime.Today.Year + 1).ToString())
+                MinimumDate = DateTime.Parse("1 January" + (DateTime.Today.Year - 1).ToString(), System.Globalization.CultureInfo.InvariantCulture),
+                MaximumDate = DateTime.Parse("31 December" + (DateTime.Today.Year + 1).ToString(), System.Globalization.CultureInfo.InvariantCulture)
             };
 
             frame2 = new AdvancedFrame
@@ -876,8 +876,8 @@ namespace IxroMex.ELRANIX
                             if (r.Key == "leaveremarklist")
                             {
                                 remark = JsonConvert.DeserializeObject<List<CRemark>>(r.Value.ToString());
+                                remarklst = remark.OrderBy(r1 => r1.description).ToList();
                             }
-                            remarklst = remark.OrderBy(r1 => r1.description).ToList();
                         }
                         cremark = remarklst;
 
@@ -968,8 +968,8 @@ namespace IxroMex.ELRANIX
                                 if (r.Key == "illnesslist")
                                 {
                                     ilness = JsonConvert.DeserializeObject<List<CIllness>>(r.Value.ToString());
+                                    illnessLst = ilness.OrderBy(r1 => r1.illdescription).ToList();
                                 }
-                                illnessLst = ilness.OrderBy(r1 => r1.illdescription).ToList();
                             }
                             cillness = illnessLst;
 
@@ -1191,10 +1191,10 @@ namespace IxroMex.ELRANIX
 
                     // Picking a new type clears any picked attachment and resets the label to
                     // "CHOOSE FILE". The submit treats that label as "nothing attached".
+                    media1.Text = "Choose File".ToUpper();
+                    streamContentList.Clear();
                     if (cl.showattachment > 0)
                     {
-                        media1.Text = "Choose File".ToUpper();
-                        streamContentList.Clear();
 
 
                         attachmentStack.Children.Add(new Label { Margin = new Thickness(10, 0, 0, 0), FontSize = 12, Text = "Attachment", TextColor = Color.Black });
@@ -1394,8 +1394,8 @@ namespace IxroMex.ELRANIX
                                 if (r.Key == "leaveremarklist")
                                 {
                                     remark = JsonConvert.DeserializeObject<List<CRemark>>(r.Value.ToString());
+                                    remarklst = remark.OrderBy(r1 => r1.description).ToList();
                                 }
-                                remarklst = remark.OrderBy(r1 => r1.description).ToList();
                             }
                             cremark = remarklst;
 
@@ -1560,7 +1560,7 @@ namespace IxroMex.ELRANIX
                 return;
 
             string path = file.Path.ToString();
-            var stream = file.GetStream();
+            using var stream = file.GetStream();
 
             HRHelper.printMsg("File Size   >>>>>>>>>>>>>>>> " + stream.Length.ToString());
             // The list is cleared before the size check, so at most one attachment is ever held.
@@ -1570,6 +1570,8 @@ namespace IxroMex.ELRANIX
             // it is 5MB.
             if (stream.Length > main.attachmentFileSize)
             {
+                file.Dispose();
+                media1.Text = "No file chosen";
                 await DisplayAlert("Error!", "Unable to attach the selected image file as the file size is more than the allowed size." + Environment.NewLine
                      + main.try_again, "OK");
 
@@ -1578,7 +1580,7 @@ namespace IxroMex.ELRANIX
 
             // The stream is opened a second time for the upload. The first stream was used only to
             // read its length.
-            streamContentList.Add(GETMultipartWebRequest.CreateFileContent(file.GetStream(), Path.GetFileName(path), "image/" + Path.GetExtension(path)));
+            streamContentList.Add(GETMultipartWebRequest.CreateFileContent(file.GetStream(), Path.GetFileName(path), "image/" + Path.GetExtension(path).TrimStart('.')));
             file.Dispose();
             // The label doubles as the "attached" marker. Any text other than the two placeholders
             // counts as an attachment at submit.
@@ -1731,6 +1733,8 @@ namespace IxroMex.ELRANIX
             catch(Exception ex)
             {
                 var exError = ex.ToString();
+                await DisplayAlert("Error!", ex.Message + Environment.NewLine + "Please try again!", "OK");
+                return;
             }
 
             if (validation.Count >= 1)
@@ -1754,8 +1758,8 @@ namespace IxroMex.ELRANIX
                 }
                 // The service takes dd/MM/yyyy. The fifth of March becomes "05/03/" followed by
                 // the four-digit year.
-                start = startDatePicker.Date.ToString("dd/MM/yyyy");
-                end = endDatePicker.Date.ToString("dd/MM/yyyy");
+                start = startDatePicker.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                end = endDatePicker.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                 string leaveType = typePicker.Items[typePicker.SelectedIndex].ToString();
 
                 Parameter p = new Parameter();

@@ -98,7 +98,7 @@ namespace IxroMex.ELRANIX
             DateTime presentday = DateTime.Today;
             // The last selectable date is 31 December of next year. For example, if today falls in
             // year Y, both pickers stop at 31 December of Y + 1.
-            DateTime maxDate = DateTime.Parse("31 December" + (presentday.Year + 1).ToString());
+            DateTime maxDate = DateTime.Parse("31 December" + (presentday.Year + 1).ToString(), System.Globalization.CultureInfo.InvariantCulture);
 
             startDatePicker.MaximumDate = maxDate;
 
@@ -147,7 +147,6 @@ namespace IxroMex.ELRANIX
                 BackgroundColor = Color.Transparent,
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
-            int k = 0;
             // Types are listed in alphabetical order of description. Only sick-type entries
             // (issick > 0) are kept, and only those for any gender (0) or for the signed-in user's
             // gender. Unpaid and marriage leave are left out of the list.
@@ -168,10 +167,8 @@ namespace IxroMex.ELRANIX
                         // type was chosen.
                         if (l.description == "ANNUAL LEAVE")
                         {
-                            typePicker.SelectedIndex = k;
+                            typePicker.SelectedIndex = typePicker.Items.IndexOf(l.description);
                         }
-                        
-                        k++;
                     }
                     
                 }
@@ -400,15 +397,15 @@ namespace IxroMex.ELRANIX
                 }
             };
 
-            // The indicator is created running and visible. It is added above the page content, so
-            // it draws over the form.
+            // The indicator is created stopped and hidden. It is added above the page content, so
+            // it would draw over the form.
             ActivityIndicator tlb = new ActivityIndicator
             {
                 Color = main.activityIndicatorColor,
                 HeightRequest = 100,
                 WidthRequest = 100,
-                IsVisible = true,
-                IsRunning = true,
+                IsVisible = false,
+                IsRunning = false,
                 IsEnabled = true,
                 BindingContext = this
             };
@@ -554,10 +551,9 @@ namespace IxroMex.ELRANIX
             string filePath = file.Path.ToString();
             // Only one attachment is kept, so a new pick replaces the old one.
             streamContentList.Clear();
-            // The content type is "image/" followed by GetExtension's result, which includes the
-            // leading dot.
+            // The content type is "image/" followed by the extension without its leading dot.
             streamContentList.Add(GETMultipartWebRequest.CreateFileContent(file.GetStream(), System.IO.Path.GetFileName(filePath),
-                "image/" + System.IO.Path.GetExtension(filePath)));
+                "image/" + System.IO.Path.GetExtension(filePath).TrimStart('.')));
             file.Dispose();
             // The label shows only the file name, not the full device path.
             media1.Text = System.IO.Path.GetFileName(filePath);
@@ -609,8 +605,8 @@ namespace IxroMex.ELRANIX
             {
                 // Dates go to the server as day/month/year with two-digit day and month. For
                 // example, day 5 of month 3 gives "05/03/" followed by the four-digit year.
-                string startdate = startDatePicker.Date.ToString("dd/MM/yyyy");
-                string enddate = endDatePicker.Date.ToString("dd/MM/yyyy");
+                string startdate = startDatePicker.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                string enddate = endDatePicker.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
                 string ltype = typePicker.Items[typePicker.SelectedIndex];
 

@@ -690,10 +690,11 @@ namespace IxroMex.ELRANIX
             }
             catch (Exception ex)
             {
-                // Load failures are only logged, so the user sees an empty list with no alert.
+                // Load failures are logged and reported; the list stays empty.
                 string originalMessage = "";
                 ex.GetOriginalException(out originalMessage);
                 HRHelper.printMsg(originalMessage);
+                DisplayAlert("Error!", originalMessage + Environment.NewLine + "Please try again!", "OK");
                 return;
             }
 

@@ -167,7 +167,7 @@ namespace IxroMex.ELRANIX
                     object j = "";
                     // TryGetValue already sets j; the index read below does the same lookup again.
                     // If neither "results" nor "error_msg" is present, the indexer throws and the
-                    // catch ends the tap silently.
+                    // catch reports it.
                     if (results.TryGetValue("results", out j))
                     {
                         j = results["results"];
@@ -198,10 +198,9 @@ namespace IxroMex.ELRANIX
             }
             catch (Exception ex)
             {
-                // The collected message chain is not shown or logged, so every failure ends the
-                // tap with no feedback.
                 string AllMsg = "";
                 ex.GetOriginalException(ref AllMsg);
+                await Application.Current.MainPage.DisplayAlert("Error!", AllMsg + Environment.NewLine + "Please try again!", "OK");
             }
 
         }
@@ -266,6 +265,7 @@ namespace IxroMex.ELRANIX
             {
                 string AllMsg = "";
                 ex.GetOriginalException(ref AllMsg);
+                await Application.Current.MainPage.DisplayAlert("Error!", AllMsg + Environment.NewLine + "Please try again!", "OK");
             }
         }
         /// <summary>
@@ -318,6 +318,7 @@ namespace IxroMex.ELRANIX
             {
                 string AllMsg = "";
                 ex.GetOriginalException(ref AllMsg);
+                await Application.Current.MainPage.DisplayAlert("Error!", AllMsg + Environment.NewLine + "Please try again!", "OK");
             }
         }
     }

@@ -188,7 +188,7 @@ namespace IxroMex.ELRANIX
                 // a non-null code.
                 if (leave.leavetypecode.Equals("AL"))
                 {
-                    if (leave.showbalance == 1 || leave.balance.ToString() != null)
+                    if (leave.showbalance == 1 && leave.balance.ToString() != null)
                     {
                         alBalanceLbl.Text = leave.balance.ToString();
                     }
@@ -201,7 +201,7 @@ namespace IxroMex.ELRANIX
                 }
                 if (leave.leavetypecode.Equals("SL"))
                 {
-                    if (leave.showbalance == 1 || leave.balance.ToString() != null)
+                    if (leave.showbalance == 1 && leave.balance.ToString() != null)
                     {
                         slTakenLbl.Text = leave.balance.ToString();
                     }

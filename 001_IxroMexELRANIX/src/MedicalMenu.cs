@@ -420,15 +420,15 @@ namespace IxroMex.ELRANIX
                 Object content = "";
 
                 // A response with neither "results" nor "error_msg" throws KeyNotFoundException
-                // here, which is reported through the catch. An "error_msg" value is then parsed
-                // as JSON below and usually throws, ending in the same alert.
+                // here, which is reported through the catch. An "error_msg" text is reported the
+                // same way.
                 if (dict.TryGetValue("results", out content))
                 {
                     content = dict["results"];
                 }
                 else
                 {
-                    content = dict["error_msg"];
+                    throw new Exception(dict["error_msg"].ToString());
                 }
 
                 HRHelper.printMsg(content.ToString());

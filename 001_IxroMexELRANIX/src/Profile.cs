@@ -96,7 +96,7 @@ namespace IxroMex.ELRANIX
                 {
                     // The photo request runs inside the stream factory, so the bytes are fetched
                     // each time the image source opens its stream, not when this line executes.
-                    profilepicture.Source = ImageSource.FromStream(() => new MemoryStream(gtr.sendPhotoRequest(param)));
+                    Device.BeginInvokeOnMainThread(() => profilepicture.Source = ImageSource.FromStream(() => new MemoryStream(gtr.sendPhotoRequest(param))));
                 });
             }
             else

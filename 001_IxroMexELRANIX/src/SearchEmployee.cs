@@ -967,7 +967,7 @@ namespace IxroMex.ELRANIX
             {
                 try
                 {
-                    staffImage.Source = ImageSource.FromStream(() => new MemoryStream(gtr.sendPhotoRequest(param)));
+                    Device.BeginInvokeOnMainThread(() => staffImage.Source = ImageSource.FromStream(() => new MemoryStream(gtr.sendPhotoRequest(param))));
 
                 }
                 catch (Exception ex)

@@ -752,7 +752,7 @@ namespace IxroMex.ELRANIX
                                         {
                                             // On Android a geo URI with 0,0 coordinates makes the
                                             // map app search by the query text alone.
-                                            Device.OpenUri(new Uri("geo:0,0?q=" + searchclinicaddress));
+                                            Device.OpenUri(new Uri("geo:0,0?q=" + Uri.EscapeDataString(searchclinicaddress)));
                                         }
                                         else
                                         {

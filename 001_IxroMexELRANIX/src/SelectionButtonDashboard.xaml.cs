@@ -47,9 +47,8 @@ namespace IxroMex.ELRANIX
                 }
                 else
                 {
-                    // With neither key present, or a value that is not a JSON object, an exception
-                    // sends control to the alert below.
-                    handling = ret["error_msg"];
+                    // The server's message, or a missing key, sends control to the alert below.
+                    throw new Exception(ret["error_msg"].ToString());
                 }
                 List<CDashboard> css = new List<CDashboard>();
                 ret = JsonConvert.DeserializeObject<Dictionary<string, object>>(handling.ToString());

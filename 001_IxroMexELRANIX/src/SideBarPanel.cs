@@ -450,6 +450,7 @@ namespace IxroMex.ELRANIX
                 string message = "";
 
                 ex.GetOriginalException(ref message);
+                await Application.Current.MainPage.DisplayAlert("Error!", message + Environment.NewLine + "Please try again!", "OK");
 
             }
         }
@@ -516,6 +517,7 @@ namespace IxroMex.ELRANIX
                 string message = "";
 
                 ex.GetOriginalException(ref message);
+                await Application.Current.MainPage.DisplayAlert("Error!", message + Environment.NewLine + "Please try again!", "OK");
             }
 
             
@@ -580,6 +582,7 @@ namespace IxroMex.ELRANIX
                 string message = "";
 
                 ex.GetOriginalException(ref message);
+                await Application.Current.MainPage.DisplayAlert("Error!", message + Environment.NewLine + "Please try again!", "OK");
             }
             
         }
@@ -620,7 +623,7 @@ namespace IxroMex.ELRANIX
                     var response = JsonConvert.DeserializeObject<Dictionary<string, Object>>(results.ToString());
                     // Every value in the response object is turned into one CLeave, so each
                     // top-level entry must itself be a leave object. One value of another shape
-                    // makes deserialization throw and the page is not shown.
+                    // makes deserialization throw, and the error is shown instead of the page.
                     foreach (KeyValuePair<string, object> item in response)
                     {
 
@@ -644,6 +647,7 @@ namespace IxroMex.ELRANIX
                 string message = "";
 
                 ex.GetOriginalException(ref message);
+                await Application.Current.MainPage.DisplayAlert("Error!", message + Environment.NewLine + "Please try again!", "OK");
             }
 
             
@@ -731,6 +735,7 @@ namespace IxroMex.ELRANIX
                 string message = "";
 
                 ex.GetOriginalException(ref message);
+                await Application.Current.MainPage.DisplayAlert("Error!", message + Environment.NewLine + "Please try again!", "OK");
             }
             
         }
@@ -752,6 +757,7 @@ namespace IxroMex.ELRANIX
                 string message = "";
 
                 ex.GetOriginalException(ref message);
+                await Application.Current.MainPage.DisplayAlert("Error!", message + Environment.NewLine + "Please try again!", "OK");
             }
             
         }
@@ -809,6 +815,7 @@ namespace IxroMex.ELRANIX
                 string message = "";
 
                 ex.GetOriginalException(ref message);
+                await Application.Current.MainPage.DisplayAlert("Error!", message + Environment.NewLine + "Please try again!", "OK");
                 
             }
             

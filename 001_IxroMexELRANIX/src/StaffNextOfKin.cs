@@ -388,8 +388,8 @@ namespace IxroMex.ELRANIX
                 string msg = "";
                 ex.GetOriginalException(out msg);
                 HRHelper.printMsg(msg);
-                // A failed relationship fetch is only logged. The user sees nothing and the add
-                // page does not open.
+                // A failed relationship fetch is reported, and the add page does not open.
+                await DisplayAlert("Error!", msg + Environment.NewLine + "Please try again!", "OK");
                 return;
             }
 
@@ -671,6 +671,7 @@ namespace IxroMex.ELRANIX
                 string msg = "";
                 ex.GetOriginalException(out msg);
                 HRHelper.printMsg(msg);
+                await DisplayAlert("Error!", msg + Environment.NewLine + "Please try again!", "OK");
                 return;
             }
 
@@ -708,10 +709,10 @@ namespace IxroMex.ELRANIX
                     string title;
                     title = "Name: " + nc.nokname;
 
-                    // Convert.ToDateTime uses the device culture. A null nokdob gives
+                    // The portal's date is read whatever the device culture. A null nokdob gives
                     // DateTime.MinValue, and a date that cannot be parsed throws, which stops
                     // building all rows after this one.
-                    DateTime thisBirthdate = Convert.ToDateTime(nc.nokdob);
+                    DateTime thisBirthdate = Convert.ToDateTime(nc.nokdob, System.Globalization.CultureInfo.InvariantCulture);
                     DateTime thisToday = DateTime.Now;
                     CAge thisAge = new CAge(thisBirthdate.Date, thisToday.Date);
                     String nAge = "Age:";

@@ -90,10 +90,10 @@ namespace IxroMex.ELRANIX
                 if (ProfileObject.TryGetValue("results", out data))
                     data = ProfileObject["results"];
                 else
-                    data = ProfileObject["error_msg"];
+                    throw new Exception(ProfileObject["error_msg"].ToString());
                 HRHelper.printMsg(data.ToString());
-                // The value under "results" or "error_msg" is itself JSON text, parsed into a
-                // dictionary whose values are JSON arrays of states.
+                // The value under "results" is itself JSON text, parsed into a dictionary whose
+                // values are JSON arrays of states.
                 ProfileObject = JsonConvert.DeserializeObject<Dictionary<string, object>>(data.ToString());
                 foreach (KeyValuePair<string, object> entry in ProfileObject)
                 {
@@ -113,6 +113,8 @@ namespace IxroMex.ELRANIX
             {
                 String msg = "";
                 e.GetOriginalException(ref msg);
+                // The page is still being built, so the alert is queued until it is shown.
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Error!", msg + Environment.NewLine + "Please try again!", "OK"));
             }
             Title = main.pageTitle;
             if (Device.RuntimePlatform == Device.iOS)

@@ -263,7 +263,7 @@ namespace IxroMex.ELRANIX
                 TextColor = main.inputTextColor,
                 BackgroundColor = Color.Transparent,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                Date = Convert.ToDateTime(c.nokdob),
+                Date = Convert.ToDateTime(c.nokdob, System.Globalization.CultureInfo.InvariantCulture),
                 Margin = new Thickness(10, 0, 10, 0)
             };
             DateTime now = DateTime.Now;
@@ -287,7 +287,8 @@ namespace IxroMex.ELRANIX
 
             // The age shown at load counts from the stored birth date to today. Parts that are
             // zero are left out, for example " 20 Year(s) 3 Day(s)".
-            CAge age = new CAge(Convert.ToDateTime(c.nokdob).Date, DateTime.Now.Date);
+            CAge age = new CAge(Convert.ToDateTime(c.nokdob, System.Globalization.CultureInfo.InvariantCulture).Date, DateTime.Now.Date);
+            ageYear = age.Years;
             string ageStr = "";
 
             if (age.Years > 0)
@@ -478,7 +479,7 @@ namespace IxroMex.ELRANIX
                 TextColor = main.inputTextColor,
                 BackgroundColor = Color.Transparent,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                Date = DateTime.Parse("31 December" + DateTime.Today.Year.ToString()),
+                Date = DateTime.Parse("31 December" + DateTime.Today.Year.ToString(), System.Globalization.CultureInfo.InvariantCulture),
                 Margin = new Thickness(10, 0, 10, 0)
             };
 
@@ -685,10 +686,10 @@ namespace IxroMex.ELRANIX
                         // whole years at page load.
                         if (age.Years >= 18 && age.Years < 26)
                         {
-                            bodyLayout.Children.Add(tertEduDescLabel);
-                            bodyLayout.Children.Add(tertEduFrame);
-                            bodyLayout.Children.Add(tertEduDateLabel);
-                            bodyLayout.Children.Add(tertEduDateFrame);
+                            tertEducationStack.Children.Add(tertEduDescLabel);
+                            tertEducationStack.Children.Add(tertEduFrame);
+                            tertEducationStack.Children.Add(tertEduDateLabel);
+                            tertEducationStack.Children.Add(tertEduDateFrame);
                         }
                     }
                 }
@@ -1003,6 +1004,7 @@ namespace IxroMex.ELRANIX
             // old pickers are dropped along with any values entered in them.
             relationChildrenStack.Children.Clear();
             tertEducationStack.Children.Clear();
+            disabilityStack.Children.Clear();
             foreach (var re in relationshipLst)
             {
                 // The match is by display text because the picker holds only descriptions.
@@ -1046,9 +1048,8 @@ namespace IxroMex.ELRANIX
                         VerticalOptions = LayoutOptions.Center,
                         HorizontalOptions = LayoutOptions.FillAndExpand
                     };
-                    // ageYear is assigned only in NokDOB_DateSelected. Until a birth date has been
-                    // picked on this page it is 0, and the tertiary education fields are not
-                    // added.
+                    // ageYear is the whole-year age of the stored birth date, or of the one
+                    // picked since in NokDOB_DateSelected.
                     if (ageYear >= 18 && ageYear < 26)
                     {
                         Label tertEduDescLabel = new Label
@@ -1107,7 +1108,7 @@ namespace IxroMex.ELRANIX
                             TextColor = main.inputTextColor,
                             BackgroundColor = Color.Transparent,
                             HorizontalOptions = LayoutOptions.FillAndExpand,
-                            Date = DateTime.Parse("31 December" + DateTime.Today.Year.ToString()),
+                            Date = DateTime.Parse("31 December" + DateTime.Today.Year.ToString(), System.Globalization.CultureInfo.InvariantCulture),
                             Margin = new Thickness(10, 5, 10, 5)
                         };
 
@@ -1205,7 +1206,7 @@ namespace IxroMex.ELRANIX
 
             // A cancelled pick returns null and leaves any earlier attachment in place.
             string filePath = file.Path.ToString();
-            Stream stream = file.GetStream();
+            using Stream stream = file.GetStream();
             HRHelper.printMsg("File Size   >>>>>>>>>>>>>>>> " + stream.Length.ToString());
 
             // Clearing the list first keeps at most one attachment. A rejected or new pick
@@ -1215,13 +1216,15 @@ namespace IxroMex.ELRANIX
             // 5242880 becomes 5.
             if (stream.Length > main.attachmentFileSize)
             {
+                file.Dispose();
+                media1.Text = "No file chosen";
                 await DisplayAlert("Error!", "Attachment must not exceed " + ((main.attachmentFileSize) / 1024 / 1024).ToString() + " MB in size." + Environment.NewLine + main.try_again, "OK");
                 return;
             }
 
             // A fresh stream is taken from the file for the upload. The MIME type is "image/"
-            // followed by the extension including its dot.
-            streamContentList.Add(GETMultipartWebRequest.CreateFileContent(file.GetStream(), Path.GetFileName(filePath), "image/" + Path.GetExtension(filePath)));
+            // followed by the extension without its dot.
+            streamContentList.Add(GETMultipartWebRequest.CreateFileContent(file.GetStream(), Path.GetFileName(filePath), "image/" + Path.GetExtension(filePath).TrimStart('.')));
             file.Dispose();
             media1.Text = Path.GetFileName(filePath);
         }
@@ -1253,7 +1256,7 @@ namespace IxroMex.ELRANIX
         {
             if (await DisplayAlert("Information", "Are you sure?", "Yes", "No"))
             {
-                var picDate = nokDOB.Date.ToString("dd/MM/yyyy");
+                var picDate = nokDOB.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                 var icNoIC = nokICNo.Text;
                 bool isDuplicatedIC = false;
                 List<string> errorList = new List<string>();
@@ -1290,7 +1293,7 @@ namespace IxroMex.ELRANIX
                             // The first six IC digits must equal the picked birth date as yyMMdd.
                             // For example, a date of 5 Mar 1990 needs the IC to start with
                             // "900305".
-                            if (getDate != nokDOB.Date.ToString("yyMMdd"))
+                            if (getDate != nokDOB.Date.ToString("yyMMdd", System.Globalization.CultureInfo.InvariantCulture))
                             {
                                 errorList.Add(" - The Date of Birth specified is not same with IC No. specified.");
                             }
@@ -1370,7 +1373,7 @@ namespace IxroMex.ELRANIX
                                         tertSelectedItem = te.Value;
                                     }
                                 }
-                                tertDate = tertEduDate.Date.ToString("dd/MM/yyyy");
+                                tertDate = tertEduDate.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                             }
                         }
                     }
@@ -1426,15 +1429,16 @@ namespace IxroMex.ELRANIX
                         var result = gtr.sendRequest(param);
                         HRHelper.printMsg(result.ToString());
                         object resultData = "";
-                        // The server puts the payload under "results" on success and under
-                        // "error_msg" otherwise. Either is parsed as a JSON object below.
+                        // The server puts the payload under "results" on success, parsed as a JSON
+                        // object below, and its message under "error_msg" otherwise, shown by the
+                        // catch.
                         if (result.TryGetValue("results", out resultData))
                         {
                             resultData = result["results"];
                         }
                         else
                         {
-                            resultData = result["error_msg"];
+                            throw new Exception(result["error_msg"].ToString());
                         }
                         HRHelper.printMsg(resultData.ToString());
                         var resultDict = JsonConvert.DeserializeObject<Dictionary<string, object>>(resultData.ToString());

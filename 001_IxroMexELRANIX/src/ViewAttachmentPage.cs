@@ -173,7 +173,7 @@ namespace IxroMex.ELRANIX
 				{
 					// The photo request runs when the image source opens the stream, not at this
 					// assignment.
-					staffImage.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(gtr.sendPhotoRequest(param)));
+					Device.BeginInvokeOnMainThread(() => staffImage.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(gtr.sendPhotoRequest(param))));
 				}
 				catch (Exception)
 				{

@@ -532,8 +532,9 @@ namespace IxroMex.ELRANIX
                 string displayError = "";
                 ExceptionExtensions.GetOriginalException(error, ref displayError);
                 HRHelper.printMsg(displayError);
-                // On any request or parse failure the method returns before DataSource is
-                // assigned, so no events from this load are shown.
+                // On any request or parse failure the method reports it and returns before
+                // DataSource is assigned, so no events from this load are shown.
+                await DisplayAlert("Error!", displayError + Environment.NewLine + "Please try again!", "OK");
                 return;
             }
 
@@ -755,6 +756,7 @@ namespace IxroMex.ELRANIX
                 string displayError = "";
                 ExceptionExtensions.GetOriginalException(error, ref displayError);
                 HRHelper.printMsg(displayError);
+                await DisplayAlert("Error!", displayError + Environment.NewLine + "Please try again!", "OK");
                 return;
             }
             if (ListDashboardCalendarLeave.Count > 0)

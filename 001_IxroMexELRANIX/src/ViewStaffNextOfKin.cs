@@ -212,12 +212,12 @@ namespace IxroMex.ELRANIX
                 VerticalTextAlignment = TextAlignment.Center,
                 Margin = new Thickness(10, 0, 10, 0),
             };
-            // Convert.ToDateTime parses with the current culture. Text it cannot read throws
-            // FormatException, while a null string gives DateTime.MinValue.
-            DateTime dateVal = Convert.ToDateTime(c.nokdob);
+            // Convert.ToDateTime reads the portal's date whatever the device culture. Text it
+            // cannot read throws FormatException, while a null string gives DateTime.MinValue.
+            DateTime dateVal = Convert.ToDateTime(c.nokdob, System.Globalization.CultureInfo.InvariantCulture);
             nokDOB.Text = dateVal.ToString("MMM d, yyyy");
 
-            DateTime date1 = Convert.ToDateTime(c.nokdob);
+            DateTime date1 = Convert.ToDateTime(c.nokdob, System.Globalization.CultureInfo.InvariantCulture);
             DateTime StartDate = date1.Date;
             DateTime EndDate = DateTime.Now;
             // Both ends are passed as dates only, so the time of day does not shift the age.
@@ -436,15 +436,15 @@ namespace IxroMex.ELRANIX
                 Margin = new Thickness(10, 0, 10, 0),
             };
 
-            // An empty date is shown as " - ". Otherwise the stored text is parsed with the
-            // current culture and shown in the same "MMM d, yyyy" form as the birth date.
+            // An empty date is shown as " - ". Otherwise the stored text is parsed whatever the
+            // device culture and shown in the same "MMM d, yyyy" form as the birth date.
             if (c.lastSchoolingdate == null || c.lastSchoolingdate == "")
             {
                 tertEduDate.Text = " - ";
             }
             else
             {
-                DateTime dateVal1 = Convert.ToDateTime(c.lastSchoolingdate);
+                DateTime dateVal1 = Convert.ToDateTime(c.lastSchoolingdate, System.Globalization.CultureInfo.InvariantCulture);
                 tertEduDate.Text = dateVal1.ToString("MMM d, yyyy");
             }   
 
@@ -486,7 +486,7 @@ namespace IxroMex.ELRANIX
 
                 // The query string repeats the four signed values and appends the file name. The
                 // file name is not part of the signed text.
-                Uri pdfuri = new Uri(main.webserviceattachmenturl + "?action_name=" + param.action_name + "&tokenid=" + param.tokenid + "&access_key_id=" + param.access_key_id + "&timestamp=" + param.timestamp + "&signature=" + param.signature + "&filename=" + c.filename);
+                Uri pdfuri = new Uri(main.webserviceattachmenturl + "?action_name=" + param.action_name + "&tokenid=" + param.tokenid + "&access_key_id=" + param.access_key_id + "&timestamp=" + param.timestamp + "&signature=" + param.signature + "&filename=" + Uri.EscapeDataString(c.filename));
 
                 try
                 {

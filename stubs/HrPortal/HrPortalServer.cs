@@ -196,7 +196,7 @@ namespace HrPortal
             {
                 if (!Auth(env, out var s)) return UploadErr("Invalid signature/session");
                 if (file == null) return UploadErr("No file received");
-                var type = TypeOf(file.FileName); // the app sends e.g. "image/.jpg": the extension decides
+                var type = TypeOf(file.FileName); // the app sends e.g. "image/jpg": the extension decides
                 if (type == null) return UploadErr("File type not allowed");
                 if (bytes == null) return UploadErr("File too large (max 5 MB)");
                 var me = s.Staff.No;

@@ -66,6 +66,23 @@ public sealed class AppOnPhone : IDisposable
         Phone.Tap("LOGIN");
     }
 
+    /// <summary>Runs the job with the phone set to the given language and region.</summary>
+    public static void InCulture(string name, Action job)
+    {
+        var before = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo(name);
+        try { job(); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = before; System.Globalization.CultureInfo.DefaultThreadCurrentCulture = null; }
+    }
+
+    /// <summary>Ends the app's session on the portal, as a logout elsewhere would.</summary>
+    public static void EndSessionOnPortal()
+    {
+        var param = new Parameter { action_name = "logout", tokenid = App.token, access_key_id = main.access_key_id, timestamp = DateTime.Now.ToString(), input = new() };
+        param.signature = Encode.GenerateHash(param.tokenid + param.action_name + param.timestamp + param.access_key_id, main.secretkey + App.token);
+        new GETWebRequest().sendRequest(param);
+    }
+
     /// <summary>Stops the portal, off the phone's main thread so nothing waits for it.</summary>
     public void StopPortal() => Task.Run(() => Portal.StopAsync()).GetAwaiter().GetResult();
 

@@ -26,6 +26,16 @@ public class LeaveTests
         app.Phone.Date(pickers[1].Number.ToString(), end);
     }
 
+    /// <summary>Applies for a day of unpaid leave, which takes no attachment.</summary>
+    static void ApplyForUnpaidLeave(AppOnPhone app)
+    {
+        app.Phone.Pick(app.Field("Leave Type"), "Unpaid Leave");
+        Dates(app, WorkingDay(1), WorkingDay(1));
+        app.Phone.Type(app.Field("Reason"), "Family matters");
+        app.Phone.Type(app.Field("My Outstanding Work"), "None");
+        app.Phone.Tap("APPLY");
+    }
+
     /// <summary>Taps the row's own (empty) select button on a search results page.</summary>
     static void TapResult(AppOnPhone app) => app.Phone.Tap(app.Phone.Items.First(i => i.Text == "<>").Number.ToString());
 
@@ -142,6 +152,30 @@ public class LeaveTests
         app.Phone.Answer("OK");
         Assert.IsType<LeaveMenuDashboard>(app.Page);
     }
+
+    [Fact]
+    public void A_picture_picked_before_the_type_changes_to_one_without_attachments_is_not_sent()
+    {
+        using var app = AppOnPhone.LoggedIn("alice", "imgLeave.png", "APPLY LEAVE");
+        string picture = Path.Combine(app.Home, "ticket.png");
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "files", "PHOTO", "S1000.png"), picture);
+        app.Phone.Tap("attachmentIcon.png");
+        app.Phone.File(picture);
+        ApplyForUnpaidLeave(app);
+
+        Assert.Equal("Leave application successfully submitted!", app.Phone.Alert.Message);
+    }
+
+    [Theory]
+    [InlineData("ar-SA")]
+    [InlineData("de-DE")]
+    public void Under_another_language_setting_the_form_opens_and_sends_dates_the_portal_reads(string culture) => AppOnPhone.InCulture(culture, () =>
+    {
+        using var app = AppOnPhone.LoggedIn("bob", "imgLeave.png", "APPLY LEAVE");
+        ApplyForUnpaidLeave(app);
+
+        Assert.Equal("Leave application successfully submitted!", app.Phone.Alert.Message);
+    });
 
     [Fact]
     public void The_server_refuses_a_leave_that_overlaps_one_already_applied_for()

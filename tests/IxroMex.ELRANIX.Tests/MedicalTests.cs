@@ -39,7 +39,7 @@ public class MedicalTests
         app.Phone.Tap(app.Field("KLINIK WANGSA MAJU"));
         app.Phone.Tap(app.After("KLINIK WANGSA MAJU", 2).Number.ToString());
         Assert.Contains("tel:0341429999", app.Phone.Opened);
-        Assert.Contains(app.Phone.Opened, o => o.StartsWith("geo:0,0?q=") && o.Contains("Jalan 1/27A"));
+        Assert.Contains(app.Phone.Opened, o => o.StartsWith("geo:0,0?q=") && Uri.UnescapeDataString(o).Contains("Jalan 1/27A"));
 
         app.Phone.Tap("arrow_previous.png");
         Assert.Contains("Page 1 of 2", app.Screen);

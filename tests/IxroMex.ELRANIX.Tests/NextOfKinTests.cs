@@ -17,6 +17,16 @@ public class NextOfKinTests
         Assert.Equal(2, app.Phone.Items.Count(i => i.Text == "<MANAGE>"));
     }
 
+    /// <summary>Fills in the add form for a married father born on 1 January 1955.</summary>
+    static void FillInFather(AppOnPhone app, string name)
+    {
+        app.Phone.Type(app.Field("Name"), name);
+        app.Phone.Pick(app.Field("Gender"), "Male");
+        app.Phone.Type(app.Field("IC No."), "550101-10-5511");
+        app.Phone.Pick(app.Field("Relationship"), "FATHER");
+        app.Phone.Pick(app.Field("Marital Status"), "MARRIED");
+    }
+
     [Fact]
     public void A_new_next_of_kin_with_a_picture_is_sent_and_listed_as_pending()
     {
@@ -25,12 +35,8 @@ public class NextOfKinTests
         File.Copy(Path.Combine(AppContext.BaseDirectory, "files", "PHOTO", "S1000.png"), picture);
         app.Phone.Tap("ADD NEW");
 
-        app.Phone.Type(app.Field("Name"), "LIM AH KOW");
-        app.Phone.Pick(app.Field("Gender"), "Male");
-        app.Phone.Type(app.Field("IC No."), "550101-10-5511");
+        FillInFather(app, "LIM AH KOW");
         Assert.Contains("[date 01/01/1955]", app.Screen);
-        app.Phone.Pick(app.Field("Relationship"), "FATHER");
-        app.Phone.Pick(app.Field("Marital Status"), "MARRIED");
         app.Phone.Tap("attachmentIcon.png");
         app.Phone.File(picture);
         Assert.Contains("father.png", app.Screen);
@@ -97,6 +103,55 @@ public class NextOfKinTests
         app.Phone.Answer("Yes");
         Assert.Equal("Submitted!", app.Phone.Alert.Title);
         Assert.Empty(app.Phone.Crashes);
+    }
+
+    [Fact]
+    public void A_childs_tertiary_education_fields_follow_the_relationship_picked()
+    {
+        using var app = AppOnPhone.LoggedIn("manager", "imgPersonnel.png", "Next Of Kin");
+        app.Phone.Tap(app.Field("Name: AISYAH BINTI ROSLAN / Relationship: CHILD"));
+        Assert.Single(app.Phone.Items, i => i.Text == "Tertiary Education");
+
+        app.Phone.Pick(app.Field("Relationship"), "SIBLING");
+        Assert.DoesNotContain(app.Phone.Items, i => i.Text == "Tertiary Education");
+        app.Phone.Pick(app.Field("Relationship"), "CHILD");
+        Assert.Single(app.Phone.Items, i => i.Text == "Tertiary Education");
+    }
+
+    [Fact]
+    public void Under_another_language_setting_the_list_and_the_add_form_open_and_a_new_one_is_sent() => AppOnPhone.InCulture("ar-SA", () =>
+    {
+        using var app = AppOnPhone.LoggedIn("alice", "imgPersonnel.png", "Next Of Kin");
+        Assert.Contains("Name: EMILY TAN XIN YI / Relationship: CHILD", app.Screen);
+        app.Phone.Tap("ADD NEW");
+        FillInFather(app, "LIM AH KOW");
+        app.Phone.Tap("SUBMIT");
+        app.Phone.Answer("Yes");
+
+        Assert.Equal("Submitted!", app.Phone.Alert.Title);
+    });
+
+    [Fact]
+    public void When_the_session_has_ended_on_the_portal_its_message_is_shown_when_updating_and_when_adding()
+    {
+        using var app = AppOnPhone.LoggedIn("bob", "imgPersonnel.png", "Next Of Kin", "MANAGE");
+        AppOnPhone.EndSessionOnPortal();
+        app.Phone.Tap("UPDATE");
+        app.Phone.Answer("Yes");
+        Assert.Contains("Invalid signature/session", app.Phone.Alert.Message);
+        app.Phone.Answer("OK");
+
+        app.Phone.Tap("menu.png");
+        app.Phone.Tap("LOGOUT");
+        app.LogIn("bob");
+        app.Phone.Tap("imgPersonnel.png");
+        app.Phone.Tap("Next Of Kin");
+        app.Phone.Tap("ADD NEW");
+        FillInFather(app, "RAJAN A/L KUMAR");
+        AppOnPhone.EndSessionOnPortal();
+        app.Phone.Tap("SUBMIT");
+        app.Phone.Answer("Yes");
+        Assert.Contains("Invalid signature/session", app.Phone.Alert.Message);
     }
 
     [Fact]

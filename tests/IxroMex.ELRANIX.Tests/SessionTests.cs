@@ -76,7 +76,11 @@ public class SessionTests
 
         app.Phone.Tap("menu.png");
         app.Phone.Tap("LOGOUT");
+        Assert.Equal("Error!", app.Phone.Alert.Title);
+        app.Phone.Answer("OK");
         app.Phone.Tap("LOGOUT");
+        Assert.Equal("Error!", app.Phone.Alert.Title);
+        app.Phone.Answer("OK");
         Assert.Empty(app.Phone.Crashes);
         Assert.IsType<MainPage>(app.Page);
 

@@ -7,7 +7,7 @@ namespace IxroMex.ELRANIX.Helper
     {
         /// <summary>
         /// Observing Exception marks a faulted task's error as handled, so it is not raised as
-        /// unobserved.
+        /// unobserved; each inner error is written to the debug output.
         /// </summary>
         public static void LogExceptions(this Task task)
         {
@@ -16,6 +16,7 @@ namespace IxroMex.ELRANIX.Helper
            {
                foreach (var ex in t.Exception.Flatten().InnerExceptions)
                {
+                   HRHelper.printMsg(ex.Message);
                }
            }, TaskContinuationOptions.OnlyOnFaulted);
         }
