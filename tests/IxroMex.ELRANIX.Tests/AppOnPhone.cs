@@ -75,12 +75,12 @@ public sealed class AppOnPhone : IDisposable
         finally { System.Globalization.CultureInfo.CurrentCulture = before; System.Globalization.CultureInfo.DefaultThreadCurrentCulture = null; }
     }
 
-    /// <summary>Ends the app's session on the portal, as a logout elsewhere would.</summary>
-    public static void EndSessionOnPortal()
+    /// <summary>Sends the portal an action under the given session, signed as the app signs it.</summary>
+    public static Dictionary<string, object> Send(string action, string token)
     {
-        var param = new Parameter { action_name = "logout", tokenid = App.token, access_key_id = main.access_key_id, timestamp = DateTime.Now.ToString(), input = new() };
-        param.signature = Encode.GenerateHash(param.tokenid + param.action_name + param.timestamp + param.access_key_id, main.secretkey + App.token);
-        new GETWebRequest().sendRequest(param);
+        var param = new Parameter { action_name = action, tokenid = token, access_key_id = main.access_key_id, timestamp = DateTime.Now.ToString(), input = new() };
+        param.signature = Encode.GenerateHash(param.tokenid + param.action_name + param.timestamp + param.access_key_id, main.secretkey + token);
+        return new GETWebRequest().sendRequest(param);
     }
 
     /// <summary>Stops the portal, off the phone's main thread so nothing waits for it.</summary>

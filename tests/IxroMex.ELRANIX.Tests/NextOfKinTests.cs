@@ -135,7 +135,7 @@ public class NextOfKinTests
     public void When_the_session_has_ended_on_the_portal_its_message_is_shown_when_updating_and_when_adding()
     {
         using var app = AppOnPhone.LoggedIn("bob", "imgPersonnel.png", "Next Of Kin", "MANAGE");
-        AppOnPhone.EndSessionOnPortal();
+        AppOnPhone.Send("logout", App.token);
         app.Phone.Tap("UPDATE");
         app.Phone.Answer("Yes");
         Assert.Contains("Invalid signature/session", app.Phone.Alert.Message);
@@ -148,7 +148,7 @@ public class NextOfKinTests
         app.Phone.Tap("Next Of Kin");
         app.Phone.Tap("ADD NEW");
         FillInFather(app, "RAJAN A/L KUMAR");
-        AppOnPhone.EndSessionOnPortal();
+        AppOnPhone.Send("logout", App.token);
         app.Phone.Tap("SUBMIT");
         app.Phone.Answer("Yes");
         Assert.Contains("Invalid signature/session", app.Phone.Alert.Message);

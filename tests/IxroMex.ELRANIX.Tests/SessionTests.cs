@@ -122,9 +122,7 @@ public class SessionTests
         Assert.IsType<LoginPage>(app.Page);
         Assert.Empty(Database().Table<Token>());
         Assert.Null(App.token);
-        var param = new Parameter { action_name = "personnel.view_profile", tokenid = token, access_key_id = main.access_key_id, timestamp = DateTime.Now.ToString(), input = new() };
-        param.signature = Encode.GenerateHash(param.tokenid + param.action_name + param.timestamp + param.access_key_id, main.secretkey + token);
-        Assert.Equal("Invalid signature/session", new GETWebRequest().sendRequest(param)["error_msg"].ToString());
+        Assert.Equal("Invalid signature/session", AppOnPhone.Send("personnel.view_profile", token)["error_msg"].ToString());
     }
 
     [Fact]
