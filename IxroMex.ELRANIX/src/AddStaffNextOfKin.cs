@@ -549,7 +549,7 @@ namespace IxroMex.ELRANIX
                 this.IsShowLeftPanel = !this.IsShowLeftPanel;
             };
 
-            HeaderStack hPage = new HeaderStack(3, false);
+            HeaderStack hPage = new HeaderStack((int)MenuEnum.PageInner, false);
             hPage.hSideMenu.GestureRecognizers.Add(panel);
             hPage.headerTitle.Text = "Next Of Kin".ToUpper();
 

@@ -191,7 +191,7 @@ namespace IxroMex.ELRANIX
 
             //Header
 
-            var headerStack1 = new HeaderStack(3, false);
+            var headerStack1 = new HeaderStack((int)MenuEnum.PageInner, false);
             headerStack1.hSideMenu.GestureRecognizers.Add(t);
 
             //Add header title text here

@@ -153,7 +153,7 @@ namespace IxroMex.ELRANIX
             };
             // The header is built with the arguments 3 and false; its side menu icon toggles the
             // left panel and its back icon pops this page.
-            HeaderStack Hs = new HeaderStack(3, false);
+            HeaderStack Hs = new HeaderStack((int)MenuEnum.PageInner, false);
             Hs.hSideMenu.GestureRecognizers.Add(TapGestureRecognizerSideMenu);
             Hs.headerTitle.Text = "Announcements".ToUpper();
             var announcementDetailsStack = new StackLayout

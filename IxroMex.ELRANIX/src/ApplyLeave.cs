@@ -670,7 +670,7 @@ namespace IxroMex.ELRANIX
                 IsShowLeftPanel = !IsShowLeftPanel;
             };
 
-            HeaderStack headerStack = new HeaderStack(3, false);
+            HeaderStack headerStack = new HeaderStack((int)MenuEnum.PageInner, false);
             headerStack.hSideMenu.GestureRecognizers.Add(sideMenutap);
 
             headerStack.headerTitle.Text = "Apply Leave".ToUpper();

@@ -51,7 +51,7 @@ namespace IxroMex.ELRANIX
         /// and side menu. The list itself is filled in OnAppearing, so it is reloaded each time the
         /// page is shown.
         /// </summary>
-        public Approval() : base(PanelSetEnum.FullModePanel)
+        public Approval() : base(PanelSetEnum.psLeftRight)
         {
             gtr = new GETWebRequest();
             param = new Parameter();
@@ -176,7 +176,7 @@ namespace IxroMex.ELRANIX
                 IsShowLeftPanel = !IsShowLeftPanel;
             };
 
-            HeaderStack header = new HeaderStack(3, false);
+            HeaderStack header = new HeaderStack((int)MenuEnum.PageInner, false);
             header.hSideMenu.GestureRecognizers.Add(trg);
             header.headerTitle.Text = "Pending My Approval".ToUpper();
 

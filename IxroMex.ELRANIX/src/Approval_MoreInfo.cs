@@ -231,7 +231,7 @@ namespace IxroMex.ELRANIX
                 IsShowLeftPanel = !IsShowLeftPanel;
             };
 
-            HeaderStack header = new HeaderStack(3,false);
+            HeaderStack header = new HeaderStack((int)MenuEnum.PageInner,false);
             header.hSideMenu.GestureRecognizers.Add(tapGestureRecognizer);
             header.headerTitle.Text = "Pending My Approval".ToUpper();
 

@@ -29,7 +29,7 @@ namespace IxroMex.ELRANIX
         Image bSearch { get; set; }
         Image bCalendar { get; set; }
 
-        public DashboardNotification(List<CDashboard> dashboardLst) : base(PanelSetEnum.PanelCenterAndLeft)
+        public DashboardNotification(List<CDashboard> dashboardLst) : base(PanelSetEnum.psLeftRight)
 		{
 			gtr = new GETWebRequest();
 			param = new Parameter();
@@ -255,7 +255,7 @@ namespace IxroMex.ELRANIX
 				IsShowLeftPanel = !IsShowLeftPanel;
 			};
 
-			HeaderStack headerStack = new HeaderStack(PanelSetEnum.PanelCenterAndLeft, false);
+			HeaderStack headerStack = new HeaderStack((int)MenuEnum.PageInner, false);
 			headerStack.hSideMenu.GestureRecognizers.Add(tapGestureRecognizer);
 			headerStack.headerTitle.Text = "Dashboard".ToUpper();
 

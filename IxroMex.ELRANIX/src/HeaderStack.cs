@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using ScnSideMenu.Forms;
 
 namespace IxroMex.ELRANIX
 {
@@ -69,13 +68,6 @@ namespace IxroMex.ELRANIX
             headerGrid.Children.Add(hSideMenu, 2, 0);
 
             Children.Add(headerGrid);
-        }
-
-        /// <summary>
-        /// Two pages pass their side panel setting instead of a page number; both are inner pages.
-        /// </summary>
-        public HeaderStack(PanelSetEnum panelSet, bool option = false) : this((int)MenuEnum.PageInner, option)
-        {
         }
     }
 }

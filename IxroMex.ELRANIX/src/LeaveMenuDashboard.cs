@@ -34,7 +34,7 @@ namespace IxroMex.ELRANIX
         /// c must not be null, because OrderBy is called on it straight away. An empty list leaves
         /// both balance labels without text.
         /// </summary>
-        public LeaveMenuDashboard(List<CLeave> c) : base(ScnSideMenu.Forms.PanelSetEnum.BothWithLeftEvent)
+        public LeaveMenuDashboard(List<CLeave> c) : base(ScnSideMenu.Forms.PanelSetEnum.psLeftRight)
         {
             gtr = new GETWebRequest();
             param = new Parameter();
@@ -61,8 +61,7 @@ namespace IxroMex.ELRANIX
                 IsShowLeftPanel = !IsShowLeftPanel;
             };
 
-            // 3 is passed as currentPageName to HeaderStack.
-            HeaderStack headerStack = new HeaderStack(currentPageName: 3);
+            HeaderStack headerStack = new HeaderStack(currentPageName: (int)MenuEnum.PageInner);
             headerStack.hSideMenu.GestureRecognizers.Add(headerSideMenuButton_Tapped);
             headerStack.headerTitle.Text = "Leave".ToUpper();
 

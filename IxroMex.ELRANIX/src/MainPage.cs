@@ -69,7 +69,7 @@ namespace IxroMex.ELRANIX
 		public ScrollView scrollView { get; set; }
 		public SideBarPanel sideBar { get; set; }
 
-		public MainPage () : base (PanelSetEnum.Both)
+		public MainPage () : base (PanelSetEnum.psLeftRight)
 		{
 			DateTime now = DateTime.Now;
 			zyear = now.Year;
@@ -703,7 +703,7 @@ namespace IxroMex.ELRANIX
 			TransparentSize = new Thickness (50, 0, 50, 20);
 			var leftPanelTapGestureRecognizer = new TapGestureRecognizer ();
 			leftPanelTapGestureRecognizer.Tapped += (s, e) => { IsShowLeftPanel = !IsShowLeftPanel; };
-			var header = new HeaderStack (1, false);
+			var header = new HeaderStack ((int)MenuEnum.PageHome, false);
 			header.hSideMenu.GestureRecognizers.Add (leftPanelTapGestureRecognizer);
 			var menuStack = new StackLayout ();
 			menuStack.Children.Add (grid);

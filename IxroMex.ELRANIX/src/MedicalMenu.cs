@@ -40,7 +40,7 @@ namespace IxroMex.ELRANIX
         {"Clinic/Hospital List", $"medicalmenu4.png" }
         };
 
-        public MedicalMenu() : base(PanelSetEnum.BlurFallOut)
+        public MedicalMenu() : base(PanelSetEnum.psLeftRight)
         {
             Title = main.pageTitle;
             if (Device.RuntimePlatform == Device.iOS)
@@ -60,7 +60,7 @@ namespace IxroMex.ELRANIX
                 IsShowLeftPanel = !IsShowLeftPanel;
             };
 
-            var headerStack = new HeaderStack(3, false)
+            var headerStack = new HeaderStack((int)MenuEnum.PageInner, false)
             {
 
             };

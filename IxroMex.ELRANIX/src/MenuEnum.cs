@@ -1,8 +1,7 @@
 namespace IxroMex.ELRANIX
 {
     /// <summary>
-    /// Page ids given to HeaderStack. MainPage passes 1 and the inner pages pass 3 as plain
-    /// numbers; only the profile update page passes a name.
+    /// Page ids given to HeaderStack: the home page, the profile update page and the inner pages.
     /// </summary>
     public enum MenuEnum
     {

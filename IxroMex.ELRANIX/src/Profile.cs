@@ -57,7 +57,7 @@ namespace IxroMex.ELRANIX
                 IsShowLeftPanel = !IsShowLeftPanel;
             };
 
-            HeaderStack headerStack = new HeaderStack(3, false);
+            HeaderStack headerStack = new HeaderStack((int)MenuEnum.PageInner, false);
             headerStack.hSideMenu.GestureRecognizers.Add(ShowMenuClickedRecognizer);
             headerStack.headerTitle.Text = "My Profile".ToUpper();
 

@@ -79,7 +79,7 @@ namespace IxroMex.ELRANIX
                 // Tapping the menu icon toggles the left panel open and shut.
                 this.IsShowLeftPanel = !this.IsShowLeftPanel;
             };
-            var headerPanel = new HeaderStack(3, false);
+            var headerPanel = new HeaderStack((int)MenuEnum.PageInner, false);
             headerPanel.hSideMenu.GestureRecognizers.Add(tapLeftMenu);
             headerPanel.headerTitle.Text = "Quick Search".ToUpper();
 

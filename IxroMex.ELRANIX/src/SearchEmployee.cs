@@ -93,7 +93,7 @@ namespace IxroMex.ELRANIX
             OnHomeBtnClicked = new TapGestureRecognizer();
             OnHomeBtnClicked.Tapped += (s, e) => { IsShowLeftPanel = !IsShowLeftPanel; };
 
-            var Headerstack = new HeaderStack(3,false);
+            var Headerstack = new HeaderStack((int)MenuEnum.PageInner,false);
             Headerstack.hSideMenu.GestureRecognizers.Add(OnHomeBtnClicked);
             Headerstack.headerTitle.Text = "Employee Directory".ToUpper();
 

@@ -333,7 +333,7 @@ namespace IxroMex.ELRANIX
                 this.IsShowLeftPanel = !this.IsShowLeftPanel;
             };
 
-            var headerStack = new HeaderStack(3, false);
+            var headerStack = new HeaderStack((int)MenuEnum.PageInner, false);
             headerStack.hSideMenu.GestureRecognizers.Add(tapGestureRecognizer);
             headerStack.headerTitle.Text = "Clinics/Hospitals List".ToUpper();
             

@@ -51,7 +51,7 @@ namespace IxroMex.ELRANIX
         /// The side panel is set on the left. The header, scroller, add bar and footer are stacked
         /// in one grid, and iOS gets an extra top-bar row.
         /// </summary>
-        public StaffNextOfKin() : base(PanelSetEnum.Left)
+        public StaffNextOfKin() : base(PanelSetEnum.psLeftRight)
         {
             gtr = new GETWebRequest();
             param = new Parameter();
@@ -150,7 +150,7 @@ namespace IxroMex.ELRANIX
                 this.IsShowLeftPanel = !this.IsShowLeftPanel;
             };
 
-            HeaderStack HrHeader = new HeaderStack(PanelSetEnum.Left, false);
+            HeaderStack HrHeader = new HeaderStack((int)MenuEnum.PageInner, false);
             HrHeader.hSideMenu.GestureRecognizers.Add(sideBarTapRecognizer);
             HrHeader.headerTitle.Text = "Next Of Kin".ToUpper();
             

@@ -55,7 +55,7 @@ namespace IxroMex.ELRANIX
         /// this page does not edit in the update request.
         /// </summary>
         public UpdateMyProfile(CProfile ownProfile)
-            : base(PanelSetEnum.PanelLeftFront)
+            : base(PanelSetEnum.psLeftRight)
         {
             #region    //Request
             gtr = new GETWebRequest();

@@ -80,7 +80,7 @@ namespace IxroMex.ELRANIX
         public int ageYear { get; set; }
 
         public UpdateStaffNextOfKin(CNextOfKin clv, NOKLabelWId lbl, List<CRelationship> relation, List<CMaritalStatus> maritalstatus, List<CNextOfKin> cnok)
-        : base(PanelSetEnum.OnlyLeftPanel)
+        : base(PanelSetEnum.psLeftRight)
         {
 
             Title = main.pageTitle;
@@ -605,7 +605,7 @@ namespace IxroMex.ELRANIX
                 }),
             };
 
-            var headerLayout = new HeaderStack(3);
+            var headerLayout = new HeaderStack((int)MenuEnum.PageInner);
             headerLayout.hSideMenu.GestureRecognizers.Add(gestureRecognizerMenu);
             headerLayout.headerTitle.Text = "Next Of Kin".ToUpper();
 

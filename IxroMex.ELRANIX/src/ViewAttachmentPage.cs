@@ -29,7 +29,7 @@ namespace IxroMex.ELRANIX
 		public StackLayout contentStack { get; set; }
 		private string contentType { get; set; }
 		private Uri url { get; set; }
-		public ViewAttachmentPage(string title, string name, string type) : base(PanelSetEnum.BothPanels)
+		public ViewAttachmentPage(string title, string name, string type) : base(PanelSetEnum.psLeftRight)
 		{
 			// zyear is set here but not read anywhere in this class.
 			zyear = DateTime.Now.Year;
@@ -51,7 +51,7 @@ namespace IxroMex.ELRANIX
 				IsShowLeftPanel = !IsShowLeftPanel;
 			};
 
-			var headerMenu = new HeaderStack(3, false, this);
+			var headerMenu = new HeaderStack((int)MenuEnum.PageInner, false, this);
 			headerMenu.hSideMenu.GestureRecognizers.Add(burgerGesture);
 			headerMenu.headerTitle.Text = title.ToUpper();
 

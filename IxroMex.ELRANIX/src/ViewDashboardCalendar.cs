@@ -33,7 +33,7 @@ namespace IxroMex.ELRANIX
         /// Builds the whole page in code: calendar, legend, header, footer and side panel. Events
         /// are loaded later, in OnAppearing.
         /// </summary>
-        public ViewDashboardCalendar() : base(PanelSetEnum.DASHBOARD_CALENDAR)
+        public ViewDashboardCalendar() : base(PanelSetEnum.psLeftRight)
         {
             gtr = new GETWebRequest();
             param = new Parameter();
@@ -218,7 +218,7 @@ namespace IxroMex.ELRANIX
                 this.IsShowLeftPanel = !IsShowLeftPanel;
             };
 
-            HeaderStack header = new HeaderStack(3, false);
+            HeaderStack header = new HeaderStack((int)MenuEnum.PageInner, false);
             header.hSideMenu.GestureRecognizers.Add(headerTap);
             header.headerTitle.Text = "Leave Calendar".ToUpper();
 

@@ -30,7 +30,7 @@ namespace IxroMex.ELRANIX
         /// op must not be null. Its photo, contact fields and organisation levels are read
         /// directly.
         /// </summary>
-        public ViewEmployeeDirectory(CProfile op) : base(PanelSetEnum.UserProfile)
+        public ViewEmployeeDirectory(CProfile op) : base(PanelSetEnum.psLeftRight)
         {
             Title = main.pageTitle;
 
@@ -56,7 +56,7 @@ namespace IxroMex.ELRANIX
                 IsShowLeftPanel = !IsShowLeftPanel;
             };
 
-            var hs = new HeaderStack(3, false); /* set page indicator for the header*/
+            var hs = new HeaderStack((int)MenuEnum.PageInner, false); /* set page indicator for the header*/
             hs.hSideMenu.GestureRecognizers.Add(tapGestureRecognizer);
             hs.headerTitle.Text = "Employee Directory".ToUpper();
 

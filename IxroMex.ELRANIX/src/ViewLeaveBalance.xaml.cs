@@ -133,7 +133,7 @@ namespace IxroMex.ELRANIX
                 rowIndex++;
             }
 
-            HeaderStack header = new HeaderStack(3, false);
+            HeaderStack header = new HeaderStack((int)MenuEnum.PageInner, false);
 
             LeftSwipeSize = 10;
             TransparentSize = new Thickness(50, 0, 50, 20);

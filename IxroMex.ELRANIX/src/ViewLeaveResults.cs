@@ -277,7 +277,7 @@ namespace IxroMex.ELRANIX
 			{
 				IsShowLeftPanel = !IsShowLeftPanel;
 			};
-			HeaderStack hBar = new HeaderStack(3, false);
+			HeaderStack hBar = new HeaderStack((int)MenuEnum.PageInner, false);
 			hBar.hSideMenu.GestureRecognizers.Add(menuClick);
 			hBar.headerTitle.Text = "View Leave Status".ToUpper();
 			//end side menu nav

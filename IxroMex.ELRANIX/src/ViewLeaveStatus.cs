@@ -203,7 +203,7 @@ namespace IxroMex.ELRANIX {
                 IsShowLeftPanel = !IsShowLeftPanel;
             };
 
-            HeaderStack headerStack = new HeaderStack(3, false);
+            HeaderStack headerStack = new HeaderStack((int)MenuEnum.PageInner, false);
             headerStack.hSideMenu.GestureRecognizers.Add(tapSideGestureRecognizer);
             headerStack.headerTitle.Text = "View Leave Status".ToUpper();
 

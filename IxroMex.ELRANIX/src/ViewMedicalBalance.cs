@@ -189,7 +189,7 @@ namespace IxroMex.ELRANIX
                 this.IsShowLeftPanel = !this.IsShowLeftPanel;
             };
 
-            HeaderStack hStack = new HeaderStack(3, false);
+            HeaderStack hStack = new HeaderStack((int)MenuEnum.PageInner, false);
             hStack.hSideMenu.GestureRecognizers.Add(headerStackTapGesture);
             hStack.headerTitle.Text = "Medical Balance".ToUpper();
 

@@ -35,7 +35,7 @@ namespace IxroMex.ELRANIX
 
         public List<CClinic> ListPanelClinicObj { get; set; }
 
-        public ViewPanelClinics(List<CClinic> c) : base(PanelSetEnum.Header_Footer)
+        public ViewPanelClinics(List<CClinic> c) : base(PanelSetEnum.psLeftRight)
         {
             DateTime now = DateTime.Now;
             zyear = now.Year;
@@ -122,7 +122,7 @@ namespace IxroMex.ELRANIX
             // The same tap opens or closes the left panel depending on its current state.
             headermenu.Tapped += delegate { IsShowLeftPanel = !IsShowLeftPanel; };
 
-            HeaderStack head = new HeaderStack(3, false);
+            HeaderStack head = new HeaderStack((int)MenuEnum.PageInner, false);
             head.hSideMenu.GestureRecognizers.Add(headermenu);
             head.headerTitle.Text = "Clinics/Hospitals List".ToUpper();
 

@@ -548,7 +548,7 @@ namespace IxroMex.ELRANIX
             clickSideMenu.Tapped += (s, e) => {
                 IsShowLeftPanel = !IsShowLeftPanel;
             };
-            var headerStack = new HeaderStack(3, false);
+            var headerStack = new HeaderStack((int)MenuEnum.PageInner, false);
             headerStack.hSideMenu.GestureRecognizers.Add(clickSideMenu);
             headerStack.headerTitle.Text = "Next Of Kin".ToUpper();
 

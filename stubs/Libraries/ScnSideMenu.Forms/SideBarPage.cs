@@ -5,12 +5,10 @@ using ScnPage.Plugin.Forms;
 
 namespace ScnSideMenu.Forms
 {
-    /// <summary>The panels a page has. The app passes many names of its own; all but psNone and psRight mean a left panel.</summary>
+    /// <summary>The panels a page has; all but psNone and psRight mean a left panel.</summary>
     public enum PanelSetEnum
     {
         psNone, psLeft, psRight, psLeftRight,
-        Both, BothPanels, BothWithLeftEvent, BlurFallOut, DASHBOARD_CALENDAR, FullModePanel,
-        Header_Footer, Left, OnlyLeftPanel, PanelCenterAndLeft, PanelLeftFront, UserProfile,
     }
 
     /// <summary>A side panel; the app sets its Content to its menu.</summary>
