@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using IxroMex.ELRANIX.Interface;
 using XLabs.Forms.Controls;
 using ScnSideMenu.Forms;
 using UserDialogs = Acr.UserDialogs.UserDialogs;

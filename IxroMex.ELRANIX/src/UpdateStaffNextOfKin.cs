@@ -1,6 +1,5 @@
 using ExpandableView.Forms.Plugin.Abstractions;
 using FreshEssentials;
-using IxroMex.ELRANIX.Model;
 using Newtonsoft.Json;
 using Plugin.Media;
 using ScnSideMenu.Forms;
