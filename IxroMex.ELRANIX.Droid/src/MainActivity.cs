@@ -68,7 +68,6 @@ namespace IxroMex.ELRANIX.Droid
                 jailbreakDetector = global::Cryoprison.Factory.CreateJailbreakDetector(environment, closeIfJailbroken);
 
                 isJailbroken = jailbreakDetector.IsJailbroken;
-                var tempExceptions = jailbreakDetector.Violations;
                 
             };
 

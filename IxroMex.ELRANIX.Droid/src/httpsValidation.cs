@@ -18,12 +18,12 @@ namespace IxroMex.ELRANIX.Droid
         static bool OnValidateCertificate(Object sender, X509Certificate certificate, X509Chain chain,
                                           SslPolicyErrors sslPolicyErrors)
         {
-            string certIssuer = certificate?.GetName();
+            string certSubject = certificate?.GetName();
             string certExpDate = certificate?.GetExpirationDateString();
 
             // Accepts only a certificate with no policy errors whose name contains the given
             // wildcard CN; every other server is rejected.
-            if (sslPolicyErrors == SslPolicyErrors.None && certIssuer != null && certIssuer.Contains("CN=*.corp.example"))
+            if (sslPolicyErrors == SslPolicyErrors.None && certSubject != null && certSubject.Contains("CN=*.corp.example"))
             {
                 // Parses the expiry string with the current culture and compares it to local time.
                 if(DateTime.Now < DateTime.Parse(certExpDate))

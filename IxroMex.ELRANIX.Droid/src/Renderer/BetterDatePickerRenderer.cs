@@ -24,7 +24,7 @@ namespace IxroMex.ELRANIX.Droid.Renderer
                 Control.SetBackgroundDrawable(gd);
 				// StyleId "centrePicker" is the only opt-in for centred text, and other date
 				// pickers keep the default gravity.
-				if(control != null && ((Element)control).StyleId == "centrePicker")
+				if(control != null && control.StyleId == "centrePicker")
 				{
 					Control.Gravity = Android.Views.GravityFlags.Center;
 				}

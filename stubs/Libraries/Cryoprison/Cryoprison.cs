@@ -18,7 +18,6 @@ namespace Cryoprison
     public interface IJailbreakDetector
     {
         bool IsJailbroken { get; }
-        IEnumerable<string> Violations { get; }
     }
 
     /// <summary>Checks the phone once, when first asked.</summary>
@@ -36,7 +35,6 @@ namespace Cryoprison
         public RootDetector(Ex.Env env) { this.env = env; }
 
         public bool IsJailbroken => Check().Count > 0;
-        public IEnumerable<string> Violations => Check().AsReadOnly();
 
         List<string> Check()
         {
