@@ -351,11 +351,11 @@ namespace IxroMex.ELRANIX
                 // alert.
                 Dictionary<string, object> IDictPersonnel = JsonConvert.DeserializeObject<Dictionary<string, object>>(results["results"].ToString());
 
-                object isPersonnel = IDictPersonnel["object"];
+                object profileJson = IDictPersonnel["object"];
 
-                CProfile c_prof = JsonConvert.DeserializeObject<CProfile>(isPersonnel.ToString());
+                CProfile c_prof = JsonConvert.DeserializeObject<CProfile>(profileJson.ToString());
 
-                HRHelper.printMsg(isPersonnel.ToString());
+                HRHelper.printMsg(profileJson.ToString());
 
                 // With no photo URL, the picture falls back to a bundled image chosen by gender.
                 // Gender 1 is treated as male and any other value as female.
@@ -446,20 +446,20 @@ namespace IxroMex.ELRANIX
                     IDictionary<string, object> results = gwr.sendRequest(param1);
                     // Set only when the server's "status" contains "success"; it decides which
                     // alert is shown.
-                    bool hasBenefits = false;
+                    bool logoutSucceeded = false;
                     foreach (KeyValuePair<string, object> kvp in results)
                     {
                         if (kvp.Key.ToString().Equals("status"))
                         {
                             if (kvp.Value.ToString().Contains("success"))
                             {
-                                hasBenefits = true;
+                                logoutSucceeded = true;
                             }
                         }
                     }
 
 
-                    if (hasBenefits == true)
+                    if (logoutSucceeded == true)
                     {
                         await DisplayAlert("Success", "Logout successful!", "OK");
                     }
