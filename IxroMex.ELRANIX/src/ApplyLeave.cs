@@ -421,18 +421,18 @@ namespace IxroMex.ELRANIX
                 WidthRequest = 30,
                 Margin = new Thickness(0, 0, 10, 0),
                 BackgroundColor = Color.Transparent,
-                Source = ImageSource.FromFile("searchIcon.png"),
+                Source = ImageSource.FromFile(main.searchImage),
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center,
                 Aspect = Aspect.AspectFit
             };
 
-            var searchBackupStaffgrid = new TapGestureRecognizer();
-            searchBackupStaffgrid.Tapped += async (s, e) =>
+            var searchBackupStaffTap = new TapGestureRecognizer();
+            searchBackupStaffTap.Tapped += async (s, e) =>
             {
                 SearchBackupStaffButton_Clicked(s, e);
             };
-            searchBackupStaffButton.GestureRecognizers.Add(searchBackupStaffgrid);
+            searchBackupStaffButton.GestureRecognizers.Add(searchBackupStaffTap);
 
 
             backupPersonStack = new StackLayout
@@ -534,13 +534,13 @@ namespace IxroMex.ELRANIX
                 WidthRequest = 20,
             };
 
-            var addattachmentgrid = new TapGestureRecognizer();
-            addattachmentgrid.Tapped += async (s, e) =>
+            var addAttachmentTap = new TapGestureRecognizer();
+            addAttachmentTap.Tapped += async (s, e) =>
             {
                 AddAttachment(s, e);
             };
 
-            addAttachmentImg.GestureRecognizers.Add(addattachmentgrid);
+            addAttachmentImg.GestureRecognizers.Add(addAttachmentTap);
 
             Button addAttachment1 = new Button
             {
@@ -685,7 +685,7 @@ namespace IxroMex.ELRANIX
                 VerticalOptions = LayoutOptions.StartAndExpand,
             };
 
-            StackLayout startendDateStack = new StackLayout
+            StackLayout leaveTypeStack = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 Children =
@@ -700,7 +700,7 @@ namespace IxroMex.ELRANIX
                 Children =
                  {
                      new Label{Margin=new Thickness(10,10,0,0),FontSize=12, Text="Leave Type",TextColor=Color.Black},
-                     startendDateStack,
+                     leaveTypeStack,
                      startendDateGrid,
                      fullDateGrid,
                      halfdayStack,
@@ -850,23 +850,23 @@ namespace IxroMex.ELRANIX
                     {
                         main.ex_error_msg = "";
                         Dictionary<string, object> result = client.sendRequest(p);
-                        object login_source = "";
+                        object results = "";
                         // A response carries either "results" or "error_msg". An error message
                         // stops the handler before any control is changed.
-                        if (result.TryGetValue("results", out login_source))
-                            login_source = result["results"];
+                        if (result.TryGetValue("results", out results))
+                            results = result["results"];
                         else
                         {
-                            login_source = result["error_msg"];
+                            results = result["error_msg"];
                             main.ex_error_msg = result["error_msg"].ToString();
                         }
-                        HRHelper.printMsg(login_source.ToString());
+                        HRHelper.printMsg(results.ToString());
                         if (main.ex_error_msg != "")
                         {
                             await DisplayAlert("Remark", main.ex_error_msg + Environment.NewLine + "Please try again!", "OK");
                             return;
                         }
-                        result = JsonConvert.DeserializeObject<Dictionary<string, object>>(login_source.ToString());
+                        result = JsonConvert.DeserializeObject<Dictionary<string, object>>(results.ToString());
 
                         foreach (var r in result)
                         {
@@ -944,21 +944,21 @@ namespace IxroMex.ELRANIX
                         {
                             main.ex_error_msg = "";
                             Dictionary<string, object> result = ilnessClient.sendRequest(p2);
-                            object login_source = "";
-                            if (result.TryGetValue("results", out login_source))
-                                login_source = result["results"];
+                            object results = "";
+                            if (result.TryGetValue("results", out results))
+                                results = result["results"];
                             else
                             {
-                                login_source = result["error_msg"];
+                                results = result["error_msg"];
                                 main.ex_error_msg = result["error_msg"].ToString();
                             }
-                            HRHelper.printMsg(login_source.ToString());
+                            HRHelper.printMsg(results.ToString());
                             if (main.ex_error_msg != "")
                             {
                                 await DisplayAlert("Remark", main.ex_error_msg + Environment.NewLine + "Please try again!", "OK");
                                 return;
                             }
-                            result = JsonConvert.DeserializeObject<Dictionary<string, object>>(login_source.ToString());
+                            result = JsonConvert.DeserializeObject<Dictionary<string, object>>(results.ToString());
 
                             foreach (var r in result)
                             {
@@ -1083,18 +1083,18 @@ namespace IxroMex.ELRANIX
                             WidthRequest = 30,
                             Margin = new Thickness(0, 0, 10, 0),
                             BackgroundColor = Color.Transparent,
-                            Source = ImageSource.FromFile("searchIcon.png"),
+                            Source = ImageSource.FromFile(main.searchImage),
                             VerticalOptions = LayoutOptions.Center,
                             HorizontalOptions = LayoutOptions.Center,
                             Aspect = Aspect.AspectFit
                         };
 
-                        var searchgrid = new TapGestureRecognizer();
-                        searchgrid.Tapped += async (s, ex) =>
+                        var searchClinicTap = new TapGestureRecognizer();
+                        searchClinicTap.Tapped += async (s, ex) =>
                         {
                             SearchButton_Clicked(s, ex);
                         };
-                        searchButton.GestureRecognizers.Add(searchgrid);
+                        searchButton.GestureRecognizers.Add(searchClinicTap);
 
                         nonpanelReasonLbl = new Label
                         {
@@ -1283,17 +1283,17 @@ namespace IxroMex.ELRANIX
             try
             {
                 Dictionary<string, object> result = client.sendRequest(p);
-                object login_source = "";
-                if (result.TryGetValue("results", out login_source))
-                    login_source = result["results"];
+                object results = "";
+                if (result.TryGetValue("results", out results))
+                    results = result["results"];
                 else
-                    login_source = result["error_msg"];
+                    results = result["error_msg"];
 
-                HRHelper.printMsg(login_source.ToString());
+                HRHelper.printMsg(results.ToString());
 
                 List<COLevel> list = new List<COLevel>();
 
-                result = JsonConvert.DeserializeObject<Dictionary<string, object>>(login_source.ToString());
+                result = JsonConvert.DeserializeObject<Dictionary<string, object>>(results.ToString());
                 foreach (KeyValuePair<string, object> entry in result)
                 {
                     // Only "olevellist" is read. If it is missing, the search page gets an empty
@@ -1372,21 +1372,21 @@ namespace IxroMex.ELRANIX
                         {
                             main.ex_error_msg = "";
                             Dictionary<string, object> result = client.sendRequest(p);
-                            object login_source = "";
-                            if (result.TryGetValue("results", out login_source))
-                                login_source = result["results"];
+                            object results = "";
+                            if (result.TryGetValue("results", out results))
+                                results = result["results"];
                             else
                             {
-                                login_source = result["error_msg"];
+                                results = result["error_msg"];
                                 main.ex_error_msg = result["error_msg"].ToString();
                             }
-                            HRHelper.printMsg(login_source.ToString());
+                            HRHelper.printMsg(results.ToString());
                             if (main.ex_error_msg != "")
                             {
                                 await DisplayAlert("Remark", main.ex_error_msg + Environment.NewLine + "Please try again!", "OK");
                                 return;
                             }
-                            result = JsonConvert.DeserializeObject<Dictionary<string, object>>(login_source.ToString());
+                            result = JsonConvert.DeserializeObject<Dictionary<string, object>>(results.ToString());
 
                             foreach (var r in result)
                             {
@@ -1927,21 +1927,21 @@ namespace IxroMex.ELRANIX
                 {
                     main.ex_error_msg = "";
                     Dictionary<string, object> result = leaveClient.sendRequest(p);
-                    // result2 keeps the outer response, whose "status" decides success. result is
+                    // outerResult keeps the outer response, whose "status" decides success. result is
                     // then replaced by the inner "results" object, which holds leave_no, rejected
                     // and errormsg.
-                    Dictionary<string, object> result2 = result;
+                    Dictionary<string, object> outerResult = result;
                     HRHelper.printMsg(result.ToString());
-                    object login_source = "";
+                    object results = "";
 
-                    if (result.TryGetValue("results", out login_source))
-                        login_source = result["results"];
+                    if (result.TryGetValue("results", out results))
+                        results = result["results"];
                     else
                     {
-                        login_source = result["error_msg"];
+                        results = result["error_msg"];
                         main.ex_error_msg = result["error_msg"].ToString();
                     }
-                    HRHelper.printMsg(login_source.ToString());
+                    HRHelper.printMsg(results.ToString());
                     if (main.ex_error_msg != "")
                     {
                         await DisplayAlert("Remark", main.ex_error_msg + Environment.NewLine + "Please try again!", "OK");
@@ -1953,15 +1953,15 @@ namespace IxroMex.ELRANIX
                     {
                         HRHelper.printMsg(entry.Value.ToString());
                     }
-                    result = JsonConvert.DeserializeObject<Dictionary<string, object>>(login_source.ToString());
+                    result = JsonConvert.DeserializeObject<Dictionary<string, object>>(results.ToString());
                     bool success = false;
-                    bool success2 = false;
+                    bool attachmentStored = false;
 
-                    string strResult = "";
-                    string strResult2 = "";
-                    string strResult3 = "";
+                    string leaveNo = "";
+                    string errorMessage = "";
+                    string rejected = "";
 
-                    foreach (KeyValuePair<string, object> entry in result2)
+                    foreach (KeyValuePair<string, object> entry in outerResult)
                     {
                         if (entry.Key.ToString().Equals("status") && entry.Value.ToString().Contains("success"))
                         {
@@ -1969,21 +1969,21 @@ namespace IxroMex.ELRANIX
                             {
                                 if (entry2.Key.ToString() == "leave_no")
                                 {
-                                    strResult = JsonConvert.DeserializeObject<string>(entry2.Value.ToString()).ToString();
+                                    leaveNo = JsonConvert.DeserializeObject<string>(entry2.Value.ToString()).ToString();
                                 }
                                 if (entry2.Key.ToString() == "rejected")
                                 {
-                                    strResult3 = JsonConvert.DeserializeObject<string>(entry2.Value.ToString()).ToString();
+                                    rejected = JsonConvert.DeserializeObject<string>(entry2.Value.ToString()).ToString();
                                 }
                                 if (entry2.Key.ToString() == "errormsg")
                                 {
-                                    strResult2 = entry2.Value.ToString();
+                                    errorMessage = entry2.Value.ToString();
                                 }
 
                             }
                             // A rejected value of "1" means the application was not accepted. No
                             // attachment is uploaded, and errormsg is shown below.
-                            if (strResult3 != "1")
+                            if (rejected != "1")
                             {
                                 // The boundary is "----" plus the current ticks in hex. The
                                 // Content-Type header is rewritten by hand so the boundary appears
@@ -2011,10 +2011,10 @@ namespace IxroMex.ELRANIX
 
                                                 string action_name = "leave.submit_attachment";
                                                 string timestamp = DateTime.Now.ToString();
-                                                StringContent action_name2 = new StringContent(action_name);
-                                                action_name2.Headers.Remove("Content-Type");
-                                                action_name2.Headers.Remove("Content-Disposition");
-                                                action_name2.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"action_name\"");
+                                                StringContent actionNamePart = new StringContent(action_name);
+                                                actionNamePart.Headers.Remove("Content-Type");
+                                                actionNamePart.Headers.Remove("Content-Disposition");
+                                                actionNamePart.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"action_name\"");
                                                 StringContent tokenid = new StringContent(App.token);
                                                 tokenid.Headers.Remove("Content-Type");
                                                 tokenid.Headers.Remove("Content-Disposition");
@@ -2023,22 +2023,22 @@ namespace IxroMex.ELRANIX
                                                 access_key_id.Headers.Remove("Content-Type");
                                                 access_key_id.Headers.Remove("Content-Disposition");
                                                 access_key_id.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"access_key_id\"");
-                                                StringContent timestamp2 = new StringContent(timestamp);
-                                                timestamp2.Headers.Remove("Content-Type");
-                                                timestamp2.Headers.Remove("Content-Disposition");
-                                                timestamp2.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"timestamp\"");
+                                                StringContent timestampPart = new StringContent(timestamp);
+                                                timestampPart.Headers.Remove("Content-Type");
+                                                timestampPart.Headers.Remove("Content-Disposition");
+                                                timestampPart.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"timestamp\"");
                                                 StringContent signature = new StringContent(Encode.GenerateHash(App.token + action_name + timestamp + main.access_key_id, main.secretkey + App.token));
                                                 signature.Headers.Remove("Content-Type");
                                                 signature.Headers.Remove("Content-Disposition");
                                                 signature.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"signature\"");
-                                                StringContent leave_no = new StringContent(strResult);
+                                                StringContent leave_no = new StringContent(leaveNo);
                                                 leave_no.Headers.Remove("Content-Type");
                                                 leave_no.Headers.Remove("Content-Disposition");
                                                 leave_no.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"leave_no\"");
-                                                multipartContent.Add(action_name2, "action_name");
+                                                multipartContent.Add(actionNamePart, "action_name");
                                                 multipartContent.Add(tokenid, "tokenid");
                                                 multipartContent.Add(access_key_id, "access_key_id");
-                                                multipartContent.Add(timestamp2, "timestamp");
+                                                multipartContent.Add(timestampPart, "timestamp");
                                                 multipartContent.Add(signature, "signature");
                                                 multipartContent.Add(leave_no, "leave_no");
 
@@ -2055,13 +2055,13 @@ namespace IxroMex.ELRANIX
                                                         if (entry3.Key.ToString().Equals("status") && entry3.Value.ToString().Contains("success"))
                                                         {
                                                             success = true;
-                                                            success2 = true;
+                                                            attachmentStored = true;
                                                         }
                                                         if (entry3.Key.ToString() == "security-error")
                                                         {
                                                             success = true;
-                                                            success2 = false;
-                                                            strResult2 = entry3.Value.ToString();
+                                                            attachmentStored = false;
+                                                            errorMessage = entry3.Value.ToString();
                                                         }
                                                     }
                                                 }
@@ -2094,10 +2094,10 @@ namespace IxroMex.ELRANIX
                         }
                     }
 
-                    // success means the leave itself was accepted. success2 means an attachment
+                    // success means the leave itself was accepted. attachmentStored means an attachment
                     // was also stored. The branches pick the alert to match: plain success,
                     // success with attachment, or leave saved without attachment.
-                    if (success && streamContentList == null && !success2)
+                    if (success && streamContentList == null && !attachmentStored)
                     {
 
                         await DisplayAlert("Submitted!", "Leave application successfully submitted!", "OK");
@@ -2105,31 +2105,31 @@ namespace IxroMex.ELRANIX
                         await Navigation.PopAsync();
 
                     }
-                    else if (success && streamContentList != null && streamContentList.Count == 0 && !success2)
+                    else if (success && streamContentList != null && streamContentList.Count == 0 && !attachmentStored)
                     {
                         await DisplayAlert("Submitted!", "Leave application successfully submitted!", "OK");
                         LeftPanel.Opacity = 0;
                         await Navigation.PopAsync();
                     }
-                    else if (success && success2)
+                    else if (success && attachmentStored)
                     {
                         await DisplayAlert("Submitted!", "Leave application with attachment successfully submitted!", "OK");
                         LeftPanel.Opacity = 0;
                         await Navigation.PopAsync();
                     }
-                    else if (success && streamContentList != null && streamContentList.Count > 0 && !success2)
+                    else if (success && streamContentList != null && streamContentList.Count > 0 && !attachmentStored)
                     {
-                        if (strResult2 != "")
+                        if (errorMessage != "")
                         {
-                            await DisplayAlert("Remark!", "Attachment Submission " + strResult2, "OK");
+                            await DisplayAlert("Remark!", "Attachment Submission " + errorMessage, "OK");
                         }
                         await DisplayAlert("Submitted!", "Leave application successfully submitted! However, unable to submit the attachment.", "OK");
                         LeftPanel.Opacity = 0;
                         await Navigation.PopAsync();
                     }
-                    else if (strResult3 == "1")
+                    else if (rejected == "1")
                     {
-                        await DisplayAlert("Remark", strResult2, "OK");
+                        await DisplayAlert("Remark", errorMessage, "OK");
                     }
                     else
                     {
@@ -2171,22 +2171,22 @@ namespace IxroMex.ELRANIX
         /// </summary>
         private async void OnLogoutButtonClicked(object sender, EventArgs e)
         {
-            bool page = await DisplayAlert("Logout", "Do you want to logout?", "Yes", "No");
-            if (page)
+            bool answer = await DisplayAlert("Logout", "Do you want to logout?", "Yes", "No");
+            if (answer)
             {
                 App.IsUserLoggedIn = false;
                 SQLite.SQLiteConnection database1 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 database1.CreateTable<Token>();
-                Token u1 = database1.Table<Token>().FirstOrDefault();
-                if (u1 != null)
-                    database1.Delete(u1);
+                Token token = database1.Table<Token>().FirstOrDefault();
+                if (token != null)
+                    database1.Delete(token);
 
                 SQLite.SQLiteConnection database2 = DependencyService.Get<SQLiteInterface>().GetConnection();
                 database2.CreateTable<UserProfile>();
-                UserProfile u2 = database2.Table<UserProfile>().FirstOrDefault();
-                if (u2 != null)
+                UserProfile profile = database2.Table<UserProfile>().FirstOrDefault();
+                if (profile != null)
                 {
-                    database2.Delete(u2);
+                    database2.Delete(profile);
                 }
                 Parameter p = new Parameter();
                 p.action_name = "logout";
