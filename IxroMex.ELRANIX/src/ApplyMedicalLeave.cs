@@ -376,7 +376,7 @@ namespace IxroMex.ELRANIX
             centerGrid.Children.Add(cancelButton, 0, 0);
             centerGrid.Children.Add(submitButton, 2, 0);
 
-            StackLayout bottomPanel = new StackLayout
+            StackLayout headerPanel = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 BackgroundColor = main.headerBarColor,
@@ -399,7 +399,7 @@ namespace IxroMex.ELRANIX
 
             // The indicator is created stopped and hidden. It is added above the page content, so
             // it would draw over the form.
-            ActivityIndicator tlb = new ActivityIndicator
+            indicator = new ActivityIndicator
             {
                 Color = main.activityIndicatorColor,
                 HeightRequest = 100,
@@ -409,8 +409,6 @@ namespace IxroMex.ELRANIX
                 IsEnabled = true,
                 BindingContext = this
             };
-
-            indicator = tlb;
 
             StackLayout stackLayout = new StackLayout
             {
@@ -480,7 +478,7 @@ namespace IxroMex.ELRANIX
             {
                 Children =
                 {
-                    bottomPanel,
+                    headerPanel,
                     logoPanel,
                     boxView,
                     scrollView
@@ -565,7 +563,7 @@ namespace IxroMex.ELRANIX
         {
             // Validation below can return early and leaves the indicator as it is.
             indicator.IsRunning = true;
-            string str = MyEditor.Text;
+            string reason = MyEditor.Text;
 
             List<string> invalidInputs = new List<string>();
 
@@ -578,7 +576,7 @@ namespace IxroMex.ELRANIX
 
                 // A reason made only of spaces passes this check. Only null or empty text is
                 // rejected.
-                if (str == "" || str == null)
+                if (reason == "" || reason == null)
                 {
                     invalidInputs.Add(" - No reason provided.");
                 }
@@ -671,7 +669,7 @@ namespace IxroMex.ELRANIX
                 input.Add("start_date5", "");
                 input.Add("end_date5", "");
                 input.Add("contact_no", "");
-                input.Add("reason", str);
+                input.Add("reason", reason);
                 input.Add("ref_app_staff_no", "");
                 input.Add("half_day_leave1", "");
                 input.Add("half_day_type1", "");
@@ -689,7 +687,7 @@ namespace IxroMex.ELRANIX
                     // Any exception from the request or from parsing its reply ends in the catch
                     // below, which shows the innermost error text.
                     Dictionary<string, object> results = getRequest.sendRequest(p);
-                    Dictionary<string, object> status = results;
+                    Dictionary<string, object> outerResults = results;
                     HRHelper.printMsg(results.ToString());
 
                     object resultDetail = "";
@@ -712,7 +710,7 @@ namespace IxroMex.ELRANIX
                         HRHelper.printMsg(item.Value.ToString());
                     }
 
-                    // From here on, results holds the parsed inner payload, while status keeps the
+                    // From here on, results holds the parsed inner payload, while outerResults keeps the
                     // outer reply with the "status" key. A payload that is not a JSON object
                     // throws here and goes to the catch.
                     results = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(resultDetail.ToString());
@@ -720,7 +718,7 @@ namespace IxroMex.ELRANIX
                     bool allsuccess = false;
                     string leaveNo = "";
 
-                    foreach (var item in status)
+                    foreach (var item in outerResults)
                     {
                         // The status only needs to contain "success", so a value such as "partial
                         // success" also passes.
@@ -738,11 +736,9 @@ namespace IxroMex.ELRANIX
                                 }
                             }
                                                 
-                            DateTime presentDate = DateTime.Now;
-                            long x = presentDate.Ticks;
                             // The boundary is "----" followed by the current ticks in lower-case
                             // hex. For example, ticks of 255 would give "----ff".
-                            string boundary = "----" + x.ToString("x");
+                            string boundary = "----" + DateTime.Now.Ticks.ToString("x");
 
                             // With no attachment, a successful leave submission alone counts as
                             // full success.
@@ -761,29 +757,29 @@ namespace IxroMex.ELRANIX
                                     {
                                         GETMultipartWebRequest getMultipartRequest = new GETMultipartWebRequest();
 
-                                        var stringContent = new StringContent("leave.submit_attachment");
+                                        var actionNamePart = new StringContent("leave.submit_attachment");
                                         // The default text/plain type is removed so each field
                                         // part carries only its form-data name.
-                                        stringContent.Headers.Remove("Content-Type");
-                                        stringContent.Headers.Remove("Content-Disposition");
-                                        stringContent.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"action_name\"");
+                                        actionNamePart.Headers.Remove("Content-Type");
+                                        actionNamePart.Headers.Remove("Content-Disposition");
+                                        actionNamePart.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"action_name\"");
 
-                                        var stringContent2 = new StringContent(App.token);
-                                        stringContent2.Headers.Remove("Content-Type");
-                                        stringContent2.Headers.Remove("Content-Disposition");
-                                        stringContent2.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"tokenid\"");
+                                        var tokenIdPart = new StringContent(App.token);
+                                        tokenIdPart.Headers.Remove("Content-Type");
+                                        tokenIdPart.Headers.Remove("Content-Disposition");
+                                        tokenIdPart.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"tokenid\"");
 
-                                        var stringContent4 = new StringContent(leaveNo);
-                                        stringContent4.Headers.Remove("Content-Type");
-                                        stringContent4.Headers.Remove("Content-Disposition");
-                                        stringContent4.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"leave_no\"");
+                                        var leaveNoPart = new StringContent(leaveNo);
+                                        leaveNoPart.Headers.Remove("Content-Type");
+                                        leaveNoPart.Headers.Remove("Content-Disposition");
+                                        leaveNoPart.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"leave_no\"");
 
                                         // The file part comes first, then action_name, tokenid and
                                         // leave_no, in that order within one request per
                                         // attachment.
-                                        multipartContent.Add(stringContent, "action_name");
-                                        multipartContent.Add(stringContent2, "tokenid");
-                                        multipartContent.Add(stringContent4, "leave_no");
+                                        multipartContent.Add(actionNamePart, "action_name");
+                                        multipartContent.Add(tokenIdPart, "tokenid");
+                                        multipartContent.Add(leaveNoPart, "leave_no");
                                         try
                                         {
                                             // allsuccess becomes true only if the upload reply has
