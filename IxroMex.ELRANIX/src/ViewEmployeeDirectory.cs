@@ -42,8 +42,7 @@ namespace IxroMex.ELRANIX
             // instead.
             NavigationPage.SetHasNavigationBar(this, false);
 
-            var currentyear = DateTime.Now;
-            zyear = currentyear.Year;
+            zyear = DateTime.Now.Year;
 
 			BackgroundColor = Color.White;
 
@@ -93,8 +92,7 @@ namespace IxroMex.ELRANIX
                 param.input = new Dictionary<string, object>();
                 // sendPhotoRequest returns the bytes directly, so the constructor does not
                 // continue until the photo response arrives.
-                var rsp = gtr.sendPhotoRequest(param);
-                var imageAsBytes = rsp;
+                var imageAsBytes = gtr.sendPhotoRequest(param);
                 // The factory builds a new MemoryStream on each call, so the image can be reloaded
                 // from the same byte array.
                 imgProfile.Source = ImageSource.FromStream(() => new MemoryStream(imageAsBytes));
@@ -377,12 +375,12 @@ namespace IxroMex.ELRANIX
                 Content = stackInfo1
             };
 
-            FooterStack fooSs = new FooterStack();
+            FooterStack footerStack = new FooterStack();
             if (Device.RuntimePlatform == "iOS")
             {
                 // On iOS the footer gets 30 units of bottom padding, and its row height comes from
                 // main.FooterHeight. Other platforms use a fixed 40.
-                fooSs.Padding = new Thickness(0, 0, 0, 30);
+                footerStack.Padding = new Thickness(0, 0, 0, 30);
             }
 
             var pagetop = new Grid();
@@ -418,14 +416,14 @@ namespace IxroMex.ELRANIX
                 pagetop.Children.Add(hs, 0, 1);
                 pagetop.Children.Add(stackInfo, 0, 2);
                 pagetop.Children.Add(scrollView, 0, 3);
-                pagetop.Children.Add(fooSs, 0, 4);
+                pagetop.Children.Add(footerStack, 0, 4);
             }
             else
             {
                 pagetop.Children.Add(hs, 0, 0);
                 pagetop.Children.Add(stackInfo, 0, 1);
                 pagetop.Children.Add(scrollView, 0, 2);
-                pagetop.Children.Add(fooSs, 0, 3);
+                pagetop.Children.Add(footerStack, 0, 3);
             }
 
             //sidemenu
@@ -483,68 +481,68 @@ namespace IxroMex.ELRANIX
                 // The profile sits at results -> object. A missing key throws and ends in the
                 // error alert below.
                 var results = res["results"];
-                Dictionary<string, object> test = JsonConvert.DeserializeObject<Dictionary<string, object>>(results.ToString());
-                var profile = test["object"];
-                var myDeserializedClass = JsonConvert.DeserializeObject<CProfile>(profile.ToString());
+                Dictionary<string, object> resultsDict = JsonConvert.DeserializeObject<Dictionary<string, object>>(results.ToString());
+                var profile = resultsDict["object"];
+                var userProfile = JsonConvert.DeserializeObject<CProfile>(profile.ToString());
 
                 HRHelper.printMsg(profile.ToString());
 
                 // An empty photo URL gets a default image by gender: 1 gives the male image, and
                 // any other value gives the female one. A non-empty URL is made absolute by
                 // prefixing main.photourl.
-                if (myDeserializedClass.photourl == "")
+                if (userProfile.photourl == "")
                 {
-                    if (myDeserializedClass.gender == 1)
+                    if (userProfile.gender == 1)
                     {
-                        myDeserializedClass.genderdesc = "Male";
-                        myDeserializedClass.photourl = "profilepic.png";
+                        userProfile.genderdesc = "Male";
+                        userProfile.photourl = "profilepic.png";
                     }
                     else
                     {
-                        myDeserializedClass.genderdesc = "Female";
-                        myDeserializedClass.photourl = "profilefemale.png";
+                        userProfile.genderdesc = "Female";
+                        userProfile.photourl = "profilefemale.png";
                     }
                 }
                 else
                 {
-                    myDeserializedClass.photourl = main.photourl + myDeserializedClass.photourl;
+                    userProfile.photourl = main.photourl + userProfile.photourl;
                 }
 
                 // Only empty strings are replaced with "-". A null value is left as it is.
-                if (myDeserializedClass.homephone == "")
+                if (userProfile.homephone == "")
                 {
-                    myDeserializedClass.homephone = "-";
+                    userProfile.homephone = "-";
                 }
 
-                if (myDeserializedClass.handphone == "")
+                if (userProfile.handphone == "")
                 {
-                    myDeserializedClass.handphone = "-";
+                    userProfile.handphone = "-";
                 }
 
-                if (myDeserializedClass.officephone == "")
+                if (userProfile.officephone == "")
                 {
-                    myDeserializedClass.officephone = "-";
+                    userProfile.officephone = "-";
                 }
 
-                if (myDeserializedClass.postcode == "")
+                if (userProfile.postcode == "")
                 {
-                    myDeserializedClass.postcode = "-";
+                    userProfile.postcode = "-";
                 }
 
-                if (myDeserializedClass.city == "")
+                if (userProfile.city == "")
                 {
-                    myDeserializedClass.city = "-";
+                    userProfile.city = "-";
                 }
 
-                if (myDeserializedClass.icold == "")
+                if (userProfile.icold == "")
                 {
-                    myDeserializedClass.icold = "-";
+                    userProfile.icold = "-";
                 }
 
                 // The address lines are joined with no separator between them.
-                myDeserializedClass.address = myDeserializedClass.address1 + myDeserializedClass.address2 + myDeserializedClass.address3;
+                userProfile.address = userProfile.address1 + userProfile.address2 + userProfile.address3;
 
-                var _profile = new Profile(myDeserializedClass);
+                var _profile = new Profile(userProfile);
                 await this.Navigation.PushAsync(_profile);
             }
             catch (Exception ex)
@@ -600,17 +598,17 @@ namespace IxroMex.ELRANIX
                 try
                 {
                     var rsp = r.sendRequest(param);
-                    bool ll = false;
+                    bool logoutSucceeded = false;
                     foreach (var p in rsp)
                     {
                         // Logout counts as successful if any "status" value contains "success".
                         if (p.Key.ToString().Equals("status") && (p.Value.ToString().Contains("success")))
                         {
-                            ll = true;
+                            logoutSucceeded = true;
                         }
                     }
 
-                    if (ll == true)
+                    if (logoutSucceeded == true)
                     {
                         await DisplayAlert("Success", "Logout successful!", "OK");
                     }
