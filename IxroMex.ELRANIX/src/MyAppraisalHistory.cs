@@ -46,7 +46,7 @@ namespace IxroMex.ELRANIX
             };
             imgAppraisalMenuIcon.Source = ImageSource.FromFile("appraisallogoicon.png");
 
-            Image imgOTMenu = new Image()
+            Image imgAppraisalTitle = new Image()
             {
                 Aspect = Aspect.AspectFit,
                 Source = ImageSource.FromFile("appraisalmenutitle1.png")
@@ -265,7 +265,7 @@ namespace IxroMex.ELRANIX
                 Orientation = StackOrientation.Horizontal,
                 Padding = new Thickness(10, 0, 0, 0),
             };
-            pageInnerHeader.Children.Add(imgOTMenu);
+            pageInnerHeader.Children.Add(imgAppraisalTitle);
             pageInnerHeader.Children.Add(lblGoalHist);
 
             // Only the data rows scroll. The branded header, the inner title, the separator and
@@ -284,7 +284,7 @@ namespace IxroMex.ELRANIX
 
             // The single-cell Grid wraps bodyLayout so it can be sized as one child of the
             // RelativeLayout.
-            Grid bodygfeg = new Grid()
+            Grid bodyGrid = new Grid()
             {
                 ColumnSpacing = 0,
                 RowSpacing = 0,
@@ -304,7 +304,7 @@ namespace IxroMex.ELRANIX
             // the origin. The body is added second, so it draws over the image.
             bgLayout.Children.Add(imgMainBG, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => { return parent.Width; }), Constraint.RelativeToParent(parent => { return parent.Height; }));
 
-            bgLayout.Children.Add(bodygfeg, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => { return parent.Width; }), Constraint.RelativeToParent(parent => { return parent.Height; }));
+            bgLayout.Children.Add(bodyGrid, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(parent => { return parent.Width; }), Constraint.RelativeToParent(parent => { return parent.Height; }));
 
 
             Content = bgLayout;

@@ -20,30 +20,30 @@ namespace IxroMex.ELRANIX
         async void OnManpowerClicked(object sender, EventArgs e)
         {
 
-            Parameter main1 = new Parameter();
+            Parameter param = new Parameter();
             Dictionary <string, object> insdic = new Dictionary<string, object>();
             insdic.Add("", "");
 
-            main1.action_name = "dashboard.manpower_headcount";
-            main1.tokenid = App.token;//id
-            main1.access_key_id = main.access_key_id;//id
+            param.action_name = "dashboard.manpower_headcount";
+            param.tokenid = App.token;//id
+            param.access_key_id = main.access_key_id;//id
             // This is local time in the current culture's format; the same string goes in the hash
             // and the request.
-            main1.timestamp = DateTime.Now.ToString();
+            param.timestamp = DateTime.Now.ToString();
             // The signature covers token, action name, timestamp and access key id in this order,
             // keyed with the secret key followed by the token, so every field must be set before
             // hashing.
-            main1.signature = Encode.GenerateHash(main1.tokenid + main1.action_name + main1.timestamp + main1.access_key_id, main.secretkey + App.token);//sig
-            main1.input = insdic;
+            param.signature = Encode.GenerateHash(param.tokenid + param.action_name + param.timestamp + param.access_key_id, main.secretkey + App.token);//sig
+            param.input = insdic;
             GETWebRequest gr = new GETWebRequest();
             try
             {
-                Dictionary<string, object> ret = gr.sendRequest(main1);
+                Dictionary<string, object> ret = gr.sendRequest(param);
 
-                object handling = "";
-                if (ret.TryGetValue("results", out handling))
+                object results = "";
+                if (ret.TryGetValue("results", out results))
                 {
-                    handling = ret["results"];
+                    results = ret["results"];
                 }
                 else
                 {
@@ -51,14 +51,13 @@ namespace IxroMex.ELRANIX
                     throw new Exception(ret["error_msg"].ToString());
                 }
                 List<CDashboard> css = new List<CDashboard>();
-                ret = JsonConvert.DeserializeObject<Dictionary<string, object>>(handling.ToString());
+                ret = JsonConvert.DeserializeObject<Dictionary<string, object>>(results.ToString());
                 foreach (KeyValuePair<string, object> ss in ret)
                 {
-                    CDashboard cs = new CDashboard();
                     string key = ss.Key;
                     // Each value of the results object becomes one dashboard item; its key is not
                     // used.
-                    cs = JsonConvert.DeserializeObject<CDashboard>(ss.Value.ToString());
+                    CDashboard cs = JsonConvert.DeserializeObject<CDashboard>(ss.Value.ToString());
                     css.Add(cs);
                 }
 
