@@ -37,7 +37,7 @@ namespace IxroMex.ELRANIX
 
 			url = imgUrl;
 
-			Label l = new Label{ Text="Leave", FontSize=22, TextColor=Color.White, HeightRequest=50, HorizontalTextAlignment=TextAlignment.Start, VerticalTextAlignment=TextAlignment.Center};
+			Label headerLabel = new Label{ Text="Leave", FontSize=22, TextColor=Color.White, HeightRequest=50, HorizontalTextAlignment=TextAlignment.Start, VerticalTextAlignment=TextAlignment.Center};
 			Image logo = new Image{ Source = ImageSource.FromFile("leavelogoicon.png"),Aspect=Aspect.AspectFit};
 
 			Image titleImage = new Image{ Source = ImageSource.FromFile("leavemenutitle5.png"),Aspect=Aspect.AspectFit};
@@ -64,7 +64,7 @@ namespace IxroMex.ELRANIX
 				Padding = new Thickness(10, 0, 0, 0),
 				Children = {
 					logo,
-					l,
+					headerLabel,
 				}
 			};
 
@@ -110,12 +110,12 @@ namespace IxroMex.ELRANIX
 
 
 
-			var mainBgBoxViewClose = new Image {Source = main.contentBgImage,Aspect=Aspect.Fill};
+			var backgroundImage = new Image {Source = main.contentBgImage,Aspect=Aspect.Fill};
 
-			var masterCloseGrid = new RelativeLayout {};
+			var pageLayout = new RelativeLayout {};
 			// The background goes in first and the content second, so the content draws over the
 			// background and the spinner draws over both.
-			masterCloseGrid.Children.Add(mainBgBoxViewClose,
+			pageLayout.Children.Add(backgroundImage,
 				xConstraint:Constraint.Constant(0),
 				yConstraint:Constraint.Constant(0),
 				widthConstraint:Constraint.RelativeToParent(parent=>parent.Width),
@@ -123,7 +123,7 @@ namespace IxroMex.ELRANIX
 
 
 
-			masterCloseGrid.Children.Add(abClose,
+			pageLayout.Children.Add(abClose,
 				xConstraint:Constraint.Constant(0),
 				yConstraint:Constraint.Constant(0),
 				widthConstraint:Constraint.RelativeToParent(parent=>parent.Width),
@@ -133,7 +133,7 @@ namespace IxroMex.ELRANIX
 			// 100x100 request and is centred by subtracting half its own size from half the
 			// parent's size.
 			if (Device.RuntimePlatform == "iOS") {
-				masterCloseGrid.Children.Add(indicator1, 
+				pageLayout.Children.Add(indicator1, 
 					xConstraint:Constraint.Constant(0),
 					yConstraint:Constraint.Constant(0),
 					widthConstraint:Constraint.RelativeToParent(parent=>parent.Width),
@@ -141,12 +141,12 @@ namespace IxroMex.ELRANIX
 			} else {
 				// Before layout the indicator's Width and Height can still be -1, so the first
 				// pass may place it slightly off centre until the constraints are solved again.
-				masterCloseGrid.Children.Add (indicator1, Constraint.RelativeToParent (parent => parent.Width / 2 - indicator1.Width / 2),
+				pageLayout.Children.Add (indicator1, Constraint.RelativeToParent (parent => parent.Width / 2 - indicator1.Width / 2),
 					Constraint.RelativeToParent (parent => parent.Height / 2 - indicator1.Height / 2));
 			}
 
 
-			this.Content = masterCloseGrid;
+			this.Content = pageLayout;
 		}
 
 		ProgressBar progressBar;

@@ -119,7 +119,7 @@ namespace IxroMex.ELRANIX
                 Source = ImageSource.FromFile("leavelogoicon.png"),
             };
 
-            var lblTitleLeave = new Image
+            var imgTitleLeave = new Image
             {
                 Aspect = Aspect.AspectFit,
                 Source = ImageSource.FromFile("leavemenutitle6.png"),
@@ -221,7 +221,7 @@ namespace IxroMex.ELRANIX
                         Padding = new Thickness(10, 0, 0, 0),
                         Children =
                         {
-                            lblTitleLeave,
+                            imgTitleLeave,
                             labelScreenTitle
                         }
                     },
@@ -232,7 +232,7 @@ namespace IxroMex.ELRANIX
 
             // This single-cell grid wraps the content stack, so the relative layout sizes one
             // child to the parent's full size.
-            var StackLayoutMain2 = new Grid
+            var contentGrid = new Grid
             {
                 ColumnSpacing = 0,
                 RowSpacing = 0,
@@ -264,7 +264,7 @@ namespace IxroMex.ELRANIX
                                             return parent.Height;
                                         }));
 
-            relativeLayout.Children.Add(StackLayoutMain2,
+            relativeLayout.Children.Add(contentGrid,
                                         Constraint.Constant(0),
                                         Constraint.Constant(0),
                                         Constraint.RelativeToParent((parent) =>
