@@ -155,7 +155,7 @@ namespace IxroMex.ELRANIX
         /// </summary>
         public static string checkUserProfile()
         {
-            string fetchToken = "";
+            string result = "";
             SQLiteConnection conn = DependencyService.Get<SQLiteInterface>().GetConnection();
             conn.CreateTable<UserProfile>();
 
@@ -172,7 +172,7 @@ namespace IxroMex.ELRANIX
             {
                 ex.ToString();
             }
-            return fetchToken;
+            return result;
         }
 
         /// <summary>
