@@ -126,8 +126,7 @@ namespace IxroMex.ELRANIX
                 };
                 fMedical.GestureRecognizers.Add(fMedicalTap);
 
-                // The column order is home, dashboard, leave, medical, which is not the order the
-                // images are created in.
+                // The column order is home, dashboard, leave, medical.
                 footergrid.Children.Add(this.fHome, 0, 0);
                 footergrid.Children.Add(this.fDashboard, 1, 0);
                 footergrid.Children.Add(this.fLeave, 2, 0);
@@ -183,7 +182,6 @@ namespace IxroMex.ELRANIX
                     results = JsonConvert.DeserializeObject<Dictionary<string, object>>(j.ToString());
                     foreach (KeyValuePair<string, object> entry2 in results)
                     {
-                        List<CMedicalBalance> lstmb2 = new List<CMedicalBalance>();
                         // Only the "medicalbalance" key is read; if it is absent, the page opens
                         // with an empty list.
                         if (entry2.Key == "medicalbalance")
@@ -306,7 +304,6 @@ namespace IxroMex.ELRANIX
                     foreach (KeyValuePair<string, object> entry2 in results)
                     {
                         CLeave cl = new CLeave();
-                        var key2 = entry2.Key;
                         cl = JsonConvert.DeserializeObject<CLeave>(entry2.Value.ToString());
                         lstleave.Add(cl);                        
                     }                    
