@@ -24,7 +24,7 @@ namespace IxroMex.ELRANIX
         Label annualLeaveLbl { get; set; }
         Label alBalanceLbl { get; set; }
         Label sickLeaveLbl { get; set; }
-        Label slTakenLbl { get; set; }
+        Label slBalanceLbl { get; set; }
         public Grid showBalanceGrid { get; set; }
         public Frame showBalanceFrame { get; set; }
         public StackLayout annualLeaveStack { get; set; }
@@ -127,7 +127,7 @@ namespace IxroMex.ELRANIX
                 VerticalTextAlignment = TextAlignment.Center,
             };
 
-            Label daysunitLbl2 = new Label()
+            annualLeaveLbl = new Label()
             {
                 Margin = new Thickness(10, 0, 10, 0),
                 VerticalOptions = LayoutOptions.Center,
@@ -139,11 +139,8 @@ namespace IxroMex.ELRANIX
                 VerticalTextAlignment = TextAlignment.Center,
             };
 
-            // These fields hold the same Label instances as the locals. OnAppearing resizes them
-            // through the fields.
-            annualLeaveLbl = daysunitLbl2;
-
-            Label hrslbl = new Label()
+            // The annual balance number is shown in dark blue.
+            alBalanceLbl = new Label()
             {
                 Margin = new Thickness(10, 0, 10, 0),
                 VerticalOptions = LayoutOptions.Center,
@@ -153,10 +150,8 @@ namespace IxroMex.ELRANIX
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
             };
-            // The annual balance number is shown in dark blue.
-            alBalanceLbl = hrslbl;
 
-            Label daysunitLbl3 = new Label()
+            sickLeaveLbl = new Label()
             {
                 Margin = new Thickness(10, 0, 10, 0),
                 VerticalOptions = LayoutOptions.Center,
@@ -167,9 +162,9 @@ namespace IxroMex.ELRANIX
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
             };
-            sickLeaveLbl = daysunitLbl3;
 
-            Label minslbl = new Label()
+            // The sick leave number is shown in red.
+            slBalanceLbl = new Label()
             {
                 Margin = new Thickness(10, 0, 10, 0),
                 VerticalOptions = LayoutOptions.Center,
@@ -179,8 +174,6 @@ namespace IxroMex.ELRANIX
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
             };
-            // The sick leave number is shown in red.
-            slTakenLbl = minslbl;
             foreach (CLeave leave in getleaveDetails)
             {
                 // leavetypecode is compared with Equals on the value itself, so every entry needs
@@ -202,16 +195,16 @@ namespace IxroMex.ELRANIX
                 {
                     if (leave.showbalance == 1 && leave.balance.ToString() != null)
                     {
-                        slTakenLbl.Text = leave.balance.ToString();
+                        slBalanceLbl.Text = leave.balance.ToString();
                     }
                     else
                     {
-                        slTakenLbl.Text = "0.0";
+                        slBalanceLbl.Text = "0.0";
                     }
 
                 }
             }
-            StackLayout hoursSlider = new StackLayout
+            annualLeaveStack = new StackLayout
             {
                 VerticalOptions = LayoutOptions.Start,
                 Orientation = StackOrientation.Vertical,
@@ -224,8 +217,7 @@ namespace IxroMex.ELRANIX
                 }
             };
 
-            annualLeaveStack = hoursSlider;
-            StackLayout minuteSlider = new StackLayout
+            sickLeaveStack = new StackLayout
             {
                 VerticalOptions = LayoutOptions.Start,
                 Orientation = StackOrientation.Vertical,
@@ -233,15 +225,14 @@ namespace IxroMex.ELRANIX
                 Children =
                 {
                     sickLeaveLbl,
-                    slTakenLbl,
+                    slBalanceLbl,
                     daysunitLbl1
                 }
             };
-            sickLeaveStack = minuteSlider;
             showBalanceGrid.Children.Add(annualLeaveStack, 0, 0);
             showBalanceGrid.Children.Add(sickLeaveStack, 1, 0);
 
-            Frame frame = new Frame()
+            showBalanceFrame = new Frame()
             {
                 Margin = new Thickness(0, 10, 0, 10),
                 WidthRequest = main.menu_image_width * 3,
@@ -251,7 +242,6 @@ namespace IxroMex.ELRANIX
 
 
             };
-            showBalanceFrame = frame;
 
             var click_Balance = new TapGestureRecognizer();
             // The handler is started without an await, so the tap returns at once. Errors are
@@ -275,7 +265,7 @@ namespace IxroMex.ELRANIX
             };
             fldBtn.Clicked += OnFullDayLeaveButtonClicked;
 
-            Button hblBtn = new Button()
+            Button leaveStatusBtn = new Button()
             {
                 BackgroundColor = Color.White,
                 BorderColor = main.redColor,
@@ -287,7 +277,7 @@ namespace IxroMex.ELRANIX
                 HeightRequest = 40,
                 Margin = new Thickness(0, 10, 0, 10),
             };
-            hblBtn.Clicked += OnLeaveStatusButtonClicked;
+            leaveStatusBtn.Clicked += OnLeaveStatusButtonClicked;
 
             Button apvBtn = new Button()
             {
@@ -305,7 +295,7 @@ namespace IxroMex.ELRANIX
 
             buttonGrid.Children.Add(showBalanceFrame, 0, 0);
             buttonGrid.Children.Add(fldBtn, 0, 1);
-            buttonGrid.Children.Add(hblBtn, 0, 2);
+            buttonGrid.Children.Add(leaveStatusBtn, 0, 2);
             buttonGrid.Children.Add(apvBtn, 0, 3);
 
             StackLayout mainStack = new StackLayout
@@ -426,7 +416,7 @@ namespace IxroMex.ELRANIX
                 annualLeaveStack.HeightRequest = showBalanceGrid.HeightRequest - 20;
                 sickLeaveStack.HeightRequest = showBalanceGrid.HeightRequest - 20;
                 alBalanceLbl.LineBreakMode = LineBreakMode.NoWrap;
-                slTakenLbl.LineBreakMode = LineBreakMode.NoWrap;
+                slBalanceLbl.LineBreakMode = LineBreakMode.NoWrap;
 
 
 
@@ -459,15 +449,15 @@ namespace IxroMex.ELRANIX
                     alBalanceLbl.FontSize = minFont.FontSize;
                 }
 
-                if (slTakenLbl.Text != "")
+                if (slBalanceLbl.Text != "")
                 {
 
-                    FontCalc minFont1 = new FontCalc(slTakenLbl, 10, showBalanceFrame.WidthRequest / 2 - 40);
-                    FontCalc maxFont1 = new FontCalc(slTakenLbl, 90, showBalanceFrame.WidthRequest / 2 - 40);
+                    FontCalc minFont1 = new FontCalc(slBalanceLbl, 10, showBalanceFrame.WidthRequest / 2 - 40);
+                    FontCalc maxFont1 = new FontCalc(slBalanceLbl, 90, showBalanceFrame.WidthRequest / 2 - 40);
                     while (maxFont1.FontSize - minFont1.FontSize > 1)
                     {
                         double newFontSize = (minFont1.FontSize + maxFont1.FontSize) / 2;
-                        FontCalc newFont = new FontCalc(slTakenLbl, newFontSize, showBalanceFrame.WidthRequest / 2 - 40);
+                        FontCalc newFont = new FontCalc(slBalanceLbl, newFontSize, showBalanceFrame.WidthRequest / 2 - 40);
                         if (newFont.TextHeight > showBalanceFrame.HeightRequest - 60)
                         {
                             maxFont1 = newFont;
@@ -477,17 +467,17 @@ namespace IxroMex.ELRANIX
                             minFont1 = newFont;
                         }
                     }
-                    slTakenLbl.FontSize = minFont1.FontSize;
+                    slBalanceLbl.FontSize = minFont1.FontSize;
                 }
                 // Both balances take the smaller of the two fitted sizes, so they look the same
                 // even when one number is longer.
-                if (alBalanceLbl.FontSize < slTakenLbl.FontSize)
+                if (alBalanceLbl.FontSize < slBalanceLbl.FontSize)
                 {
-                    slTakenLbl.FontSize = alBalanceLbl.FontSize;
+                    slBalanceLbl.FontSize = alBalanceLbl.FontSize;
                 }
                 else
                 {
-                    alBalanceLbl.FontSize = slTakenLbl.FontSize;
+                    alBalanceLbl.FontSize = slBalanceLbl.FontSize;
                 }
 
             }
