@@ -401,12 +401,12 @@ namespace IxroMex.ELRANIX
                 contentStackGrid.Children.Add(footerStack, 0, 5); // FooterStack
             }
             sideBar = new SideBarPanel(main.headerfooterBarHeight);
-            var profileTap = new TapGestureRecognizer();
-            profileTap.Tapped += (s, e) =>
+            var headerMenuTap = new TapGestureRecognizer();
+            headerMenuTap.Tapped += (s, e) =>
             {
                 this.ClosePanel();
             };
-            this.sideBar.headerMenu.GestureRecognizers.Add(profileTap);
+            this.sideBar.headerMenu.GestureRecognizers.Add(headerMenuTap);
             this.sideBar.BackgroundColor = main.sideMenuBgColor;
             // The side panel stays transparent until the page appears, and it is hidden again
             // before every pop, so it never shows during the transition.
@@ -580,8 +580,7 @@ namespace IxroMex.ELRANIX
                 foreach (var stat in this.status)
                 {
                     if (stat.Key.ToString() == statusPicker.Items[statusPicker.SelectedIndex]) {
-                        var code1 = (int)stat.Value;
-                        status = code1.ToString();
+                        status = stat.Value.ToString();
                     }
                 }
 
@@ -593,29 +592,29 @@ namespace IxroMex.ELRANIX
                 // This is signed the same way as the other requests: tokenid, action_name,
                 // timestamp and access_key_id, keyed with secretkey plus the token.
                 param1.signature = Encode.GenerateHash(param1.tokenid + param1.action_name + param1.timestamp + param1.access_key_id, main.secretkey + App.token); 
-                var param2 = new Dictionary<string, object>();
-                param2.Add("location",location);
-                param2.Add("clinicname", code);
+                var inputdic = new Dictionary<string, object>();
+                inputdic.Add("location",location);
+                inputdic.Add("clinicname", code);
                 // The type is looked up by the selected item's text rather than by its index, so
                 // the order of the picker items does not affect the value sent. It is sent as an
                 // int, e.g. "Hospital with GL" sends 4, while the other inputs are sent as
                 // strings.
-                param2.Add("clinictype", this.options[this.optionPicker.Items[this.optionPicker.SelectedIndex]]);
-                param2.Add("pageno",pageNo.ToString());
-                param2.Add("status",status);
+                inputdic.Add("clinictype", this.options[this.optionPicker.Items[this.optionPicker.SelectedIndex]]);
+                inputdic.Add("pageno",pageNo.ToString());
+                inputdic.Add("status",status);
                 // The postcode filter is always sent as "0". Location and name carry the actual
                 // criteria.
-                param2.Add("postcode","0");
-                param1.input = param2;
-                var GETWebRequest = new GETWebRequest();
+                inputdic.Add("postcode","0");
+                param1.input = inputdic;
+                var gtr = new GETWebRequest();
 
                 try
                 {
-                    var resultDict = GETWebRequest.sendRequest(param1);
+                    var resultDict = gtr.sendRequest(param1);
                     // The "results" value is used when present; otherwise the "error_msg" value is
                     // taken. Either one is then parsed as a JSON object below, and any exception
                     // falls through to the catch.
-                    var resultMsg = resultDict.TryGetValue("results", out var value0) ? resultDict["results"] : resultDict["error_msg"];
+                    var resultMsg = resultDict.TryGetValue("results", out _) ? resultDict["results"] : resultDict["error_msg"];
                     List<CClinic> clinicList = new List<CClinic>();
                     foreach(var item in resultDict)
                     {
@@ -896,17 +895,17 @@ namespace IxroMex.ELRANIX
                 param.access_key_id = main.access_key_id;
                 param.timestamp = DateTime.Now.ToString();
                 param.signature = Encode.GenerateHash(param.tokenid + param.action_name + param.timestamp + param.access_key_id, main.secretkey + App.token);
-                var GETWebRequest = new GETWebRequest();
+                var gtr = new GETWebRequest();
                 try
                 {
-                    var resultDict = GETWebRequest.sendRequest(param);
+                    var resultDict = gtr.sendRequest(param);
                     var isSucceed = false;
-                    foreach(var resultMsg in resultDict)
+                    foreach(var pair in resultDict)
                     {
                         // Success means a "status" entry whose text contains "success". Any other
                         // response is reported as unsuccessful, but the user is still sent to the
                         // login page.
-                        if (resultMsg.Key.ToString().Equals("status") && resultMsg.Value.ToString().Contains("success"))
+                        if (pair.Key.ToString().Equals("status") && pair.Value.ToString().Contains("success"))
                         {
                             isSucceed = true;
                         }
