@@ -78,7 +78,7 @@ namespace IxroMex.ELRANIX
         public SideBarPanel sideBar { get; set; }
         public int ageYear { get; set; }
 
-        public UpdateStaffNextOfKin(CNextOfKin clv, NOKLabelWId lbl, List<CRelationship> relation, List<CMaritalStatus> maritalstatus, List<CNextOfKin> cnok)
+        public UpdateStaffNextOfKin(CNextOfKin nok, NOKLabelWId lbl, List<CRelationship> relation, List<CMaritalStatus> maritalstatus, List<CNextOfKin> cnok)
         : base(PanelSetEnum.psLeftRight)
         {
 
@@ -93,7 +93,7 @@ namespace IxroMex.ELRANIX
 
             BackgroundColor = Color.White;
 
-            c = clv;
+            c = nok;
             l = lbl;
             actualLstnok = cnok;
             relationshipLst = relation;
@@ -303,7 +303,7 @@ namespace IxroMex.ELRANIX
                 ageStr = ageStr + " " + age.Days.ToString() + " Day(s)";
             }
 
-            Label reLbl = new Label
+            Label ageLbl = new Label
             {
                 Text = "Age",
                 FontSize = 12,
@@ -625,7 +625,7 @@ namespace IxroMex.ELRANIX
 
             StackLayout bodyLayout = new StackLayout
             {
-                Children = { nameLbl, nameFrame, genderLbl, sexFrame, nokicNoLbL, nokicNoFrame, dobLbl, dobFrame, reLbl, nokageLbl, relationshipLbl, relationshipFrame, maritalStatusLbl, maritalFrame, relationChildrenStack, disabilityStack, tertEducationStack }
+                Children = { nameLbl, nameFrame, genderLbl, sexFrame, nokicNoLbL, nokicNoFrame, dobLbl, dobFrame, ageLbl, nokageLbl, relationshipLbl, relationshipFrame, maritalStatusLbl, maritalFrame, relationChildrenStack, disabilityStack, tertEducationStack }
             };
 
             // Child-only fields are shown at load when the stored relationship code is of type
@@ -1441,8 +1441,8 @@ namespace IxroMex.ELRANIX
                         }
                         HRHelper.printMsg(resultData.ToString());
                         var resultDict = JsonConvert.DeserializeObject<Dictionary<string, object>>(resultData.ToString());
-                        bool is_mFile_Submitted = false;
-                        bool is_mFileSubmitted = false;
+                        bool isUpdateDone = false;
+                        bool isAttachmentAccepted = false;
 
                         string wfID = "";
                         string mFileLogID = "";
@@ -1476,10 +1476,9 @@ namespace IxroMex.ELRANIX
                                 // the remark branch further down.
                                 if (Convert.ToInt32(mFileLogID) > -1)
                                 {
-                                    string temp = "----";
                                     // The boundary is unique per request, for example
                                     // "----8dbf3c2a1e4b7f0" from the tick count in hex.
-                                    string boundary = temp + DateTime.Now.Ticks.ToString("x");
+                                    string boundary = "----" + DateTime.Now.Ticks.ToString("x");
 
                                     if (streamContentList != null && streamContentList.Count > 0)
                                     {
@@ -1538,7 +1537,7 @@ namespace IxroMex.ELRANIX
                                                 multipartContent.Add(f6, "wfid");
 
                                                 int ret = 0;
-                                                Exception get401Exception = null;
+                                                Exception uploadException = null;
 
                                                 try
                                                 {
@@ -1548,23 +1547,23 @@ namespace IxroMex.ELRANIX
                                                     {
                                                         if (pair1.Key.ToString().Equals("status") && pair1.Value.ToString().Contains("success"))
                                                         {
-                                                            is_mFile_Submitted = true;
-                                                            is_mFileSubmitted = true;
+                                                            isUpdateDone = true;
+                                                            isAttachmentAccepted = true;
                                                         }
                                                         // A "security-error" marks the upload as attempted
                                                         // but not accepted, and keeps the server message for
                                                         // the remark shown later.
                                                         if (pair1.Key.ToString() == "security-error")
                                                         {
-                                                            is_mFile_Submitted = true;
-                                                            is_mFileSubmitted = false;
+                                                            isUpdateDone = true;
+                                                            isAttachmentAccepted = false;
                                                             errormsg = pair1.Value.ToString();
                                                         }
                                                     }
                                                 }
                                                 catch (Exception e1)
                                                 {
-                                                    get401Exception = e1;
+                                                    uploadException = e1;
                                                     ret = 1;
                                                 }
                                                 // An exception during upload stops the flow with an
@@ -1572,55 +1571,54 @@ namespace IxroMex.ELRANIX
                                                 // itself has already been sent by this point.
                                                 if (ret == 1)
                                                 {
-                                                    var x = get401Exception;
                                                     string error1 = "";
-                                                    x.GetOriginalException(ref error1);
+                                                    uploadException.GetOriginalException(ref error1);
                                                     await DisplayAlert("Remark", error1 + Environment.NewLine + "Please try again!", "OK");
                                                     return;
                                                 }
                                             }
                                             else
                                             {
-                                                is_mFile_Submitted = true;
+                                                isUpdateDone = true;
                                             }
                                         }
                                     }
                                     else
                                     {
-                                        is_mFile_Submitted = true;
+                                        isUpdateDone = true;
                                     }
                                 }
                             }
                         }
-                        // is_mFile_Submitted means the update succeeded and any upload was
-                        // attempted. is_mFileSubmitted means the attachment was accepted. The
+                        // isUpdateDone means the update succeeded and any upload was
+                        // attempted. isAttachmentAccepted means the attachment was accepted. The
                         // branches below pick the message from these two flags and from whether a
                         // file was chosen.
-                        if (is_mFile_Submitted && streamContentList == null && !is_mFileSubmitted)
+                        if (isUpdateDone && streamContentList == null && !isAttachmentAccepted)
                         {
                             await DisplayAlert("Submitted!", "Your updated Next of Kin details successfully submitted!", "OK");
                             LeftPanel.Opacity = 0;
                             await Navigation.PopAsync();
                         }
                         else
-                        if (is_mFile_Submitted && streamContentList != null && streamContentList.Count == 0 && !is_mFileSubmitted)
+                        if (isUpdateDone && streamContentList != null && streamContentList.Count == 0 && !isAttachmentAccepted)
                         {
                             await DisplayAlert("Submitted!", "Your updated Next of Kin details successfully submitted!", "OK");
                             LeftPanel.Opacity = 0;
                             await Navigation.PopAsync();
                         }
                         else
-                      if (is_mFile_Submitted && is_mFileSubmitted)
+                      if (isUpdateDone && isAttachmentAccepted)
                         {
 
-                            if (is_mFileSubmitted)
+                            if (isAttachmentAccepted)
                             {
                                 await DisplayAlert("Submitted!", "Your updated Next of Kin details with attachment successfully submitted!", "OK");
                                 LeftPanel.Opacity = 0;
                                 await Navigation.PopAsync();
                             }
                         }
-                        else if (is_mFile_Submitted && streamContentList != null && streamContentList.Count > 0 && !is_mFileSubmitted)
+                        else if (isUpdateDone && streamContentList != null && streamContentList.Count > 0 && !isAttachmentAccepted)
                         {
                             if (errormsg != "")
                             {
@@ -1649,11 +1647,11 @@ namespace IxroMex.ELRANIX
                             await DisplayAlert("Remark", remark, "OK");
                         }
                     }
-                    catch (Exception error)
+                    catch (Exception exception)
                     {
-                        string ex = "";
-                        error.GetOriginalException(ref ex);
-                        await DisplayAlert("Error!", ex + Environment.NewLine + "Please try again!", "OK");
+                        string error = "";
+                        exception.GetOriginalException(ref error);
+                        await DisplayAlert("Error!", error + Environment.NewLine + "Please try again!", "OK");
                         return;
                     }
 
