@@ -143,7 +143,7 @@ namespace IxroMex.ELRANIX
                     applicationType.Text = v.description;
                 }
 
-                Label leaveReason = new Label()
+                Label leaveDates = new Label()
                 {
                     TextColor = Color.Black,
                     Margin = new Thickness(20, 0, 20, 0),
@@ -151,7 +151,7 @@ namespace IxroMex.ELRANIX
                     VerticalTextAlignment = TextAlignment.Center
                 };
 
-                Label appComment = new Label()
+                Label leaveDuration = new Label()
                 {
                     TextColor = Color.Black,
                     Margin = new Thickness(20, 0, 20, 0),
@@ -173,17 +173,17 @@ namespace IxroMex.ELRANIX
                 if (v.halfdaytype == "-" || v.halfdaytype == "" || v.halfdaytype == null)
                 {
                     stdate = v.stDate.ToString("dd/MM/yyyy");
-                    leaveReason.Text = stdate + " - " + eddate;
-                    var leaveCommentDet = "Duration: ";
-                    leaveCommentDet += v.duration + " days";
-                    appComment.Text = leaveCommentDet;
+                    leaveDates.Text = stdate + " - " + eddate;
+                    var durationText = "Duration: ";
+                    durationText += v.duration + " days";
+                    leaveDuration.Text = durationText;
                 }
                 else
                 {
                     stdate = v.stDate.ToString("dd/MM/yyyy") + " (" + v.halfdaytype.ToUpper() + ")";
-                    leaveReason.Text = stdate;
+                    leaveDates.Text = stdate;
                     // A half-day row always shows 0.5 days, whatever v.duration holds.
-                    appComment.Text = "Duration: 0.5 days";
+                    leaveDuration.Text = "Duration: 0.5 days";
                 }
 
                 Label rReason = new Label()
@@ -248,8 +248,8 @@ namespace IxroMex.ELRANIX
 
                 StackLayout appListInner = new StackLayout();
                 appListInner.Children.Add(applicationType);
-                appListInner.Children.Add(leaveReason);
-                appListInner.Children.Add(appComment);
+                appListInner.Children.Add(leaveDates);
+                appListInner.Children.Add(leaveDuration);
                 // Only the empty string hides these rows. A null reason or comment still adds the
                 // row, showing just its prefix.
                 if (v.reason != "")
@@ -343,14 +343,14 @@ namespace IxroMex.ELRANIX
 			// set content for panel
 			LeftPanel.Content = menuLayout;
 
-			var tapProfile = new TapGestureRecognizer();
-			// This handler is attached to the back button. It hides the panel and pops this page.
-			tapProfile.Tapped += async(s, e) =>
+			var tapBack = new TapGestureRecognizer();
+			// The back tap hides the panel and pops this page.
+			tapBack.Tapped += async(s, e) =>
 			{
 				LeftPanel.Opacity = 0;
 				await Navigation.PopAsync();
 			};
-			hBar.hBackMenu.GestureRecognizers.Add(tapProfile);
+			hBar.hBackMenu.GestureRecognizers.Add(tapBack);
 
 			ContentLayout.Children.Add(grid);
 		}
@@ -380,11 +380,11 @@ namespace IxroMex.ELRANIX
 			param.input = new Dictionary<string, object>();
             try
             {
-                var getViewProfilePic = gtr.sendRequest(param);
+                var profileResponse = gtr.sendRequest(param);
 
                 // The response must hold "results" with an "object" inside it. A missing key
                 // throws, and the catch below turns that into an alert.
-                var jsonObjectResp = JsonConvert.DeserializeObject<Dictionary<string, object>>(getViewProfilePic["results"].ToString());
+                var jsonObjectResp = JsonConvert.DeserializeObject<Dictionary<string, object>>(profileResponse["results"].ToString());
 				var profileResult = jsonObjectResp["object"];
 
                 CProfile cProfile = JsonConvert.DeserializeObject<CProfile>(profileResult.ToString());
