@@ -136,7 +136,7 @@ namespace IxroMex.ELRANIX
             if (Device.RuntimePlatform == Device.iOS)
                 foot.Padding = new Thickness(0, 0, 0, 30);
 
-            Grid StackLayoutStructure = new Grid
+            Grid mainGrid = new Grid
             {
                 ColumnSpacing = 0,
                 RowSpacing = 0,
@@ -146,29 +146,29 @@ namespace IxroMex.ELRANIX
             // iOS gets an extra top-bar row, so every child below sits one row lower than on other
             // platforms.
             if (Device.RuntimePlatform == Device.iOS)
-                StackLayoutStructure.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.TopBarHeight, GridUnitType.Absolute) });
+                mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.TopBarHeight, GridUnitType.Absolute) });
 
-            StackLayoutStructure.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.headerfooterBarHeight, GridUnitType.Absolute) });
-            StackLayoutStructure.RowDefinitions.Add(new RowDefinition { Height = new GridLength(0.5, GridUnitType.Star) });
-            StackLayoutStructure.RowDefinitions.Add(new RowDefinition { Height = new GridLength(5.3, GridUnitType.Star) });
+            mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.headerfooterBarHeight, GridUnitType.Absolute) });
+            mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(0.5, GridUnitType.Star) });
+            mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(5.3, GridUnitType.Star) });
 
             if (Device.RuntimePlatform == Device.iOS)
-            StackLayoutStructure.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.FooterHeight, GridUnitType.Absolute) });
+            mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.FooterHeight, GridUnitType.Absolute) });
             else
-            StackLayoutStructure.RowDefinitions.Add(new RowDefinition { Height = new GridLength(40, GridUnitType.Absolute) });
+            mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(40, GridUnitType.Absolute) });
 
             if (Device.RuntimePlatform == Device.iOS)
             {
-                StackLayoutStructure.Children.Add(new TopBarStack(), 0, 0);
-                StackLayoutStructure.Children.Add(head, 0, 1);
-                StackLayoutStructure.Children.Add(scbody, 0, 3);
-                StackLayoutStructure.Children.Add(foot, 0, 4);
+                mainGrid.Children.Add(new TopBarStack(), 0, 0);
+                mainGrid.Children.Add(head, 0, 1);
+                mainGrid.Children.Add(scbody, 0, 3);
+                mainGrid.Children.Add(foot, 0, 4);
             }
             else
             {
-                StackLayoutStructure.Children.Add(head, 0, 0);
-                StackLayoutStructure.Children.Add(scbody, 0, 2);
-                StackLayoutStructure.Children.Add(foot, 0, 3);
+                mainGrid.Children.Add(head, 0, 0);
+                mainGrid.Children.Add(scbody, 0, 2);
+                mainGrid.Children.Add(foot, 0, 3);
             }
             #endregion
 
@@ -197,7 +197,7 @@ namespace IxroMex.ELRANIX
             head.hBackMenu.GestureRecognizers.Add(backMenupTap);
             #endregion
 
-            ContentLayout.Children.Add(StackLayoutStructure);
+            ContentLayout.Children.Add(mainGrid);
         }
         protected override async void OnAppearing()
         {
@@ -272,16 +272,15 @@ namespace IxroMex.ELRANIX
                 p.address = p.address1 + p.address2 + p.address3;
                 #endregion
 
-                var Profile = new Profile(p);
+                var profilePage = new Profile(p);
 
-                await Navigation.PushAsync(Profile);
+                await Navigation.PushAsync(profilePage);
             }
             catch (Exception ex)
             {
-                Exception originalException = ex;
                 string errmsg = "";
                 // errmsg is filled through the ref parameter and shown with a retry prompt.
-                originalException.GetOriginalException(ref errmsg);
+                ex.GetOriginalException(ref errmsg);
 
                 await DisplayAlert("Error!", errmsg + Environment.NewLine + "Please try again!", "OK");
                 return;
@@ -309,11 +308,11 @@ namespace IxroMex.ELRANIX
                     db.Delete(tk);
 
                 //Profile Deletion
-                SQLite.SQLiteConnection db4 = DependencyService.Get<SQLiteInterface>().GetConnection();
-                db4.CreateTable<UserProfile>();
-                UserProfile itm3 = db4.Table<UserProfile>().FirstOrDefault();
-                if (itm3 != null)
-                    db4.Delete(itm3);
+                SQLite.SQLiteConnection profileDb = DependencyService.Get<SQLiteInterface>().GetConnection();
+                profileDb.CreateTable<UserProfile>();
+                UserProfile profile = profileDb.Table<UserProfile>().FirstOrDefault();
+                if (profile != null)
+                    profileDb.Delete(profile);
 
                 // These locals shadow the fields, so the profile request's shared Parameter is
                 // left untouched.
@@ -367,9 +366,8 @@ namespace IxroMex.ELRANIX
                 }
                 catch (Exception ex)
                 {
-                    Exception originalException = ex;
                     string errmsg = "";
-                    originalException.GetOriginalException(ref errmsg);
+                    ex.GetOriginalException(ref errmsg);
 
                     await DisplayAlert("Error!", errmsg + Environment.NewLine + "Please try again!", "OK");
                     return;
