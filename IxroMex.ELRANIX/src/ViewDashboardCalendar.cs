@@ -38,8 +38,7 @@ namespace IxroMex.ELRANIX
             gtr = new GETWebRequest();
             param = new Parameter();
             // zyear is captured once, at construction time, from the device clock.
-            DateTime dtTimeDay = DateTime.Now;
-            zyear = dtTimeDay.Year;
+            zyear = DateTime.Now.Year;
 
             Title = main.pageTitle;
             if (Device.RuntimePlatform == "iOS")
@@ -152,7 +151,7 @@ namespace IxroMex.ELRANIX
                 BackgroundColor = main.publicHolidayClr,
                 Color = main.publicHolidayClr
             };
-            var ApprovedLeaveDescription = new Label
+            var PendingLeaveDescription = new Label
             {
                 Margin = new Thickness(10, 0, 0, 0),
                 FontSize = 15,
@@ -160,7 +159,7 @@ namespace IxroMex.ELRANIX
                 HorizontalOptions = LayoutOptions.Start,
                 TextColor = Color.Black
             };
-            var PendingLeaveDescription = new Label
+            var ApprovedLeaveDescription = new Label
             {
                 Margin = new Thickness(10, 0, 0, 0),
                 FontSize = 15,
@@ -192,17 +191,17 @@ namespace IxroMex.ELRANIX
                 HorizontalOptions = LayoutOptions.Start,
                 TextColor = Color.Black
             };
-            ApprovedLeaveDescription.Text = "PL - Pending Leave";
-            PendingLeaveDescription.Text = "AL - Approved Leave";
+            PendingLeaveDescription.Text = "PL - Pending Leave";
+            ApprovedLeaveDescription.Text = "AL - Approved Leave";
             PendingTrainingDescription.Text = "PT - Pending Training";
             ApprovedTrainingDescription.Text = "AT - Approved Training";
             PublicHolidayDescription.Text = "PH - Public Holiday";
             // The legend grid has columns weighted 1 : 3 : 0.3 : 1 : 3, i.e. swatch, text, gap,
             // swatch, text. Row 0 holds the two leave entries and row 1 the public holiday entry.
             legendLayout.Children.Add(PendingLeave, 0, 0);
-            legendLayout.Children.Add(ApprovedLeaveDescription, 1, 0);
+            legendLayout.Children.Add(PendingLeaveDescription, 1, 0);
             legendLayout.Children.Add(ApprovedLeave, 3, 0);
-            legendLayout.Children.Add(PendingLeaveDescription, 4, 0);
+            legendLayout.Children.Add(ApprovedLeaveDescription, 4, 0);
             legendLayout.Children.Add(PublicHoliday, 0, 1);
             legendLayout.Children.Add(PublicHolidayDescription, 1, 1);
 
@@ -322,14 +321,14 @@ namespace IxroMex.ELRANIX
             SpeedAnimatePanel = 200;
             LeftPanel.Content = sidebar;
 
-            TapGestureRecognizer suspended = new TapGestureRecognizer();
-            suspended.Tapped += async (s, e) =>
+            TapGestureRecognizer backTap = new TapGestureRecognizer();
+            backTap.Tapped += async (s, e) =>
             {
                 LeftPanel.Opacity = 0.0;
                 // Popping returns to the previous page in the navigation stack.
                 await Navigation.PopAsync();
             };
-            header.hBackMenu.GestureRecognizers.Add(suspended);
+            header.hBackMenu.GestureRecognizers.Add(backTap);
 
             ContentLayout.Children.Add(grid);
         }
@@ -438,15 +437,15 @@ namespace IxroMex.ELRANIX
             listView.ItemTemplate = new DataTemplate(() =>
             {
                 var viewCell = new ViewCell();
-                var grid = new Label { FontSize = 13, };
+                var subjectLabel = new Label { FontSize = 13, };
                 if (Device.RuntimePlatform == "Android")
                 {
-                    grid.TextColor = Color.Black;
+                    subjectLabel.TextColor = Color.Black;
                 }
-                grid.SetBinding(Label.TextProperty, "Subject");
-                grid.Margin = new Thickness(20, 0, 20, 0);
-                grid.VerticalTextAlignment = TextAlignment.Center;
-                viewCell.View = grid;
+                subjectLabel.SetBinding(Label.TextProperty, "Subject");
+                subjectLabel.Margin = new Thickness(20, 0, 20, 0);
+                subjectLabel.VerticalTextAlignment = TextAlignment.Center;
+                viewCell.View = subjectLabel;
                 return viewCell;
             });
             args.View = listView;
