@@ -403,7 +403,7 @@ namespace IxroMex.ELRANIX
 
             tertEduSelected = tertEducationPicker.Items[tertEducationPicker.SelectedIndex].ToString();
 
-            AdvancedFrame nok1MaritalStatus = new AdvancedFrame
+            AdvancedFrame tertEducationFrame = new AdvancedFrame
             {
                 OutlineColor = main.outlineColor,
                 BackgroundColor = main.textBoxColor,
@@ -451,7 +451,7 @@ namespace IxroMex.ELRANIX
 
             streamContentList = new List<StreamContent>();
 
-            Label lbl_lbl = new Label
+            media1 = new Label
             {
                 Text = "No file chosen",
                 TextColor = main.outlineColor,
@@ -461,8 +461,6 @@ namespace IxroMex.ELRANIX
                 BackgroundColor = Color.Transparent,
                 Margin = new Thickness(20, 10, 20, 10)
             };
-
-            media1 = lbl_lbl;
 
             Image addStaffImage = new Image
             {
@@ -964,7 +962,7 @@ namespace IxroMex.ELRANIX
 
                             tertEduSelected = tertEducationPicker.Items[tertEducationPicker.SelectedIndex].ToString();
 
-                            AdvancedFrame nok1MaritalStatus = new AdvancedFrame
+                            AdvancedFrame tertEducationFrame = new AdvancedFrame
                             {
                                 OutlineColor = main.outlineColor,
                                 BackgroundColor = main.textBoxColor,
@@ -1012,7 +1010,7 @@ namespace IxroMex.ELRANIX
 
 
                             tertEducationStack.Children.Add(tertEducationLbl);
-                            tertEducationStack.Children.Add(nok1MaritalStatus);
+                            tertEducationStack.Children.Add(tertEducationFrame);
                             tertEducationStack.Children.Add(taxEff);
                             tertEducationStack.Children.Add(nokTertEdu);
                         }
@@ -1267,11 +1265,11 @@ namespace IxroMex.ELRANIX
                         }
                     }
 
-                    string monthlyMarriedStatus = maritalStatus.Items[maritalStatus.SelectedIndex];
+                    string maritalStatusText = maritalStatus.Items[maritalStatus.SelectedIndex];
                     string marriedStatusCode = "";
                     foreach (var item in maritalStatusLst)
                     {
-                        if (item.description == monthlyMarriedStatus)
+                        if (item.description == maritalStatusText)
                         {
                             marriedStatusCode = item.marriedcode;
                         }
@@ -1330,7 +1328,7 @@ namespace IxroMex.ELRANIX
 
                         string wfidnum = "";
                         string msg = "";
-                        string line_number = "";
+                        string replyCode = "";
                         // Success is judged on the outer response status, and the fields are read
                         // from the inner payload.
                         foreach (var k in dict)
@@ -1349,7 +1347,7 @@ namespace IxroMex.ELRANIX
 
                                     if (j.Key.ToString() == "reply")
                                     {
-                                        line_number = JsonConvert.DeserializeObject<string>(j.Value.ToString()).ToString();
+                                        replyCode = JsonConvert.DeserializeObject<string>(j.Value.ToString()).ToString();
                                     }
 
                                     if (j.Key.ToString() == "errormsg")
@@ -1361,12 +1359,11 @@ namespace IxroMex.ELRANIX
                                 // A reply of -1 or lower means the record was not created. In that
                                 // case no attachment is sent and the final else shows msg. A reply
                                 // that is missing or not a number throws into the outer catch.
-                                if (Int32.Parse(line_number) > -1)
+                                if (Int32.Parse(replyCode) > -1)
                                 {
-                                    string baseUrl = "----";
                                     // The multipart boundary is "----" followed by the current
                                     // ticks in hex, so it changes on every submit.
-                                    string boundary = baseUrl + DateTime.Now.Ticks.ToString("x");
+                                    string boundary = "----" + DateTime.Now.Ticks.ToString("x");
 
                                     if (streamContentList != null && streamContentList.Count > 0)
                                     {
@@ -1382,7 +1379,7 @@ namespace IxroMex.ELRANIX
                                             if (multipartContent != null)
                                             {
                                                 //Send request to server
-                                                GETMultipartWebRequest rswar = new GETMultipartWebRequest();
+                                                GETMultipartWebRequest multipartRequest = new GETMultipartWebRequest();
                                                 string s = "personnel.submit_nok_attachment";
                                                 string timeAction = DateTime.Now.ToString();
 
@@ -1431,7 +1428,7 @@ namespace IxroMex.ELRANIX
                                                 multipartContent.Add(httpContentWfid, "wfid");
                                                 try
                                                 {
-                                                    var resultSubmitAttachmentMultiPart = rswar.sendRequest(multipartContent);
+                                                    var resultSubmitAttachmentMultiPart = multipartRequest.sendRequest(multipartContent);
 
                                                     foreach (var ka in resultSubmitAttachmentMultiPart)
                                                     {
@@ -1509,7 +1506,7 @@ namespace IxroMex.ELRANIX
                         {
                             // A negative reply shows the errormsg from the payload. Any other
                             // failure shows error_msg from the payload instead.
-                            if (Int32.Parse(line_number) < 0)
+                            if (Int32.Parse(replyCode) < 0)
                             {
                                 await DisplayAlert("Remark", msg, "OK");
                             }
