@@ -175,7 +175,7 @@ namespace IxroMex.ELRANIX
                 BackgroundColor = Color.Transparent,
                 Margin = new Thickness(10, 5, 10, 5),
             };
-            AdvancedFrame frmCommenrEntryField = new AdvancedFrame
+            AdvancedFrame frmCommentEntryField = new AdvancedFrame
             {
                 OutlineColor = main.outlineColor,
                 Corners = RoundedCorners.all,
@@ -240,7 +240,7 @@ namespace IxroMex.ELRANIX
                 Children =
                 {
                     nameGrid,
-                    frmCommenrEntryField
+                    frmCommentEntryField
 
                 }
             };
@@ -310,15 +310,15 @@ namespace IxroMex.ELRANIX
             SpeedAnimatePanel = 200;
             LeftPanel.Content = sideBar;
 
-            TapGestureRecognizer tapMyInfoGestureRecognizer = new TapGestureRecognizer();
-            tapMyInfoGestureRecognizer.Tapped += async (s, e) => {
+            TapGestureRecognizer backTap = new TapGestureRecognizer();
+            backTap.Tapped += async (s, e) => {
 
                 // Hides the side panel before popping, so it does not stay visible during the
                 // transition.
                 LeftPanel.Opacity = 0;
                 await Navigation.PopAsync();
             };
-            header.hBackMenu.GestureRecognizers.Add(tapMyInfoGestureRecognizer);
+            header.hBackMenu.GestureRecognizers.Add(backTap);
 
             ContentLayout.Children.Add(grid);
         }
@@ -442,7 +442,6 @@ namespace IxroMex.ELRANIX
         /// </summary>
         private async void sendLeaveRequest(string approveOrReject)
         {
-            string beApprove = approveOrReject;
             Dictionary<string, object> dictResult = new Dictionary<string, object>();
             string comments = commentsEditor.Text;
             // An untouched Editor can return null text, so null comments are sent as an empty
@@ -466,7 +465,7 @@ namespace IxroMex.ELRANIX
             string messageSuccess = "";
             // Only "approve" and "reject" are passed in. Any argument that does not contain
             // "approve" is therefore sent as a rejection.
-            if (beApprove.Contains("approve"))
+            if (approveOrReject.Contains("approve"))
             {
                 param.action_name = "leave.approve_leave";
                 messageSuccess = "Leave successfully approved!";
