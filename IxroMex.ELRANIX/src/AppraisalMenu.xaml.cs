@@ -154,11 +154,11 @@ namespace IxroMex.ELRANIX
                     // history page still opens.
                     List<CAppraisal> myHistory = new List<CAppraisal>();
                     var dictList = JsonConvert.DeserializeObject<Dictionary<string, Object>>(rlist.ToString());
-                    foreach (KeyValuePair<string, Object> pairity2 in dictList)
+                    foreach (KeyValuePair<string, Object> pair in dictList)
                     {
-                        if (pairity2.Key == "historylist")
+                        if (pair.Key == "historylist")
                         {
-                            myHistory = JsonConvert.DeserializeObject<List<CAppraisal>>(pairity2.Value.ToString());
+                            myHistory = JsonConvert.DeserializeObject<List<CAppraisal>>(pair.Value.ToString());
                         }
 
                     }
@@ -219,16 +219,16 @@ namespace IxroMex.ELRANIX
                 else
                 {
                     var dictList = JsonConvert.DeserializeObject<Dictionary<string, Object>>(rlist.ToString());
-                    List<CAppraisal> leaveListHistory = new List<CAppraisal>();
-                    foreach (KeyValuePair<string, Object> pairity2 in dictList)
+                    List<CAppraisal> subordinateHistory = new List<CAppraisal>();
+                    foreach (KeyValuePair<string, Object> pair in dictList)
                     {
-                        if (pairity2.Key == "historylist")
+                        if (pair.Key == "historylist")
                         {
-                            leaveListHistory = JsonConvert.DeserializeObject<List<CAppraisal>>(pairity2.Value.ToString());
+                            subordinateHistory = JsonConvert.DeserializeObject<List<CAppraisal>>(pair.Value.ToString());
                         }
 
                     }
-                    SubAppraisalHistoryMain newPage_1 = new SubAppraisalHistoryMain(leaveListHistory);
+                    SubAppraisalHistoryMain newPage_1 = new SubAppraisalHistoryMain(subordinateHistory);
                     await Navigation.PushAsync(newPage_1);
                 }
             }

@@ -244,7 +244,7 @@ namespace IxroMex.ELRANIX
             };
 
             // Starts hidden but already running, so showing it only needs IsVisible set to true.
-            ActivityIndicator imgLoading = new ActivityIndicator
+            indicator = new ActivityIndicator
             {
                 Color = main.activityIndicatorColor,
                 HeightRequest = 100,
@@ -255,8 +255,6 @@ namespace IxroMex.ELRANIX
                 BindingContext = this
             };
 
-            indicator = imgLoading;
-
             Grid rootGrid = new Grid
             {
                 ColumnSpacing = 0,
@@ -266,7 +264,7 @@ namespace IxroMex.ELRANIX
             rootGrid.Children.Add(mainLayout);
 
             Image bgImage = new Image {
-                Source = (string)main.contentBgImage,
+                Source = main.contentBgImage,
                 Aspect = Aspect.AspectFill
             };
 
