@@ -207,28 +207,28 @@ namespace IxroMex.ELRANIX {
             headerStack.hSideMenu.GestureRecognizers.Add(tapSideGestureRecognizer);
             headerStack.headerTitle.Text = "View Leave Status".ToUpper();
 
-            StackLayout outlook3 = new StackLayout {
+            StackLayout typeRow = new StackLayout {
                 Orientation = StackOrientation.Horizontal,
                 Children = {
                     l2
                 },
             };
 
-            StackLayout outlook2 = new StackLayout {
+            StackLayout searchStack = new StackLayout {
                 VerticalOptions = LayoutOptions.StartAndExpand,
                 Children = {
-                search2, lType, outlook3, sep
+                search2, lType, typeRow, sep
             },
             };
 
-            StackLayout outlook = new StackLayout {
+            StackLayout resultsStack = new StackLayout {
                 VerticalOptions = LayoutOptions.StartAndExpand,
             };
-            layout = outlook;
+            layout = resultsStack;
 
-            ScrollView outlook1 = new ScrollView {
+            ScrollView resultsScroll = new ScrollView {
                 Padding = new Thickness(0, 10, 0, 0),
-                Content = outlook
+                Content = resultsStack
             };
 
             FooterStack footerStack = new FooterStack();
@@ -257,14 +257,14 @@ namespace IxroMex.ELRANIX {
                 // than on other platforms.
                 sg.Children.Add(new TopBarStack(), 0, 0);
                 sg.Children.Add(headerStack, 0, 1);
-                sg.Children.Add(outlook2, 0, 2);
-                sg.Children.Add(outlook1, 0, 3);
+                sg.Children.Add(searchStack, 0, 2);
+                sg.Children.Add(resultsScroll, 0, 3);
                 sg.Children.Add(submitStack, 0, 4);
                 sg.Children.Add(footerStack, 0, 5);
             } else {
                 sg.Children.Add(headerStack, 0, 0);
-                sg.Children.Add(outlook2, 0, 1);
-                sg.Children.Add(outlook1, 0, 2);
+                sg.Children.Add(searchStack, 0, 1);
+                sg.Children.Add(resultsScroll, 0, 2);
                 sg.Children.Add(submitStack, 0, 3);
                 sg.Children.Add(footerStack, 0, 4);
             }
@@ -439,9 +439,9 @@ namespace IxroMex.ELRANIX {
                     l.Add("leavetype", "");
                 }
                 else {
-                    foreach (CLeave cleave in cleave) {
-                        if (cleave.mobiledescription.ToString() == ltype) {
-                            l.Add("leavetype", cleave.leavetypecode);
+                    foreach (CLeave leave in cleave) {
+                        if (leave.mobiledescription.ToString() == ltype) {
+                            l.Add("leavetype", leave.leavetypecode);
                         }
                     }
                 }
@@ -457,7 +457,7 @@ namespace IxroMex.ELRANIX {
                 if (statusPicker.SelectedIndex != -1) {
                     // The status picker text is looked up in statusType, so picker items must stay
                     // equal to its keys.
-                    astatus = (int)statusType[statusPicker.Items[statusPicker.SelectedIndex].ToString()];
+                    astatus = statusType[statusPicker.Items[statusPicker.SelectedIndex].ToString()];
                 }
                 l.Add("status", astatus.ToString());
 
