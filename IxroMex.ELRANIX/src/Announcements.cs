@@ -145,12 +145,12 @@ namespace IxroMex.ELRANIX
                 Content = stack1
             };
 
-            var scroll1 = new StackLayout
+            var pageStack = new StackLayout
             {
                 Children = {stack,scroll0}
             };
 
-            Content = scroll1;
+            Content = pageStack;
         }
     }
 }
