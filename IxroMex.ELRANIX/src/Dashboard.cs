@@ -37,12 +37,12 @@ namespace IxroMex.ELRANIX
 			Image imgIcon  = new Image { Source = ImageSource.FromFile("dashboardlogoicon.png"), Aspect = Aspect.AspectFit };
 			Image titleIcon  = new Image { Source = ImageSource.FromFile("timemgmtmenutitle4.png"), Aspect = Aspect.AspectFit };
              
-			string setDasboardTitle = "Manpower Headcount";
+			string dashboardTitle = "Manpower Headcount";
 
 			Label lblTitle = new Label()
 			{    
 				FontSize = 22,            
-				Text = setDasboardTitle,
+				Text = dashboardTitle,
 				TextColor = Color.Black,
 				HeightRequest = 40,
 				HorizontalTextAlignment = TextAlignment.Start,
@@ -97,15 +97,15 @@ namespace IxroMex.ELRANIX
 
 			chart.PrimaryAxis = CategoryObj;
 
-			NumericalAxis NumaricalObj;
-			NumaricalObj = new NumericalAxis()
+			NumericalAxis numericalAxis;
+			numericalAxis = new NumericalAxis()
 			{
 				Title = new ChartAxisTitle()
 				{
 					Text = "Counts"
 				}
 			};
-			chart.SecondaryAxis = NumaricalObj;
+			chart.SecondaryAxis = numericalAxis;
 
 			List<Color> colorList = new List<Color> 
 			{
@@ -171,11 +171,11 @@ namespace IxroMex.ELRANIX
 
 			chart2.PrimaryAxis = CategoryObj;
 
-			NumaricalObj.Title = new ChartAxisTitle()
+			numericalAxis.Title = new ChartAxisTitle()
 			{
 				Text = "Counts"
 			};
-			chart2.SecondaryAxis = NumaricalObj;
+			chart2.SecondaryAxis = numericalAxis;
 
 			DataModel viewModel1 = new DataModel(c);
 			chart2.Series.Add(new ColumnSeries()
@@ -220,11 +220,11 @@ namespace IxroMex.ELRANIX
 
 			chart3.PrimaryAxis = CategoryObj;
 
-			NumaricalObj.Title = new ChartAxisTitle()
+			numericalAxis.Title = new ChartAxisTitle()
 			{
 				Text = "Counts"
 			};
-			chart3.SecondaryAxis = NumaricalObj;
+			chart3.SecondaryAxis = numericalAxis;
 
 			DataModel viewModel12 = new DataModel(c);
 			chart3.Series.Add(new ColumnSeries()
