@@ -363,13 +363,12 @@ namespace IxroMex.ELRANIX
 				// device language.
 				for (int j =1;j<=12;j++) {
 					// GetMonthName takes months 1 to 12 while the array index starts at 0, so j-1
-					// is the index. Each item must hold at least 12 values, and each value must
-					// parse as a number in the current culture.
-					prevYear.Add(new ChartDataPoint(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(j).ToString(),  double.Parse(item.prev_year[j-1].ToString())));
+					// is the index. Each item must hold at least 12 values.
+					prevYear.Add(new ChartDataPoint(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(j).ToString(),  item.prev_year[j-1]));
 				}
 
 				for (int j =1;j<=12;j++) {
-					currYear.Add(new ChartDataPoint(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(j).ToString(),  double.Parse(item.curr_year[j-1].ToString())));
+					currYear.Add(new ChartDataPoint(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(j).ToString(),  item.curr_year[j-1]));
 				}
 
 			}
