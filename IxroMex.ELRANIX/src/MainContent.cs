@@ -11,7 +11,7 @@ namespace IxroMex.ELRANIX
         public MainContent()
         {
 
-            var positionGrid = new StackLayout
+            var headerBar = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 BackgroundColor = main.headerBarColor,
@@ -73,13 +73,13 @@ namespace IxroMex.ELRANIX
             {
                 // Row 0 here is the TopBarHeight strip added above.
                 this.Children.Add(TopStack, 0, 0);
-                this.Children.Add(positionGrid, 0, 1);
+                this.Children.Add(headerBar, 0, 1);
                 this.Children.Add(bottomcontentStack, 0, 2);
                 this.Children.Add(bottomBar, 0, 3);
             }
             else
             {
-                this.Children.Add(positionGrid, 0, 0);
+                this.Children.Add(headerBar, 0, 0);
                 this.Children.Add(bottomcontentStack, 0, 1);
                 this.Children.Add(bottomBar, 0, 2);
             }
