@@ -335,32 +335,31 @@ namespace IxroMex.ELRANIX
             try
             {
                 Dictionary<string, object> result = gtr.sendRequest(param);
-                object t = "";
+                object response = "";
                 // A reply carries either "results" or "error_msg". If neither key is present, the
                 // indexer throws and the catch below leaves the list empty.
-                if (result.TryGetValue("results", out t))
+                if (result.TryGetValue("results", out response))
                 {
-                    t = result["results"];
+                    response = result["results"];
                 }
                 else
                 {
-                    t = result["error_msg"];
+                    response = result["error_msg"];
                 }
 
-              HRHelper.printMsg(t.ToString());
+              HRHelper.printMsg(response.ToString());
 
                 // this is our list of values
                 List<CAnnouncements> cMaster = new List<CAnnouncements>();
                 // this is our dictionary
-                result = JsonConvert.DeserializeObject<Dictionary<string, Object>>(t.ToString());
+                result = JsonConvert.DeserializeObject<Dictionary<string, Object>>(response.ToString());
                 // Each top-level value is parsed on its own as one announcement. The keys are
                 // ignored, and the display order follows the order of the members in the reply.
                 foreach (KeyValuePair<string, Object> aresult in result)
                 {
-                    CAnnouncements cStaff = new CAnnouncements();
-                    String key = aresult.Key;
-                    cStaff = JsonConvert.DeserializeObject<CAnnouncements>(aresult.Value.ToString());
-                    cMaster.Add(cStaff);
+                    CAnnouncements announcement = new CAnnouncements();
+                    announcement = JsonConvert.DeserializeObject<CAnnouncements>(aresult.Value.ToString());
+                    cMaster.Add(announcement);
                 }
                 int ZCountValue = cMaster.Count;
                 HRHelper.printMsg(ZCountValue.ToString());
@@ -396,7 +395,7 @@ namespace IxroMex.ELRANIX
                         String zannouncementstartdate = "Start Date: " + announcements.ann_startdate;
                         String Zannouncementvaliduntil = "Date Valid: " + announcements.ann_validdate;
 
-                        LabelAnnouncementsWId sz = new LabelAnnouncementsWId
+                        LabelAnnouncementsWId announcementLabel = new LabelAnnouncementsWId
                         {
                             Text = Zannouncementtitle + Environment.NewLine + Zannouncementcategory,
                             ann_no = announcements.ann_no,
@@ -415,7 +414,7 @@ namespace IxroMex.ELRANIX
                         };
 
 
-                        StackLayout ladp4 = new StackLayout
+                        StackLayout labelStack = new StackLayout
                         {
                             Margin = new Thickness(0),
                             Padding = 0,
@@ -424,7 +423,7 @@ namespace IxroMex.ELRANIX
                             VerticalOptions = LayoutOptions.Center,
                             Children =
                                     {
-                                       sz
+                                       announcementLabel
                                     }
                         };
 
@@ -444,7 +443,7 @@ namespace IxroMex.ELRANIX
                             Text = "View".ToUpper(),
                             FontSize = 12,
                             BorderRadius = 15,
-                            HeightRequest = sz.HeightRequest,
+                            HeightRequest = announcementLabel.HeightRequest,
                             WidthRequest = 100,
                             BackgroundColor = Color.Transparent,
                             BorderColor = Color.Transparent,
@@ -455,14 +454,14 @@ namespace IxroMex.ELRANIX
 
                         b.Clicked += Button_Clicked;
 
-                        zGrid.Children.Add(ladp4, 0, 0);
+                        zGrid.Children.Add(labelStack, 0, 0);
                         zGrid.Children.Add(b, 1, 0);
 
                         // An ann_hasread value of zero means unread, so both the text and its
                         // button are shown in bold. Any other value is shown in normal weight.
-                        if (sz.ann_hasread == 0)
+                        if (announcementLabel.ann_hasread == 0)
                         {
-                            sz.FontAttributes = FontAttributes.Bold;
+                            announcementLabel.FontAttributes = FontAttributes.Bold;
                             b.FontAttributes = FontAttributes.Bold;
                         }
 
@@ -471,7 +470,7 @@ namespace IxroMex.ELRANIX
 
                         row++;
                         btnList.Add(b);
-                        lblList.Add(sz);
+                        lblList.Add(announcementLabel);
 
                     }
                 }
