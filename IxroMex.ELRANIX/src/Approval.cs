@@ -582,13 +582,13 @@ namespace IxroMex.ELRANIX
             LabelWId sLabel = new LabelWId();
             CLeave selectedLeave = new CLeave();
 
-            foreach (ButtonWId gridWId in btnList)
+            foreach (ButtonWId buttonWId in btnList)
             {
-                if (gridWId.id.ToString().Equals(gsender.id.ToString()))
+                if (buttonWId.id.ToString().Equals(gsender.id.ToString()))
                 {
                     foreach (LabelWId labelWId in lblList)
                     {
-                        if (labelWId.id.ToString().Equals(gridWId.id.ToString()))
+                        if (labelWId.id.ToString().Equals(buttonWId.id.ToString()))
                         {
                             date = labelWId.leaveDate;
                             type = labelWId.leaveType;
@@ -669,23 +669,23 @@ namespace IxroMex.ELRANIX
 
                 HRHelper.printMsg(response.ToString());
 
-                List<CLeave> cate = new List<CLeave>();
+                List<CLeave> applications = new List<CLeave>();
                 result = JsonConvert.DeserializeObject<Dictionary<string, object>>(response.ToString());
 
                 foreach (KeyValuePair<string, object> kvp in result)
                 {
                     if (kvp.Key.ToString() == "leave_application")
                     {
-                        cate = new List<CLeave>();
-                        cate = JsonConvert.DeserializeObject<List<CLeave>>(kvp.Value.ToString());
+                        applications = new List<CLeave>();
+                        applications = JsonConvert.DeserializeObject<List<CLeave>>(kvp.Value.ToString());
                     }
                 }
 
                 // c was cleared above, so an empty or missing leave_application list leaves the
                 // page with no rows rather than the previous ones.
-                if (cate.Count > 0)
+                if (applications.Count > 0)
                 {
-                    c = cate;
+                    c = applications;
                 }
             }
             catch (Exception ex)
@@ -702,9 +702,7 @@ namespace IxroMex.ELRANIX
 
             try
             {
-                // Inside this loop c names the current application. The page's list is the source
-                // only in the foreach header.
-                foreach (CLeave c in c)
+                foreach (CLeave application in c)
                 {
                     var indiGrid = new Grid
                     {
@@ -731,20 +729,20 @@ namespace IxroMex.ELRANIX
                     gdInner.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
                     // The fifth row exists only when there is a reason, and the reason labels are
                     // placed in row 4 under the same condition. Both checks must stay identical.
-                    if (c.reason != null && c.reason != "")
+                    if (application.reason != null && application.reason != "")
                         gdInner.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
 
                     string detail = "";
                     // A null staffname throws here and, like any other error in this loop, stops
                     // building the remaining rows.
-                    string staffname = c.staffname.ToString();
+                    string staffname = application.staffname.ToString();
                     string endDate = "";
                     string startDate = "";
                     string halfDayType = "";
                     // Keys are matched by substring, so any key containing "start", "end" or
                     // "halfdaytype" counts. If several keys match the same word, the last one
                     // enumerated wins.
-                    foreach (KeyValuePair<string, string> kvp in c.leave)
+                    foreach (KeyValuePair<string, string> kvp in application.leave)
                     {
                         if (kvp.Key.ToString().Contains("start"))
                         {
@@ -771,17 +769,17 @@ namespace IxroMex.ELRANIX
                     {
                         date = startDate;
                     }
-                    string type = c.leavetype;
+                    string type = application.leavetype;
                     string duration = "";
                     // For example, duration 1.5 with halfDayType "H" shows "1.5 days (H)", and
                     // with no half-day type it shows "1.5 days".
                     if (halfDayType != "")
                     {
-                        duration = c.duration + " days (" + halfDayType + ")";
+                        duration = application.duration + " days (" + halfDayType + ")";
                     }
                     else
                     {
-                        duration = c.duration + " days";
+                        duration = application.duration + " days";
                     }
                     detail = staffname + Environment.NewLine + date + Environment.NewLine + type + Environment.NewLine + duration;
 
@@ -924,9 +922,9 @@ namespace IxroMex.ELRANIX
                         VerticalOptions = LayoutOptions.Center,
                     };
 
-                    var reasLebel = new Label
+                    var reasonValueLabel = new Label
                     {
-                        Text = c.reason,
+                        Text = application.reason,
                         FontSize = 12,
                         TextColor = Color.Black,
                         Margin = new Thickness(0, 0, 10, 0),
@@ -946,14 +944,14 @@ namespace IxroMex.ELRANIX
                     gdInner.Children.Add(rsLabel3, 1, 3);
                     gdInner.Children.Add(durLabel, 2, 3);
 
-                    if (c.reason != null && c.reason != "")
+                    if (application.reason != null && application.reason != "")
                     {
                         gdInner.Children.Add(reasonLabel, 0, 4);
                         gdInner.Children.Add(rsLabel4, 1, 4);
-                        gdInner.Children.Add(reasLebel, 2, 4);
+                        gdInner.Children.Add(reasonValueLabel, 2, 4);
                     }
 
-                    // Row index shared by gdInner, the hidden label b and the button but.
+                    // Row index shared by gdInner, hiddenLabel and the button but.
                     // Grid_Clicked and Button_Clicked find the label by this id, so the three
                     // lists must be appended in the same pass, as at the end of this loop.
                     gdInner.id = row;
@@ -968,11 +966,11 @@ namespace IxroMex.ELRANIX
                     // Never added to any layout. It only carries the staff number, date text, type
                     // and duration, so that a tap can find the application and hand these to the
                     // details page.
-                    var b = new LabelWId
+                    var hiddenLabel = new LabelWId
                     {
                         Text = detail,
-                        staffno = c.staffno,
-                        staffname = c.staffname,
+                        staffno = application.staffno,
+                        staffname = application.staffname,
                         leaveDate = date,
                         leaveType = type,
                         FontSize = 12,
@@ -987,7 +985,7 @@ namespace IxroMex.ELRANIX
                     var bxV = new BoxView
                     {
                         HeightRequest = 1,
-                        WidthRequest = b.WidthRequest,
+                        WidthRequest = hiddenLabel.WidthRequest,
                         Color = main.separatorColor
                     };
 
@@ -1001,9 +999,9 @@ namespace IxroMex.ELRANIX
                     };
                     but.Clicked += Button_Clicked;
 
-                    var z = new Checkbox
+                    var rowCheckbox = new Checkbox
                     {
-                        id = Convert.ToInt32(c.leaveno),
+                        id = Convert.ToInt32(application.leaveno),
                         VerticalOptions = LayoutOptions.Center,
                         HorizontalOptions = LayoutOptions.Center,
                         WidthRequest = 25,
@@ -1011,8 +1009,8 @@ namespace IxroMex.ELRANIX
                         Checked = false,
                         Margin = new Thickness(0, 0, 0, 0)
                     };
-                    z.CheckedChanged += Checkbox_OnCheckChanged;
-                    z.SetBinding(XLabs.Forms.Controls.CheckBox.CheckedProperty, new Binding("id", BindingMode.TwoWay));
+                    rowCheckbox.CheckedChanged += Checkbox_OnCheckChanged;
+                    rowCheckbox.SetBinding(XLabs.Forms.Controls.CheckBox.CheckedProperty, new Binding("id", BindingMode.TwoWay));
 
                     ButtonWId but1 = new ButtonWId
                     {
@@ -1044,7 +1042,7 @@ namespace IxroMex.ELRANIX
                         BorderWidth = 1,
                         TextColor = main.redColor,
                         Margin = new Thickness(0, 0, 5, 0),
-                        id = Convert.ToInt32(c.leaveno),
+                        id = Convert.ToInt32(application.leaveno),
                     };
                     but2.Clicked += RejectButton_Clicked;
 
@@ -1056,7 +1054,7 @@ namespace IxroMex.ELRANIX
                         VerticalOptions = LayoutOptions.Center,
                         Children =
                         {
-                            z
+                            rowCheckbox
                         }
                     };
 
@@ -1120,7 +1118,7 @@ namespace IxroMex.ELRANIX
                     // row advances only after a row is fully built and added, so each id equals
                     // that row's position in lblList, btnList and gridList.
                     row += 1;
-                    lblList.Add(b);
+                    lblList.Add(hiddenLabel);
                     btnList.Add(but);
                     gridList.Add(gdInner);
                 }
