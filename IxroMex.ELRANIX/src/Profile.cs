@@ -121,7 +121,7 @@ namespace IxroMex.ELRANIX
             profileStack.Margin = new Thickness(0, 10, 0, 10);
 
 
-            Grid stackLayout = new Grid()
+            Grid staffGrid = new Grid()
             {
                 ColumnSpacing = 0,
                 RowSpacing = 5,
@@ -131,11 +131,11 @@ namespace IxroMex.ELRANIX
             // The star widths 1.1 : 0.5 : 3 split the row into about 24% label, 11% colon and 65%
             // value (of 4.6 units). All three grids use the same ratios so their columns line up
             // down the page.
-            stackLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.1, GridUnitType.Star) });
-            stackLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.5, GridUnitType.Star) });
-            stackLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) });
-            stackLayout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
-            stackLayout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+            staffGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.1, GridUnitType.Star) });
+            staffGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.5, GridUnitType.Star) });
+            staffGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) });
+            staffGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+            staffGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
 
             //Staff No
 
@@ -163,9 +163,9 @@ namespace IxroMex.ELRANIX
 
             };
 
-            stackLayout.Children.Add(staffnoTitle, 0, 0);
-            stackLayout.Children.Add(colonLabel, 1, 0);
-            stackLayout.Children.Add(staffNoLabel, 2, 0);
+            staffGrid.Children.Add(staffnoTitle, 0, 0);
+            staffGrid.Children.Add(colonLabel, 1, 0);
+            staffGrid.Children.Add(staffNoLabel, 2, 0);
 
 
             //Name
@@ -194,9 +194,9 @@ namespace IxroMex.ELRANIX
 
             };
 
-            stackLayout.Children.Add(nameLabel, 0, 1);
-            stackLayout.Children.Add(colonLabel2, 1, 1);
-            stackLayout.Children.Add(nameLabel2, 2, 1);
+            staffGrid.Children.Add(nameLabel, 0, 1);
+            staffGrid.Children.Add(colonLabel2, 1, 1);
+            staffGrid.Children.Add(nameLabel2, 2, 1);
 
             //New Grid
             
@@ -208,24 +208,24 @@ namespace IxroMex.ELRANIX
                 HorizontalTextAlignment = TextAlignment.Center
             };
 
-            var leaveBalance = new AdvancedFrame { Padding = new Thickness(6, 6, 6, 6), BackgroundColor = main.headerBarColor, Content = contactdirectoryLabel, VerticalOptions = LayoutOptions.FillAndExpand };
+            var contactDirectoryFrame = new AdvancedFrame { Padding = new Thickness(6, 6, 6, 6), BackgroundColor = main.headerBarColor, Content = contactdirectoryLabel, VerticalOptions = LayoutOptions.FillAndExpand };
 
 
-            Grid stackLayout2 = new Grid()
+            Grid contactGrid = new Grid()
             {
                 ColumnSpacing = 0,
                 RowSpacing = 5,
                 Margin = new Thickness(10, 10, 10, 10),
             };
 
-            stackLayout2.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.1, GridUnitType.Star) });
-            stackLayout2.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.5, GridUnitType.Star) });
-            stackLayout2.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) });
+            contactGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.1, GridUnitType.Star) });
+            contactGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.5, GridUnitType.Star) });
+            contactGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) });
             // The address row gets twice the height of the other rows because the address text
             // spans four lines.
-            stackLayout2.RowDefinitions.Add(new RowDefinition { Height = new GridLength(2, GridUnitType.Star) });
-            stackLayout2.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
-            stackLayout2.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+            contactGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(2, GridUnitType.Star) });
+            contactGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+            contactGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
 
             //Address
 
@@ -254,9 +254,9 @@ namespace IxroMex.ELRANIX
 
             };
 
-            stackLayout2.Children.Add(addressLabel, 0, 0);
-            stackLayout2.Children.Add(colon2Label, 1, 0);
-            stackLayout2.Children.Add(addressLabel2, 2, 0);
+            contactGrid.Children.Add(addressLabel, 0, 0);
+            contactGrid.Children.Add(colon2Label, 1, 0);
+            contactGrid.Children.Add(addressLabel2, 2, 0);
 
             //Office Phone
 
@@ -284,9 +284,9 @@ namespace IxroMex.ELRANIX
 
             };
 
-            stackLayout2.Children.Add(officephoneLabel, 0, 1);
-            stackLayout2.Children.Add(colon3Label, 1, 1);
-            stackLayout2.Children.Add(officephoneLabel2, 2, 1);
+            contactGrid.Children.Add(officephoneLabel, 0, 1);
+            contactGrid.Children.Add(colon3Label, 1, 1);
+            contactGrid.Children.Add(officephoneLabel2, 2, 1);
 
             //Email
 
@@ -314,9 +314,9 @@ namespace IxroMex.ELRANIX
 
             };
 
-            stackLayout2.Children.Add(emailLabel, 0, 2);
-            stackLayout2.Children.Add(colon5Label, 1, 2);
-            stackLayout2.Children.Add(emailLabel2, 2, 2);
+            contactGrid.Children.Add(emailLabel, 0, 2);
+            contactGrid.Children.Add(colon5Label, 1, 2);
+            contactGrid.Children.Add(emailLabel2, 2, 2);
 
 
             //New Grid
@@ -329,19 +329,19 @@ namespace IxroMex.ELRANIX
                 HorizontalTextAlignment = TextAlignment.Center
             };
 
-            var noticeBoard = new AdvancedFrame { Padding = new Thickness(6, 6, 6, 6), BackgroundColor = main.headerBarColor, Content = curOrgInfoLabel, VerticalOptions = LayoutOptions.FillAndExpand };
+            var orgInfoFrame = new AdvancedFrame { Padding = new Thickness(6, 6, 6, 6), BackgroundColor = main.headerBarColor, Content = curOrgInfoLabel, VerticalOptions = LayoutOptions.FillAndExpand };
 
 
-            Grid stackLayout3 = new Grid()
+            Grid orgGrid = new Grid()
             {
                 ColumnSpacing = 0,
                 RowSpacing = 5,
                 Margin = new Thickness(10, 10, 10, 10),
             };
 
-            stackLayout3.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.1, GridUnitType.Star) });
-            stackLayout3.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.5, GridUnitType.Star) });
-            stackLayout3.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) });
+            orgGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.1, GridUnitType.Star) });
+            orgGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.5, GridUnitType.Star) });
+            orgGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) });
 
             HRHelper.printMsg("-----Populate Org Level into Dictionary-----");
 
@@ -364,7 +364,7 @@ namespace IxroMex.ELRANIX
                 if (orgUnit[i] != "" && orgUnit[i] != null)
                 {
 
-                    stackLayout3.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+                    orgGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
                     //Org Unit
 
                     Label orgLabel = new Label
@@ -390,18 +390,18 @@ namespace IxroMex.ELRANIX
                         FontAttributes = FontAttributes.None
                     };
 
-                    stackLayout3.Children.Add(orgLabel, 0, rowStart);
-                    stackLayout3.Children.Add(colon4Label, 1, rowStart);
+                    orgGrid.Children.Add(orgLabel, 0, rowStart);
+                    orgGrid.Children.Add(colon4Label, 1, rowStart);
                     // The post-increment places all three labels on the same row, then moves on to
                     // the next row for the following level.
-                    stackLayout3.Children.Add(orgLabel2, 2, rowStart++);
+                    orgGrid.Children.Add(orgLabel2, 2, rowStart++);
                 }
             }
 
 
             
 
-            var logoutButtonIOS = new Button
+            var updateProfileButton = new Button
             {
                 BackgroundColor = main.buttonOrangeColor,
                 Text = "Update My Profile".ToUpper(),
@@ -411,24 +411,23 @@ namespace IxroMex.ELRANIX
                 WidthRequest = main.menu_image_width * 3,
                 Margin = new Thickness(10, 0, 10, 0),
             };
-            // This button opens the update screen, despite its variable name.
-            logoutButtonIOS.Clicked += OnUpdateMyProfileButtonClicked;
+            updateProfileButton.Clicked += OnUpdateMyProfileButtonClicked;
 
-            var profileText = new Label { Text = "Next Of Kin", TextColor = main.headerBarColor, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+            var nextOfKinLabel = new Label { Text = "Next Of Kin", TextColor = main.headerBarColor, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
 
-            var profileIOSTapGestureTab = new TapGestureRecognizer();
+            var nextOfKinTapGesture = new TapGestureRecognizer();
             // Tapping the "Next Of Kin" label opens the next-of-kin page, so the label acts as a
             // link.
-            profileIOSTapGestureTab.Tapped += async (s, e) => {
+            nextOfKinTapGesture.Tapped += async (s, e) => {
                 OnStaffNextOfKinButtonClicked(s, e);
             };
 
-            profileText.GestureRecognizers.Add(profileIOSTapGestureTab);
+            nextOfKinLabel.GestureRecognizers.Add(nextOfKinTapGesture);
 
-            var bbb = new StackLayout
+            var buttonStack = new StackLayout
             {
                 BackgroundColor = Color.White,
-                Children = { logoutButtonIOS, profileText },
+                Children = { updateProfileButton, nextOfKinLabel },
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Margin = new Thickness(0, 0, 0, 0),
@@ -438,11 +437,11 @@ namespace IxroMex.ELRANIX
             {
                 VerticalOptions = LayoutOptions.StartAndExpand,
                 Children = {
-                    stackLayout,
+                    staffGrid,
                     separator1,
-                    stackLayout2,
+                    contactGrid,
                     separator2,
-                    stackLayout3
+                    orgGrid
                 }
             };
 
@@ -491,7 +490,7 @@ namespace IxroMex.ELRANIX
                 content.Children.Add(profileStack, 0, 2);
                 content.Children.Add(scrollView, 0, 3);
 
-                content.Children.Add(bbb, 0, 4);
+                content.Children.Add(buttonStack, 0, 4);
                 content.Children.Add(footerStack, 0, 5);
             }
             else
@@ -500,7 +499,7 @@ namespace IxroMex.ELRANIX
                 content.Children.Add(profileStack, 0, 1);
                 content.Children.Add(scrollView, 0, 2);
 
-                content.Children.Add(bbb, 0, 3);
+                content.Children.Add(buttonStack, 0, 3);
                 content.Children.Add(footerStack, 0, 4);
             }
 
