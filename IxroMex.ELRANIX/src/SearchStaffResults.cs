@@ -122,24 +122,24 @@ namespace IxroMex.ELRANIX
 
             foreach (CProfile cprofile in c)
             {
-                Label lname = new Label();
+                Label contactText = new Label();
                 // The contact line holds whichever of office number and e-mail is present, both on
                 // two lines when both are, and stays empty when neither is.
                 if (cprofile.officeno == null || cprofile.officeno == "")
                 {
-                    lname.Text =  cprofile.email;
-                    lname.TextColor = Color.Black;
+                    contactText.Text =  cprofile.email;
+                    contactText.TextColor = Color.Black;
                 }
                 else
                     if (cprofile.email == null || cprofile.email == "")
                 {
-                    lname.Text = cprofile.officeno;
-                    lname.TextColor = Color.Black;
+                    contactText.Text = cprofile.officeno;
+                    contactText.TextColor = Color.Black;
                 }
                 else
                 {
-                    lname.Text = cprofile.officeno + System.Environment.NewLine + cprofile.email;
-                    lname.TextColor = Color.Black;
+                    contactText.Text = cprofile.officeno + System.Environment.NewLine + cprofile.email;
+                    contactText.TextColor = Color.Black;
                 }
 
 
@@ -197,26 +197,26 @@ namespace IxroMex.ELRANIX
                 }
                 HRHelper.printMsg(lorg.Text.ToString());
 
-                Label lname2 = new Label() { Text =  cprofile.staffname, TextColor = Color.Black, FontAttributes = FontAttributes.Bold, HorizontalTextAlignment=TextAlignment.Start, VerticalTextAlignment=TextAlignment.Start, Margin = new Thickness(10, 0, 5, 0) };
+                Label nameLabel = new Label() { Text =  cprofile.staffname, TextColor = Color.Black, FontAttributes = FontAttributes.Bold, HorizontalTextAlignment=TextAlignment.Start, VerticalTextAlignment=TextAlignment.Start, Margin = new Thickness(10, 0, 5, 0) };
                 Label ljob = new Label() { Text = cprofile.job, TextColor = Color.Black, FontAttributes = FontAttributes.None, HorizontalTextAlignment = TextAlignment.Start, VerticalTextAlignment = TextAlignment.Start, Margin = new Thickness(10, 0, 5, 0) };
                 Label lposition = new Label() { Text = lorg.Text, TextColor = Color.Black, HorizontalTextAlignment = TextAlignment.Start, VerticalTextAlignment = TextAlignment.Start, Margin = new Thickness(10, 0, 5, 0) };
-                Label lcontact = new Label() { Text = lname.Text, TextColor = Color.Black, HorizontalTextAlignment = TextAlignment.Start, VerticalTextAlignment = TextAlignment.Start, Margin = new Thickness(10, 0, 5, 0) };
+                Label lcontact = new Label() { Text = contactText.Text, TextColor = Color.Black, HorizontalTextAlignment = TextAlignment.Start, VerticalTextAlignment = TextAlignment.Start, Margin = new Thickness(10, 0, 5, 0) };
 
 
-                StackLayout dataSalary = new StackLayout{BackgroundColor=main.gridBackgroundColor};
-                dataSalary.Children.Add(lname2);
+                StackLayout staffEntry = new StackLayout{BackgroundColor=main.gridBackgroundColor};
+                staffEntry.Children.Add(nameLabel);
                 // The job label is left out when the job is an empty string; a null job is still
                 // added, as an empty label.
                 if (cprofile.job != "")
                 {
-                    dataSalary.Children.Add(ljob);
+                    staffEntry.Children.Add(ljob);
                 }
 
 
 
-                dataSalary.Children.Add(lcontact);
+                staffEntry.Children.Add(lcontact);
                 // Order inside an entry is fixed: name, job, contact, organisation chain.
-                dataSalary.Children.Add(lposition);
+                staffEntry.Children.Add(lposition);
 
                 BoxView boxViewSplitLine = new BoxView();
                 boxViewSplitLine.HeightRequest = 2;
@@ -225,7 +225,7 @@ namespace IxroMex.ELRANIX
 
                 // Each entry is followed by a 2-unit separator line, so the last entry also ends
                 // with one.
-                databaseContents.Children.Add(dataSalary);
+                databaseContents.Children.Add(staffEntry);
                 databaseContents.Children.Add(boxViewSplitLine);
                 loop++;
             }
@@ -253,8 +253,8 @@ namespace IxroMex.ELRANIX
 
 
 
-            var imageGrid = new Grid { RowSpacing = 0, ColumnSpacing = 0 };
-            imageGrid.Children.Add(mainStackLayout);
+            var contentGrid = new Grid { RowSpacing = 0, ColumnSpacing = 0 };
+            contentGrid.Children.Add(mainStackLayout);
 
             var contentBgImage = new Image
             {
@@ -273,7 +273,7 @@ namespace IxroMex.ELRANIX
                 Constraint.RelativeToParent((parent) => { return parent.Width; }),
                 Constraint.RelativeToParent((parent) => { return parent.Height; }));
 
-            rl.Children.Add(imageGrid,
+            rl.Children.Add(contentGrid,
                 Constraint.Constant(0),
                 Constraint.Constant(0),
                 Constraint.RelativeToParent((parent) => { return parent.Width; }),
