@@ -85,20 +85,19 @@ namespace IxroMex.ELRANIX
             {
                 // The state list is fetched synchronously inside the constructor, so the page is
                 // not built until the request returns or throws.
-                Dictionary<string, object> ProfileObject = gtr2.sendRequest(param2);
+                Dictionary<string, object> stateReply = gtr2.sendRequest(param2);
                 object data = "";
-                if (ProfileObject.TryGetValue("results", out data))
-                    data = ProfileObject["results"];
+                if (stateReply.TryGetValue("results", out data))
+                    data = stateReply["results"];
                 else
-                    throw new Exception(ProfileObject["error_msg"].ToString());
+                    throw new Exception(stateReply["error_msg"].ToString());
                 HRHelper.printMsg(data.ToString());
                 // The value under "results" is itself JSON text, parsed into a dictionary whose
                 // values are JSON arrays of states.
-                ProfileObject = JsonConvert.DeserializeObject<Dictionary<string, object>>(data.ToString());
-                foreach (KeyValuePair<string, object> entry in ProfileObject)
+                stateReply = JsonConvert.DeserializeObject<Dictionary<string, object>>(data.ToString());
+                foreach (KeyValuePair<string, object> entry in stateReply)
                 {
                     List<CState> lst = new List<CState>();
-                    String a = entry.Key;
                     lst = JsonConvert.DeserializeObject<List<CState>>(entry.Value.ToString());
                     // Each entry replaces the whole list rather than appending, so the picker ends
                     // up showing only the states from the last key in the results object, sorted
@@ -176,7 +175,7 @@ namespace IxroMex.ELRANIX
                 BackgroundColor = Color.Transparent,
                 Margin = new Thickness(10, 0, 10, 0),
             };
-            var lblHpvalue = new AdvancedFrame
+            var lblHomePhoneValue = new AdvancedFrame
             {
                 OutlineColor = main.outlineColor,
                 BackgroundColor = main.textBoxColor,
@@ -476,7 +475,7 @@ namespace IxroMex.ELRANIX
                 }
             };
 
-            var myImageN = new StackLayout
+            var formStack = new StackLayout
             {
                 VerticalOptions = LayoutOptions.StartAndExpand,
                 Children =
@@ -496,7 +495,7 @@ namespace IxroMex.ELRANIX
                         TextColor=Color.Black,
                         Margin=new Thickness(10,0,0,0)
                     },
-                    lblHpvalue,
+                    lblHomePhoneValue,
                     new Label
                     {
                         Text="Office Phone",
@@ -572,7 +571,7 @@ namespace IxroMex.ELRANIX
 
             var myscrollview = new ScrollView()
             {
-                Content = myImageN
+                Content = formStack
             };
 
             var footerbar = new FooterStack();
@@ -739,8 +738,8 @@ namespace IxroMex.ELRANIX
                 // The address lines are joined with no separator between them.
                 profile.address = profile.address1 + profile.address2 + profile.address3;
                 #endregion
-                Profile updateProfile = new Profile(profile);
-                await Navigation.PushAsync(updateProfile);
+                Profile profilePage = new Profile(profile);
+                await Navigation.PushAsync(profilePage);
             }
             catch (Exception ex)
             {
