@@ -55,12 +55,11 @@ namespace IxroMex.ELRANIX
 			headerMenu.hSideMenu.GestureRecognizers.Add(burgerGesture);
 			headerMenu.headerTitle.Text = title.ToUpper();
 
-			var content = new StackLayout()
+			contentStack = new StackLayout()
 			{
 				VerticalOptions = LayoutOptions.Center,
 				HorizontalOptions = LayoutOptions.Center
 			};
-			contentStack = content;
 
 			// This is a substring match, so a type containing both "pdf" and "image" gets both
 			// views, and any other type leaves the stack empty.
@@ -94,7 +93,7 @@ namespace IxroMex.ELRANIX
 				attachmentImage = new ZoomImage();
 				// Runs in the background, so the view is added to the layout before the image
 				// arrives.
-				prepareImageAsync(param, attachmentImage);
+				PrepareImage(param, attachmentImage);
 
 				attachmentImage.HorizontalOptions = LayoutOptions.FillAndExpand;
 				attachmentImage.VerticalOptions = LayoutOptions.FillAndExpand;
@@ -139,12 +138,12 @@ namespace IxroMex.ELRANIX
 
 			SideBarPanel sideMenuBar = new SideBarPanel(main.headerfooterBarHeight);
 
-			var clickOccupy = new TapGestureRecognizer();
-			clickOccupy.Tapped += (s, e) =>
+			var closePanelGesture = new TapGestureRecognizer();
+			closePanelGesture.Tapped += (s, e) =>
 			{
 				ClosePanel();
 			};
-			sideMenuBar.headerMenu.GestureRecognizers.Add(clickOccupy);
+			sideMenuBar.headerMenu.GestureRecognizers.Add(closePanelGesture);
 
 			sideMenuBar.BackgroundColor = main.sideMenuBgColor;
 			// Kept invisible until OnAppearing sets it back to 1.
@@ -164,7 +163,7 @@ namespace IxroMex.ELRANIX
 			ContentLayout.Children.Add(grid);
 		}
 
-		private void prepareImageAsync(Parameter param, ZoomImage staffImage)
+		private void PrepareImage(Parameter param, ZoomImage image)
 		{
 			// Failures are swallowed, so a failed load shows no image and no message.
 			Task.Run(() =>
@@ -173,7 +172,7 @@ namespace IxroMex.ELRANIX
 				{
 					// The photo request runs when the image source opens the stream, not at this
 					// assignment.
-					Device.BeginInvokeOnMainThread(() => staffImage.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(gtr.sendPhotoRequest(param))));
+					Device.BeginInvokeOnMainThread(() => image.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(gtr.sendPhotoRequest(param))));
 				}
 				catch (Exception)
 				{
