@@ -106,29 +106,29 @@ namespace IxroMex.ELRANIX
             // so duplicate descriptions keep their input order.
             foreach (var r in c.OrderBy(r => r.leavetypedesc).ToList())
             {
-                var leaveType = new Label { Text = r.leavetypedesc.ToUpper(), TextColor = Color.Black };
-                leaveType.BackgroundColor = main.gridBackgroundColor;
-                leaveType.VerticalTextAlignment = TextAlignment.Center;
-                leaveType.Margin = new Thickness(20, 5, 0, 0);
-                leaveType.HeightRequest = 40;
-                MainGrid.Children.Add(leaveType, 0, rowIndex);
+                var leaveTypeLabel = new Label { Text = r.leavetypedesc.ToUpper(), TextColor = Color.Black };
+                leaveTypeLabel.BackgroundColor = main.gridBackgroundColor;
+                leaveTypeLabel.VerticalTextAlignment = TextAlignment.Center;
+                leaveTypeLabel.Margin = new Thickness(20, 5, 0, 0);
+                leaveTypeLabel.HeightRequest = 40;
+                MainGrid.Children.Add(leaveTypeLabel, 0, rowIndex);
 
-                var balance = new Label { TextColor = Color.Black, VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.Center };
-                balance.BackgroundColor = main.platinumColor;
-                balance.Margin = new Thickness(0, 5, 20, 0);
-                balance.HeightRequest = 40;
+                var balanceLabel = new Label { TextColor = Color.Black, VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.Center };
+                balanceLabel.BackgroundColor = main.platinumColor;
+                balanceLabel.Margin = new Thickness(0, 5, 20, 0);
+                balanceLabel.HeightRequest = 40;
                 // Only showbalance == 1 shows the real figure. Any other value shows "0.0",
                 // whatever the stored balance is.
                 if (r.showbalance == 1)
                 {
-                    balance.Text = r.balance.ToString();
+                    balanceLabel.Text = r.balance.ToString();
                 }
                 else
                 {
-                    balance.Text = "0.0";
+                    balanceLabel.Text = "0.0";
                 }
 
-                MainGrid.Children.Add(balance, 1, rowIndex);
+                MainGrid.Children.Add(balanceLabel, 1, rowIndex);
 
                 rowIndex++;
             }
@@ -164,7 +164,7 @@ namespace IxroMex.ELRANIX
                 FooterStackObj.Padding = new Thickness(0, 0, 0, 30);
             }
 
-            var Content = new Grid
+            var pageGrid = new Grid
             {
                 ColumnSpacing = 0,
                 RowSpacing = 0,
@@ -177,30 +177,30 @@ namespace IxroMex.ELRANIX
             // scroll view sits in row 2 on iOS and row 1 elsewhere.
             if (Device.RuntimePlatform == Device.iOS)
             {
-                Content.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.TopBarHeight, GridUnitType.Absolute) });
+                pageGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.TopBarHeight, GridUnitType.Absolute) });
             }
-            Content.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.headerfooterBarHeight, GridUnitType.Absolute) });
-            Content.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+            pageGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.headerfooterBarHeight, GridUnitType.Absolute) });
+            pageGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
 
             if (Device.RuntimePlatform == Device.iOS)
             {
-                Content.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.FooterHeight, GridUnitType.Absolute) });
+                pageGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(main.FooterHeight, GridUnitType.Absolute) });
             }
             else {
-                Content.RowDefinitions.Add(new RowDefinition { Height = new GridLength(40, GridUnitType.Absolute) });
+                pageGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(40, GridUnitType.Absolute) });
             }
 
             if (Device.RuntimePlatform == Device.iOS)
             {
-                Content.Children.Add(new TopBarStack(), 0, 0);
-                Content.Children.Add(header, 0, 1);
-                Content.Children.Add(scroll, 0, 2);
-                Content.Children.Add(FooterStackObj, 0, 3);
+                pageGrid.Children.Add(new TopBarStack(), 0, 0);
+                pageGrid.Children.Add(header, 0, 1);
+                pageGrid.Children.Add(scroll, 0, 2);
+                pageGrid.Children.Add(FooterStackObj, 0, 3);
             }
             else {
-                Content.Children.Add(header, 0, 0);
-                Content.Children.Add(scroll, 0, 1);
-                Content.Children.Add(FooterStackObj, 0, 2);
+                pageGrid.Children.Add(header, 0, 0);
+                pageGrid.Children.Add(scroll, 0, 1);
+                pageGrid.Children.Add(FooterStackObj, 0, 2);
             }
 
             var panel = new SideBarPanel(main.headerfooterBarHeight);
@@ -223,7 +223,7 @@ namespace IxroMex.ELRANIX
             };
             header.hBackMenu.GestureRecognizers.Add(backclicked);
 
-            ContentLayout.Children.Add(Content);
+            ContentLayout.Children.Add(pageGrid);
 
         }
 
@@ -320,10 +320,10 @@ namespace IxroMex.ELRANIX
             }
             catch (Exception ex)
             {
-                string Exception = "";
+                string errorMsg = "";
 
-                ex.GetOriginalException(ref Exception);
-                await DisplayAlert("Error!", Exception + Environment.NewLine + "Please try again!", "OK");
+                ex.GetOriginalException(ref errorMsg);
+                await DisplayAlert("Error!", errorMsg + Environment.NewLine + "Please try again!", "OK");
             }
 
         }
@@ -410,10 +410,10 @@ namespace IxroMex.ELRANIX
                 }
                 catch (Exception ex)
                 {
-                    string Exception = "";
+                    string errorMsg = "";
 
-                    ex.GetOriginalException(ref Exception);
-                    await DisplayAlert("Error!", Exception + Environment.NewLine + "Please try again!", "OK");
+                    ex.GetOriginalException(ref errorMsg);
+                    await DisplayAlert("Error!", errorMsg + Environment.NewLine + "Please try again!", "OK");
                 }
             }
 
