@@ -78,7 +78,7 @@ namespace IxroMex.ELRANIX
 
         /// <summary>
         /// HMAC-SHA1 of UTF-8 input under a UTF-8 key, returned as Base64 in mixed case. This is
-        /// the form used to sign footer requests.
+        /// the form used to sign every portal request.
         /// </summary>
         public static string GenerateHash(string input, string key)
         {
