@@ -390,8 +390,8 @@ namespace IxroMex.ELRANIX
 			try
 			{
 				Dictionary<string, object> profileData = gtr.sendRequest(param);
-				object profileDataEach = (profileData["results"]);
-				Dictionary<string, object> profileLst = JsonConvert.DeserializeObject<Dictionary<string, object>>(profileDataEach.ToString());
+				object results = profileData["results"];
+				Dictionary<string, object> profileLst = JsonConvert.DeserializeObject<Dictionary<string, object>>(results.ToString());
 				var objectResult = profileLst["object"];
 				CProfile profile = JsonConvert.DeserializeObject<CProfile>(objectResult.ToString());
 
@@ -493,8 +493,6 @@ namespace IxroMex.ELRANIX
 				param.tokenid = App.token;
 				param.access_key_id = main.access_key_id;
 				param.timestamp = DateTime.Now.ToString();
-				param.tokenid = App.token;
-				param.tokenid = App.token;
 				param.signature = Encode.GenerateHash(param.tokenid + param.action_name + param.timestamp + param.access_key_id, (main.secretkey + App.token));
 				GETWebRequest gtr = new GETWebRequest();
 				try
@@ -502,12 +500,12 @@ namespace IxroMex.ELRANIX
 					Dictionary<string, object> message = gtr.sendRequest(param);
 
 					bool success = false;
-					foreach (KeyValuePair<string, object> status_code in message)
+					foreach (KeyValuePair<string, object> entry in message)
 					{
 						// Success requires a "status" entry whose text contains "success"; any
 						// other response is shown as unsuccessful but still ends in the login
 						// page.
-						if (status_code.Key.ToString().Equals("status") && status_code.Value.ToString().Contains("success"))
+						if (entry.Key.ToString().Equals("status") && entry.Value.ToString().Contains("success"))
 						{
 							success = true;
 						}
@@ -626,7 +624,7 @@ namespace IxroMex.ELRANIX
 				}
 				HRHelper.printMsg(obj.ToString());
 
-				List<CLeave> approvallist = new List<CLeave>();
+				List<CLeave> leaveTypeList = new List<CLeave>();
 
 				message = JsonConvert.DeserializeObject<Dictionary<string, object>>(obj.ToString());
 
@@ -634,15 +632,13 @@ namespace IxroMex.ELRANIX
 				// opens with an empty list.
 				foreach (KeyValuePair<string, object> pair in message)
 				{
-					List<CLeave> lplist = new List<CLeave>();
 					if (pair.Key == "leavetypelist")
 					{
-						lplist = JsonConvert.DeserializeObject<List<CLeave>>(pair.Value.ToString());
-						approvallist = lplist;
+						leaveTypeList = JsonConvert.DeserializeObject<List<CLeave>>(pair.Value.ToString());
 					}
 				}
 
-				ViewLeaveStatus page = new ViewLeaveStatus(approvallist);
+				ViewLeaveStatus page = new ViewLeaveStatus(leaveTypeList);
 				await Navigation.PushAsync(page);
 			}
 			catch (Exception ex)
