@@ -707,9 +707,8 @@ namespace IxroMex.ELRANIX
 			header.hSideMenu.GestureRecognizers.Add (leftPanelTapGestureRecognizer);
 			var menuStack = new StackLayout ();
 			menuStack.Children.Add (grid);
-			var menuStack1 = menuStack;
 			// The grid scrolls, so rows taller than the screen are still reachable.
-			scrollView = new ScrollView { Content = menuStack1 };
+			scrollView = new ScrollView { Content = menuStack };
 
 			var footer = new FooterStack ();
 
@@ -815,12 +814,11 @@ namespace IxroMex.ELRANIX
 					}
 				}
 
-				SearchEmployee search1 = new SearchEmployee (levels, 0);
-				await Navigation.PushAsync (search1);
+				SearchEmployee searchPage = new SearchEmployee (levels, 0);
+				await Navigation.PushAsync (searchPage);
 			} catch (Exception error) {
-				Exception baseError = error;
 				string errorText = "";
-				baseError.GetOriginalException (ref errorText);
+				error.GetOriginalException (ref errorText);
 				await DisplayAlert ("Error!", errorText + System.Environment.NewLine + "Please try again!", "OK");
 			}
 		}
@@ -869,9 +867,8 @@ namespace IxroMex.ELRANIX
 				ViewMedicalBalance viewMedicalbalance = new ViewMedicalBalance (medicalbalance);
 				await Navigation.PushAsync (viewMedicalbalance);
 			} catch (Exception error) {
-				Exception baseError = error;
 				string errorText = "";
-				baseError.GetOriginalException (ref errorText);
+				error.GetOriginalException (ref errorText);
 				await DisplayAlert ("Error!", errorText + System.Environment.NewLine + "Please try again!", "OK");
 			}
 		}
@@ -916,16 +913,16 @@ namespace IxroMex.ELRANIX
 				try {
 					Dictionary<string, Object> res = gtr.sendRequest (param);
 
-					bool error = false;
+					bool success = false;
 
 					// The success alert is shown only when the "status" value contains "success".
 					foreach (KeyValuePair<string, Object> kvp in res) {
 						if (kvp.Key.ToString ().Equals ("status") && kvp.Value.ToString ().Contains ("success")) {
-							error = true;
+							success = true;
 						}
 					}
 
-					if (error) {
+					if (success) {
 						await DisplayAlert ("Success", "Logout successful!", "OK");
 					} else {
 						await DisplayAlert ("Error", "Logout unsuccessful!", "OK");
@@ -939,9 +936,8 @@ namespace IxroMex.ELRANIX
 
 					await Navigation.PopToRootAsync ();
 				} catch (Exception error) {
-					Exception baseError = error;
 					string errorText = "";
-					baseError.GetOriginalException (ref errorText);
+					error.GetOriginalException (ref errorText);
 					await DisplayAlert ("Error!", errorText + System.Environment.NewLine + "Please try again!", "OK");
 				}
 			}
@@ -1027,11 +1023,8 @@ namespace IxroMex.ELRANIX
 			// The side menu covers the content area plus one 40-high bar.
 			sideBar.menuView.HeightRequest = main.contentStackHeight + 40;
 
-			Parameter param = new Parameter ();
-			GETWebRequest gtr = new GETWebRequest ();
-
 			/* Check for latest version */
-			param = new Parameter ();
+			Parameter param = new Parameter ();
 			param.action_name = "flex.mobile_version";
 			param.tokenid = App.token;
 			param.access_key_id = main.access_key_id;
@@ -1045,9 +1038,9 @@ namespace IxroMex.ELRANIX
 			param1.Add ("platform", main.platform);
 			param.input = param1;
 
-			GETWebRequest gtr1 = new GETWebRequest ();
+			GETWebRequest gtr = new GETWebRequest ();
 			try {
-				Dictionary<string, Object> res = gtr1.sendRequest (param);
+				Dictionary<string, Object> res = gtr.sendRequest (param);
 
 				bool error = false;
 
@@ -1073,7 +1066,7 @@ namespace IxroMex.ELRANIX
 					}
 
 
-					// The store name is placed after the server-supplied message and followed by a
+					// The store name is placed after main.getLatestUpdateMsg and followed by a
 					// period. For example, "... Play Store." The store opens only when the user
 					// picks "Update Now".
 					if (await DisplayAlert ("Latest Version!", main.getLatestUpdateMsg + appstore + ".", "Update Now", "Later")) {
@@ -1098,11 +1091,11 @@ namespace IxroMex.ELRANIX
 			param.input = new Dictionary<string, object> ();
 
 			try {
-				Dictionary<String, Object> results1 = gtr.sendRequest (param);
+				Dictionary<String, Object> response = gtr.sendRequest (param);
 
 				Object results = "";
 
-				results = results1 ["results"];
+				results = response ["results"];
 
 				results = JsonConvert.DeserializeObject<Dictionary<string, object>> (results.ToString ()) ["object"];
 
@@ -1157,9 +1150,8 @@ namespace IxroMex.ELRANIX
 				Profile p = new Profile (profile);
 				await Navigation.PushAsync (p);
 			} catch (Exception error) {
-				Exception baseError = error;
 				string errorText = "";
-				baseError.GetOriginalException (ref errorText);
+				error.GetOriginalException (ref errorText);
 				await DisplayAlert ("Error!", errorText + System.Environment.NewLine + "Please try again!", "OK");
 			}
 		}
@@ -1181,38 +1173,34 @@ namespace IxroMex.ELRANIX
 			param.input = param1;
 
 			try {
-				Dictionary<String, Object> results1 = gtr.sendRequest (param);
+				Dictionary<String, Object> response = gtr.sendRequest (param);
 
 				Object results = "";
 
-				if (results1.TryGetValue ("results", out results)) {
-					results = results1 ["results"];
+				if (response.TryGetValue ("results", out results)) {
+					results = response ["results"];
 				} else {
-					results = results1 ["error_msg"];
+					results = response ["error_msg"];
 				}
 
 				HRHelper.printMsg (results.ToString ());
 
 				List<CLeave> leaves = new List<CLeave> ();
 
-				results1 = JsonConvert.DeserializeObject<Dictionary<string, Object>> (results.ToString ());
+				response = JsonConvert.DeserializeObject<Dictionary<string, Object>> (results.ToString ());
 
 				// Every top-level entry of the results is read as one CLeave, in the order the
 				// server sent them. The keys themselves are not used.
-				foreach (KeyValuePair<string, Object> kvp in results1) {
-					CLeave leave = new CLeave ();
-					String seq = kvp.Key;
-
-					leave = JsonConvert.DeserializeObject<CLeave> (kvp.Value.ToString ());
+				foreach (KeyValuePair<string, Object> kvp in response) {
+					CLeave leave = JsonConvert.DeserializeObject<CLeave> (kvp.Value.ToString ());
 					leaves.Add (leave);
 				}
 
 				LeaveMenuDashboard employeeleave = new LeaveMenuDashboard (leaves);
 				await Navigation.PushAsync (employeeleave);
 			} catch (Exception error) {
-				Exception baseError = error;
 				string errorText = "";
-				baseError.GetOriginalException (ref errorText);
+				error.GetOriginalException (ref errorText);
 				await DisplayAlert ("Error!", errorText + System.Environment.NewLine + "Please try again!", "OK");
 			}
 		}
@@ -1226,9 +1214,8 @@ namespace IxroMex.ELRANIX
 				AllAnnouncements announcement = new AllAnnouncements ();
 				await Navigation.PushAsync (announcement);
 			} catch (Exception error) {
-				Exception baseError = error;
 				string errorText = "";
-				baseError.GetOriginalException (ref errorText);
+				error.GetOriginalException (ref errorText);
 				await DisplayAlert ("Error!", errorText + System.Environment.NewLine + "Please try again!", "OK");
 			}
 		}
@@ -1251,34 +1238,33 @@ namespace IxroMex.ELRANIX
 
 			try {
 
-				Dictionary<String, Object> results1 = gtr.sendRequest (param);
+				Dictionary<String, Object> response = gtr.sendRequest (param);
 
 				Object results = "";
 
-				if (results1.TryGetValue ("results", out results)) {
-					results = results1 ["results"];
+				if (response.TryGetValue ("results", out results)) {
+					results = response ["results"];
 				} else {
-					results = results1 ["error_msg"];
+					results = response ["error_msg"];
 				}
 
 				HRHelper.printMsg (results.ToString ());
 
 				List<CDashboard> dashboard = new List<CDashboard> ();
 
-				results1 = JsonConvert.DeserializeObject<Dictionary<string, Object>> (results.ToString ());
+				response = JsonConvert.DeserializeObject<Dictionary<string, Object>> (results.ToString ());
 
 				// Each entry replaces the list, so only the last key's value reaches the
 				// dashboard. Results with no entries give an empty dashboard.
-				foreach (KeyValuePair<string, Object> kvp in results1) {
+				foreach (KeyValuePair<string, Object> kvp in response) {
 					dashboard = JsonConvert.DeserializeObject<List<CDashboard>> (kvp.Value.ToString ());
 				}
 
 				DashboardNotification dashboardNotification = new DashboardNotification (dashboard);
 				await Navigation.PushAsync (dashboardNotification);
 			} catch (Exception error) {
-				Exception baseError = error;
 				string errorText = "";
-				baseError.GetOriginalException (ref errorText);
+				error.GetOriginalException (ref errorText);
 				await DisplayAlert ("Error!", errorText + System.Environment.NewLine + "Please try again!", "OK");
 			}
 		}
