@@ -477,21 +477,21 @@ namespace IxroMex.ELRANIX
                     // This handler reuses the shared param and gtr fields, so its action,
                     // timestamp and signature overwrite whatever another handler last stored
                     // there.
-                    Dictionary<String, Object> Dictionary = gtr.sendRequest(param);
+                    Dictionary<String, Object> reply = gtr.sendRequest(param);
                     Object results = "";
                     // When there is no "results" key, the error message is parsed instead. Text
                     // that is not a JSON object then fails to deserialize and ends in the catch
                     // below, so no page is pushed.
-                    if (Dictionary.TryGetValue("results", out results))
+                    if (reply.TryGetValue("results", out results))
                     {
-                        results = Dictionary["results"];
+                        results = reply["results"];
                     } else
                     {
-                        results = Dictionary["error_msg"];
+                        results = reply["error_msg"];
                     }
                     HRHelper.printMsg(results.ToString());
 
-                    List<COLevel> dash = new List<COLevel>();
+                    List<COLevel> levels = new List<COLevel>();
 
                     var response = JsonConvert.DeserializeObject<Dictionary<string, Object>>(results.ToString());
                     // Only the "olevellist" key is read. If it is missing, the page opens with an
@@ -500,12 +500,12 @@ namespace IxroMex.ELRANIX
                     {
                         if (item.Key.Equals("olevellist"))
                         {
-                            dash = JsonConvert.DeserializeObject<List<COLevel>>(item.Value.ToString());
+                            levels = JsonConvert.DeserializeObject<List<COLevel>>(item.Value.ToString());
                         }
                     }
 
                     // The second argument is passed as 0 here.
-                    var page = new SearchEmployee(dash, 0);
+                    var page = new SearchEmployee(levels, 0);
 
                     await Navigation.PushAsync(page);
 
@@ -545,20 +545,20 @@ namespace IxroMex.ELRANIX
                 if (Navigation.NavigationStack.Count == 0 || Navigation.NavigationStack.Last().GetType() != typeof(ViewMedicalBalance))
                 {
 
-                    Dictionary<String, Object> Dictionary = gtr2.sendRequest(param2);
+                    Dictionary<String, Object> reply = gtr2.sendRequest(param2);
                     Object results = "";
-                    if (Dictionary.TryGetValue("results", out results))
+                    if (reply.TryGetValue("results", out results))
                     {
-                        results = Dictionary["results"];
+                        results = reply["results"];
                     } else
                     {
-                        results = Dictionary["error_msg"];
+                        results = reply["error_msg"];
                     }
                     HRHelper.printMsg(results.ToString());
 
                     
 
-                    List<CMedicalBalance> dash = new List<CMedicalBalance>();
+                    List<CMedicalBalance> medicalBalances = new List<CMedicalBalance>();
                     var response = JsonConvert.DeserializeObject<Dictionary<string, Object>>(results.ToString());
                     foreach (KeyValuePair<string, object> item in response)
                     {
@@ -566,11 +566,11 @@ namespace IxroMex.ELRANIX
                         // empty list.
                         if (item.Key == "medicalbalance")
                         {
-                            dash = JsonConvert.DeserializeObject<List<CMedicalBalance>>(item.Value.ToString());
+                            medicalBalances = JsonConvert.DeserializeObject<List<CMedicalBalance>>(item.Value.ToString());
                         }
                     }
 
-                    var page = new ViewMedicalBalance(dash);
+                    var page = new ViewMedicalBalance(medicalBalances);
 
                     await Navigation.PushAsync(page);
 
@@ -606,20 +606,20 @@ namespace IxroMex.ELRANIX
                 if (Navigation.NavigationStack.Count == 0 || Navigation.NavigationStack.Last().GetType() != typeof(LeaveMenuDashboard))
                 {
 
-                    Dictionary<String, Object> Dictionary = gtr.sendRequest(param);
+                    Dictionary<String, Object> reply = gtr.sendRequest(param);
                     Object results = "";
-                    if (Dictionary.TryGetValue("results", out results))
+                    if (reply.TryGetValue("results", out results))
                     {
-                        results = Dictionary["results"];
+                        results = reply["results"];
                     } else
                     {
-                        results = Dictionary["error_msg"];
+                        results = reply["error_msg"];
                     }
                     HRHelper.printMsg(results.ToString());
 
                     
 
-                    List<CLeave> dash = new List<CLeave>();
+                    List<CLeave> leaves = new List<CLeave>();
                     var response = JsonConvert.DeserializeObject<Dictionary<string, Object>>(results.ToString());
                     // Every value in the response object is turned into one CLeave, so each
                     // top-level entry must itself be a leave object. One value of another shape
@@ -627,15 +627,13 @@ namespace IxroMex.ELRANIX
                     foreach (KeyValuePair<string, object> item in response)
                     {
 
-                        CLeave todo = new CLeave();
+                        var leave = JsonConvert.DeserializeObject<CLeave>(item.Value.ToString());
 
-                        todo = JsonConvert.DeserializeObject<CLeave>(item.Value.ToString());
-
-                        dash.Add(todo);
+                        leaves.Add(leave);
 
                     }
 
-                    var page = new LeaveMenuDashboard(dash);
+                    var page = new LeaveMenuDashboard(leaves);
 
                     await Navigation.PushAsync(page);
 
@@ -676,10 +674,10 @@ namespace IxroMex.ELRANIX
                     // This indexes "results" and then "object" directly, with no fallback to
                     // error_msg. A missing key throws KeyNotFoundException, which the catch below
                     // handles, so no page opens.
-                    var dict2 = JsonConvert.DeserializeObject<Dictionary<string, Object>>(gtr.sendRequest(param)["results"].ToString())["object"];
+                    var profileObject = JsonConvert.DeserializeObject<Dictionary<string, Object>>(gtr.sendRequest(param)["results"].ToString())["object"];
 
-                    var profile = JsonConvert.DeserializeObject<CProfile>(dict2.ToString());
-                    HRHelper.printMsg(dict2.ToString());
+                    var profile = JsonConvert.DeserializeObject<CProfile>(profileObject.ToString());
+                    HRHelper.printMsg(profileObject.ToString());
 
                     
 
@@ -782,14 +780,14 @@ namespace IxroMex.ELRANIX
                 if (Navigation.NavigationStack.Count == 0 || Navigation.NavigationStack.Last().GetType() != typeof(DashboardNotification))
                 {
 
-                    Dictionary<String, Object> Dictionary = gtr.sendRequest(param);
+                    Dictionary<String, Object> reply = gtr.sendRequest(param);
                     Object results = "";
-                    if (Dictionary.TryGetValue("results", out results))
+                    if (reply.TryGetValue("results", out results))
                     {
-                        results = Dictionary["results"];
+                        results = reply["results"];
                     } else
                     {
-                        results = Dictionary["error_msg"];
+                        results = reply["error_msg"];
                     }
                     HRHelper.printMsg(results.ToString());
 

@@ -96,12 +96,12 @@ namespace IxroMex.ELRANIX
             gHistory.BackgroundColor = main.gridBackgroundColor;
 
             // Rows appear in medicaltypecode order, whatever order the caller supplies.
-            var ListCBalanceLeaveDesc = c.OrderBy(r => r.medicaltypecode).ToList();
+            var sortedBalances = c.OrderBy(r => r.medicaltypecode).ToList();
 
             // Rows start at 1, so row 0 of the grid is left empty. Rows past the one defined above
             // are added implicitly by the grid.
             int rowIndex = 1;
-            foreach (CMedicalBalance cl in ListCBalanceLeaveDesc)
+            foreach (CMedicalBalance cl in sortedBalances)
             {
                 string box1Text = "";
 
