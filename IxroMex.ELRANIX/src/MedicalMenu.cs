@@ -352,12 +352,12 @@ namespace IxroMex.ELRANIX
 
             var view = (ListView)sender;
 
-            var items2 = items.Reverse().ToList();
+            var reversedItems = items.Reverse().ToList();
 
 
             items.Clear();
 
-            foreach (var item in items2)
+            foreach (var item in reversedItems)
             {
                 items.Add(item);
             }
@@ -440,13 +440,11 @@ namespace IxroMex.ELRANIX
 
                 // Only the "medicalbalance" entry is used. If it is absent, the balance page opens
                 // with an empty list.
-                foreach (var newContent in dict)
+                foreach (var entry in dict)
                 {
-                    List<CMedicalBalance> newContent2 = new List<CMedicalBalance>();
-
-                    if (newContent.Key == "medicalbalance")
+                    if (entry.Key == "medicalbalance")
                     {
-                        result = JsonConvert.DeserializeObject<List<CMedicalBalance>>(newContent.Value.ToString());
+                        result = JsonConvert.DeserializeObject<List<CMedicalBalance>>(entry.Value.ToString());
                     }
                 }
 
@@ -459,11 +457,10 @@ namespace IxroMex.ELRANIX
             }
             catch (Exception ex)
             {
-                var result = ex;
                 string content = "";
                 // GetOriginalException fills content from the exception, so the alert shows that
                 // message followed by a retry hint.
-                result.GetOriginalException(ref content);
+                ex.GetOriginalException(ref content);
                 await DisplayAlert("Error!", content + Environment.NewLine + "Please try again!", "OK");
             }
         }
