@@ -356,14 +356,14 @@ namespace IxroMex.ELRANIX
                 mainNoAdsBanner.Children.Add(footerPanel, 0, 2);
             }
 
-            var tapShowHideMenu = new TapGestureRecognizer();
+            var backTap = new TapGestureRecognizer();
             // The back icon follows the same exit rule as the other ways off this page: hide the
             // panel, then pop.
-            tapShowHideMenu.Tapped += async (s, e) => {
+            backTap.Tapped += async (s, e) => {
                 LeftPanel.Opacity = 0;
                 await Navigation.PopAsync();
             };
-            headerPanel.hBackMenu.GestureRecognizers.Add(tapShowHideMenu);
+            headerPanel.hBackMenu.GestureRecognizers.Add(backTap);
 
             Grid mainGrid = new Grid
             {
@@ -471,39 +471,39 @@ namespace IxroMex.ELRANIX
             // afterwards.
             para.signature = Encode.GenerateHash(para.tokenid + para.action_name + para.timestamp + para.access_key_id, main.secretkey + App.token);
 
-            Dictionary<string, object> para2 = new Dictionary<string, object>();
+            Dictionary<string, object> input = new Dictionary<string, object>();
             // Location is sent empty, and type, status and postcode go as fixed strings. Only the
             // clinic name comes from the user.
-            para2.Add("location", "");
-            para2.Add("clinicname", clinicCodeNameField);
-            para2.Add("clinictype", "1");
-            para2.Add("status", "1");
-            para2.Add("postcode", "0");
+            input.Add("location", "");
+            input.Add("clinicname", clinicCodeNameField);
+            input.Add("clinictype", "1");
+            input.Add("status", "1");
+            input.Add("postcode", "0");
 
-            para.input = para2;
+            para.input = input;
 
             GETWebRequest webReq = new GETWebRequest();
 
             try
             {
-                Dictionary<string, object> KeyValues = webReq.sendRequest(para);
-                Object aux = "";
+                Dictionary<string, object> response = webReq.sendRequest(para);
+                Object results = "";
 
                 // A reply carries either "results" or "error_msg". If it has neither, the indexer
                 // throws KeyNotFoundException, which the outer catch turns into the error alert.
-                if (KeyValues.TryGetValue("results", out aux))
+                if (response.TryGetValue("results", out results))
                 {
-                    aux = KeyValues["results"];
+                    results = response["results"];
                 }
                 else
                 {
-                    aux = KeyValues["error_msg"];
+                    results = response["error_msg"];
                 }
 
                 List<CClinic> myClinicList = new List<CClinic>();
 
                 // Logs every top-level value of the reply before it is parsed.
-                foreach (var w in KeyValues)
+                foreach (var w in response)
                 {
                     HRHelper.printMsg(w.Value.ToString());
                 }
@@ -512,15 +512,13 @@ namespace IxroMex.ELRANIX
                 // keys are ignored, and rows appear in the order the object lists them. An
                 // "error_msg" that is plain text rather than an object makes this call throw,
                 // which also ends in the catch alert.
-                KeyValues = JsonConvert.DeserializeObject<Dictionary<string, Object>>(aux.ToString());
+                response = JsonConvert.DeserializeObject<Dictionary<string, Object>>(results.ToString());
 
 
-                foreach (var v in KeyValues)
+                foreach (var v in response)
                 {
 
-                    CClinic myClinic = new CClinic();
-                    String key = v.Key;
-                    myClinic = JsonConvert.DeserializeObject<CClinic>(v.Value.ToString());
+                    CClinic myClinic = JsonConvert.DeserializeObject<CClinic>(v.Value.ToString());
                     myClinicList.Add(myClinic);
                 }
 
@@ -571,12 +569,12 @@ namespace IxroMex.ELRANIX
 
                     foreach (CClinic mC in myClinicList)
                     {
-                        Grid inpuGrid = new Grid
+                        Grid rowGrid = new Grid
                         {
                             ColumnSpacing = 0,
                             RowSpacing = 0
                         };
-                        inpuGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                        rowGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
                         String clinicnameData = "";
                         clinicnameData += mC.clinicname;
@@ -635,10 +633,10 @@ namespace IxroMex.ELRANIX
                         // The label goes into the cell first and the transparent button second in
                         // the same cell, so the button is drawn on top and takes taps anywhere
                         // over the clinic text.
-                        inpuGrid.Children.Add(clinicnameLabel, 0, 0);
-                        inpuGrid.Children.Add(btn, 0, 0);
+                        rowGrid.Children.Add(clinicnameLabel, 0, 0);
+                        rowGrid.Children.Add(btn, 0, 0);
 
-                        itemStack.Children.Add(inpuGrid);
+                        itemStack.Children.Add(rowGrid);
                         itemStack.Children.Add(boxView);
 
                         index++;
@@ -660,11 +658,11 @@ namespace IxroMex.ELRANIX
             }
             catch (Exception error)
             {
-                var aux = "";
+                var errorMessage = "";
 
-                error.GetOriginalException(ref aux);
+                error.GetOriginalException(ref errorMessage);
 
-                await DisplayAlert("Error!", aux + Environment.NewLine + "Please try again!", "OK");
+                await DisplayAlert("Error!", errorMessage + Environment.NewLine + "Please try again!", "OK");
                 return;
             }
         }
@@ -677,10 +675,6 @@ namespace IxroMex.ELRANIX
         async void Button_Clicked(System.Object sender, System.EventArgs e)
         {
             ButtonWId clickedData = (ButtonWId)sender;
-
-            ClinicLabelWId selectedData = new ClinicLabelWId();
-
-            CClinic selectedClinic = new CClinic();
 
             foreach (ButtonWId i in btnList)
             {
