@@ -43,11 +43,11 @@ namespace IxroMex.ELRANIX
         public Picker typePicker { get; set; }
 
         ////////sidemenu declaration
-        public TapGestureRecognizer OnFNextBtnClicked;
-        public TapGestureRecognizer OnFPreviousBtnClicked;
-        public TapGestureRecognizer OnFBackMenuBtnClicked;
-        public TapGestureRecognizer OnBackBtnClicked;
-        public TapGestureRecognizer OnHomeBtnClicked;
+        public TapGestureRecognizer nextPageTap;
+        public TapGestureRecognizer previousPageTap;
+        public TapGestureRecognizer backTap;
+        public TapGestureRecognizer closePanelTap;
+        public TapGestureRecognizer sideMenuTap;
 
         public SideBarPanel sideBar;
 
@@ -61,15 +61,14 @@ namespace IxroMex.ELRANIX
         public SearchEmployee(List<COLevel> lst, int type) : base(PanelSetEnum.psLeftRight)
         {
             Title = main.pageTitle;
-            if (Device.RuntimePlatform == global::Xamarin.Forms.Device.iOS)
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 NavigationPage.SetBackButtonTitle(this, "Back");
             }
             NavigationPage.SetHasNavigationBar(this, false);
             searchType = type;
 
-            int year = DateTime.Now.Year;
-            zyear = year;
+            zyear = DateTime.Now.Year;
             btnList = new List<ButtonWId>();
             lblList = new List<ProfileLabelWId>();
             c = new List<CProfile>();
@@ -90,11 +89,11 @@ namespace IxroMex.ELRANIX
 
             LeftSwipeSize = 10;
             TransparentSize = new Thickness(50, 0, 50, 20);
-            OnHomeBtnClicked = new TapGestureRecognizer();
-            OnHomeBtnClicked.Tapped += (s, e) => { IsShowLeftPanel = !IsShowLeftPanel; };
+            sideMenuTap = new TapGestureRecognizer();
+            sideMenuTap.Tapped += (s, e) => { IsShowLeftPanel = !IsShowLeftPanel; };
 
             var Headerstack = new HeaderStack((int)MenuEnum.PageInner,false);
-            Headerstack.hSideMenu.GestureRecognizers.Add(OnHomeBtnClicked);
+            Headerstack.hSideMenu.GestureRecognizers.Add(sideMenuTap);
             Headerstack.headerTitle.Text = "Employee Directory".ToUpper();
 
             myEditor = new Entry()
@@ -222,25 +221,25 @@ namespace IxroMex.ELRANIX
                 Margin = new Thickness(5, 0)
             };
 
-            OnFPreviousBtnClicked = new TapGestureRecognizer();
-            OnFPreviousBtnClicked.Tapped += async (s, e) => {
+            previousPageTap = new TapGestureRecognizer();
+            previousPageTap.Tapped += async (s, e) => {
                 // Previous is only made visible when pageNo > 1, so this decrement cannot go below
                 // page 1 from the UI.
                 pageNo--;
                 OnSearchButtonClicked(s, e);
             };
 
-            paginationStack.hPreviousBtn.GestureRecognizers.Add(OnFPreviousBtnClicked);
+            paginationStack.hPreviousBtn.GestureRecognizers.Add(previousPageTap);
       
-            OnFNextBtnClicked = new TapGestureRecognizer();
-            OnFNextBtnClicked.Tapped += async (s, e) => {
+            nextPageTap = new TapGestureRecognizer();
+            nextPageTap.Tapped += async (s, e) => {
                 // Next is hidden once pageNo >= totalPage, so this increment stays within the page
                 // count the server last reported.
                 pageNo++;
                 OnSearchButtonClicked(s, e);
             };
 
-            paginationStack.hNextBtn.GestureRecognizers.Add(OnFNextBtnClicked);
+            paginationStack.hNextBtn.GestureRecognizers.Add(nextPageTap);
 
             var footerStack = new FooterStack();
             if (Device.RuntimePlatform == Device.iOS)
@@ -298,9 +297,9 @@ namespace IxroMex.ELRANIX
             }
             sideBar = new SideBarPanel(main.headerfooterBarHeight);
 
-            OnBackBtnClicked = new TapGestureRecognizer();
-            OnBackBtnClicked.Tapped += (s, e) => { ClosePanel(); };
-            sideBar.headerMenu.GestureRecognizers.Add(OnBackBtnClicked);
+            closePanelTap = new TapGestureRecognizer();
+            closePanelTap.Tapped += (s, e) => { ClosePanel(); };
+            sideBar.headerMenu.GestureRecognizers.Add(closePanelTap);
 
             sideBar.BackgroundColor = main.sideMenuBgColor;
 
@@ -311,15 +310,15 @@ namespace IxroMex.ELRANIX
 
             LeftPanel.Content = sideBar;
 
-            OnFBackMenuBtnClicked = new TapGestureRecognizer();
-            OnFBackMenuBtnClicked.Tapped += async (s, e) => {
+            backTap = new TapGestureRecognizer();
+            backTap.Tapped += async (s, e) => {
                 // The panel is hidden before popping so it does not show during the back
                 // transition.
                 LeftPanel.Opacity = 0;
                 await Navigation.PopAsync();
             };
 
-            Headerstack.hBackMenu.GestureRecognizers.Add(OnFBackMenuBtnClicked);
+            Headerstack.hBackMenu.GestureRecognizers.Add(backTap);
 
             ContentLayout.Children.Add(profile_c);
         }
@@ -357,15 +356,15 @@ namespace IxroMex.ELRANIX
             try
             {
                 Dictionary<string, object> value = gtr.sendRequest(param);
-                object tempo = value["results"];
-                var t = tempo.ToString();
-                Dictionary<string, object> objcontainer = JsonConvert.DeserializeObject<Dictionary<string, object>>(t);
-                object temp = objcontainer["object"];
+                object results = value["results"];
+                var resultsJson = results.ToString();
+                Dictionary<string, object> objcontainer = JsonConvert.DeserializeObject<Dictionary<string, object>>(resultsJson);
+                object profileObject = objcontainer["object"];
 
-                var p = temp.ToString();
+                var profileJson = profileObject.ToString();
 
-                CProfile cp = JsonConvert.DeserializeObject<CProfile>(p);
-                HRHelper.printMsg(p);
+                CProfile cp = JsonConvert.DeserializeObject<CProfile>(profileJson);
+                HRHelper.printMsg(profileJson);
 
                 // An empty photourl means the server has no photo. A bundled image chosen by
                 // gender is used instead, and any gender value other than 1 is treated as female.
@@ -552,14 +551,14 @@ namespace IxroMex.ELRANIX
 
             if (errorList.Count >= 1)
             {
-                string no = "";
+                string errorMessage = "";
                 foreach (string s in errorList)
                 {
-                    no = no + s + Environment.NewLine;
+                    errorMessage = errorMessage + s + Environment.NewLine;
 
 
                 }
-                await DisplayAlert("Error", no, "OK");
+                await DisplayAlert("Error", errorMessage, "OK");
                 return;
             }
             else
@@ -595,24 +594,24 @@ namespace IxroMex.ELRANIX
                 try
                 {
                     Dictionary<string, Object> objectContainer = gtr.sendRequest(param);
-                    object tempo = "";
+                    object results = "";
 
                     // When there is no "results" key, "error_msg" is parsed instead. If that text
                     // is not a JSON object, deserialising throws and the error alert below is
                     // shown.
-                    if (objectContainer.TryGetValue("results", out tempo))
+                    if (objectContainer.TryGetValue("results", out results))
                     {
-                        tempo = objectContainer["results"];
+                        results = objectContainer["results"];
                     }
                     else
                     {
-                        tempo = objectContainer["error_msg"];
+                        results = objectContainer["error_msg"];
                     }
 
                     List<CProfile> cpLst = new List<CProfile>();
-                    HRHelper.printMsg(tempo.ToString());
+                    HRHelper.printMsg(results.ToString());
 
-                    objectContainer = JsonConvert.DeserializeObject<Dictionary<string, Object>>(tempo.ToString());
+                    objectContainer = JsonConvert.DeserializeObject<Dictionary<string, Object>>(results.ToString());
                     foreach (KeyValuePair<string, object> entry in objectContainer)
                     {
                         if (entry.Key.Equals("stafflist"))
@@ -759,7 +758,7 @@ namespace IxroMex.ELRANIX
                             }
 
                             // The keys are 0 to 6 for olevel1 to olevel7. The loop below reads
-                            // keys 1 to 6, so olevel2 to olevel6 appear in the text.
+                            // keys 1 to 6, so olevel2 to olevel7 appear in the text.
                             Dictionary<int, string> olvlList = new Dictionary<int, string>() 
                                 {
                                     { 0, cp.olevel1.ToString()},
@@ -833,7 +832,7 @@ namespace IxroMex.ELRANIX
 
                             // This copy of the profile carries the same id as the row's button.
                             // Button_Clicked uses that id to find the person again.
-                            ProfileLabelWId profileList = new ProfileLabelWId
+                            ProfileLabelWId profileLabel = new ProfileLabelWId
                             {
                                 staffno = cp.staffno,
                                 staffname = cp.staffname,
@@ -888,7 +887,7 @@ namespace IxroMex.ELRANIX
 
                             staffButton.id = buttonCount;
                             // The button handler is the only link from a row to a person. The id
-                            // set just above must match profileList.id.
+                            // set just above must match profileLabel.id.
                             staffButton.Clicked += Button_Clicked;
 
                             Grid gridTest2 = new Grid()
@@ -907,9 +906,8 @@ namespace IxroMex.ELRANIX
                             viewDetailStack.Children.Add(staffimage);
                             viewDetailStack.Children.Add(vstack);
 
-                            StackLayout detailstack = viewDetailStack;
-                            staffButton.HeightRequest = detailstack.HeightRequest;
-                            gridTest2.Children.Add(detailstack, 0, 0);
+                            staffButton.HeightRequest = viewDetailStack.HeightRequest;
+                            gridTest2.Children.Add(viewDetailStack, 0, 0);
                             gridTest2.Children.Add(staffButton, 0, 0);
 
                             var leftstack = new StackLayout
@@ -932,7 +930,7 @@ namespace IxroMex.ELRANIX
                             contentStack.Children.Add(scrollseparator2);
                             buttonCount++;
 
-                            lblList.Add(profileList);
+                            lblList.Add(profileLabel);
                             btnList.Add(staffButton);
 
                         }
@@ -1004,11 +1002,11 @@ namespace IxroMex.ELRANIX
 
             }
 
-            foreach (CProfile e2 in c)
+            foreach (CProfile profile in c)
             {
-                if (e2.staffno.ToString() == viewEmp.staffno.ToString() && e2.staffname == viewEmp.staffname && e2.icnew == viewEmp.icnew)
+                if (profile.staffno.ToString() == viewEmp.staffno.ToString() && profile.staffname == viewEmp.staffname && profile.icnew == viewEmp.icnew)
                 {
-                    tempEmp = e2;
+                    tempEmp = profile;
                 }
             }
 
@@ -1054,11 +1052,11 @@ namespace IxroMex.ELRANIX
 
             }
 
-            foreach (CProfile e2 in c)
+            foreach (CProfile profile in c)
             {
-                if (e2.staffno.ToString() == viewEmp.staffno.ToString() && e2.staffname == viewEmp.staffname && e2.icnew == viewEmp.icnew)
+                if (profile.staffno.ToString() == viewEmp.staffno.ToString() && profile.staffname == viewEmp.staffname && profile.icnew == viewEmp.icnew)
                 {
-                    tempEmp = e2;
+                    tempEmp = profile;
                 }
             }
 
