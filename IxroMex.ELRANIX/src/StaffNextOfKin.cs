@@ -116,13 +116,13 @@ namespace IxroMex.ELRANIX
             AddBtn.Clicked += AddBtn_Clicked;
 
             // This "Cancel" label pops the page, doing the same thing as the header back arrow.
-            Label add = new Label { Text = "Cancel", TextColor = main.headerBarColor, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+            Label cancelLabel = new Label { Text = "Cancel", TextColor = main.headerBarColor, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
 
-            var add_TapGestureRecognizer = new TapGestureRecognizer();
-            add_TapGestureRecognizer.Tapped += async (s, e) => {
+            var cancelTap = new TapGestureRecognizer();
+            cancelTap.Tapped += async (s, e) => {
                 CancelButton_Clicked(s, e);
             };
-            add.GestureRecognizers.Add(add_TapGestureRecognizer);
+            cancelLabel.GestureRecognizers.Add(cancelTap);
 
             StackLayout AddLayout = new StackLayout
             {
@@ -130,7 +130,7 @@ namespace IxroMex.ELRANIX
                 Children =
                {
                     AddBtn,
-                    add
+                    cancelLabel
               },
 
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -258,18 +258,17 @@ namespace IxroMex.ELRANIX
 
             try
             {
-                Dictionary<string, object> d1 = gtr.sendRequest(param);
+                Dictionary<string, object> response = gtr.sendRequest(param);
 
-                object results = new Dictionary<string, object>();
                 // This throws KeyNotFoundException if the response has no "results". The catch
                 // below then shows the alert.
-                results = d1["results"];
+                object results = response["results"];
 
-                Dictionary<string, object> ed1 = JsonConvert.DeserializeObject<Dictionary<string, object>>(results.ToString());
+                Dictionary<string, object> resultsDict = JsonConvert.DeserializeObject<Dictionary<string, object>>(results.ToString());
 
-                object o = ed1["object"];
-                CProfile nProfile = JsonConvert.DeserializeObject<CProfile>(o.ToString());
-                HRHelper.printMsg(o.ToString());
+                object profileObject = resultsDict["object"];
+                CProfile nProfile = JsonConvert.DeserializeObject<CProfile>(profileObject.ToString());
+                HRHelper.printMsg(profileObject.ToString());
 
                 // With no photo URL, a bundled image is chosen by gender. A gender of 1 means
                 // male, and any other value is treated as female.
@@ -332,7 +331,7 @@ namespace IxroMex.ELRANIX
             // profile request.
             Parameter param = new Parameter();
             // Both option requests send this same empty input dictionary.
-            Dictionary<string, object> lstDate = new Dictionary<string, object>();
+            Dictionary<string, object> emptyInput = new Dictionary<string, object>();
             List<CRelationship> rLst = new List<CRelationship>();
             List<CMaritalStatus> mLst = new List<CMaritalStatus>();
             param.action_name = "mobile.relationship_listing";
@@ -340,7 +339,7 @@ namespace IxroMex.ELRANIX
             param.access_key_id = main.access_key_id; ;
             param.timestamp = DateTime.Now.ToString();
             param.signature = Encode.GenerateHash(param.tokenid + param.action_name + param.timestamp + param.access_key_id, main.secretkey + App.token);
-            param.input = lstDate;
+            param.input = emptyInput;
 
             GETWebRequest gtr;
 
@@ -371,7 +370,6 @@ namespace IxroMex.ELRANIX
                     // are ignored.
                     if (y.Key.ToString() == "relationshiplist")
                     {
-                        List<CRelationship> ucList = new List<CRelationship>();
                         rLst = JsonConvert.DeserializeObject<List<CRelationship>>(y.Value.ToString());
                     }
                 }
@@ -401,7 +399,7 @@ namespace IxroMex.ELRANIX
             param.access_key_id = main.access_key_id; ;
             param.timestamp = DateTime.Now.ToString();
             param.signature = Encode.GenerateHash(param.tokenid + param.action_name + param.timestamp + param.access_key_id, main.secretkey + App.token);
-            param.input = lstDate;
+            param.input = emptyInput;
 
             gtr = new GETWebRequest();
             try
@@ -424,7 +422,6 @@ namespace IxroMex.ELRANIX
                 {
                     if (y.Key.ToString() == "maritalstatuslist")
                     {
-                        List<CMaritalStatus> ucList = new List<CMaritalStatus>();
                         mLst = JsonConvert.DeserializeObject<List<CMaritalStatus>>(y.Value.ToString());
                     }
                 }
@@ -523,7 +520,6 @@ namespace IxroMex.ELRANIX
                 {
                     if (y.Key.ToString() == "maritalstatuslist")
                     {
-                        List<CMaritalStatus> ucList = new List<CMaritalStatus>();
                         mLst = JsonConvert.DeserializeObject<List<CMaritalStatus>>(y.Value.ToString());
                     }
                 }
@@ -576,7 +572,6 @@ namespace IxroMex.ELRANIX
                 {
                     if (y.Key.ToString() == "relationshiplist")
                     {
-                        List<CRelationship> ucList = new List<CRelationship>();
                         rLst = JsonConvert.DeserializeObject<List<CRelationship>>(y.Value.ToString());
                     }
                 }
@@ -653,7 +648,6 @@ namespace IxroMex.ELRANIX
                 {
                    if (y.Key.ToString() == "nextofkinlist")
                     {
-                        List<CNextOfKin> ucList = new List<CNextOfKin>();
                         nokLst = JsonConvert.DeserializeObject<List<CNextOfKin>>(y.Value.ToString());
                     }
                 }
@@ -838,13 +832,11 @@ namespace IxroMex.ELRANIX
                     nStack.Orientation = StackOrientation.Vertical;
                     nStack.VerticalOptions = LayoutOptions.Center;
                     nStack.Children.Add(nLabel);
-                    // nStack1 refers to the same StackLayout as nStack, not a copy.
-                    StackLayout nStack1 = nStack;
 
                     
                         if(nLabel.wfstatus == 1)
                         {
-                            nStack1.Children.Add(Wording);
+                            nStack.Children.Add(Wording);
                         }
 
                     BoxView b37 = new BoxView()
@@ -874,7 +866,7 @@ namespace IxroMex.ELRANIX
                         };
                         btnManage.Clicked += Button_Clicked;
 
-                        grid.Children.Add(nStack1, 0, 0);
+                        grid.Children.Add(nStack, 0, 0);
                         grid.Children.Add(btnManage, 1, 0);
 
                         contentGrid.Children.Add(grid);
@@ -910,7 +902,7 @@ namespace IxroMex.ELRANIX
                         }
                         btnView.Clicked += Button_Clicked;
 
-                        grid.Children.Add(nStack1, 0, 0);
+                        grid.Children.Add(nStack, 0, 0);
                         grid.Children.Add(btnView, 1, 0);
 
                         contentGrid.Children.Add(grid);
