@@ -458,10 +458,10 @@ namespace IxroMex.ELRANIX
                 Margin = new Thickness(10, 0, 0, 0)
             };
 
-            var labelfilename = new TapGestureRecognizer();
+            var fileNameTap = new TapGestureRecognizer();
             // Builds a signed request for the attachment and opens it on a separate page. This
             // handler is attached only when the attachment row is shown.
-            labelfilename.Tapped += async (s, e) =>
+            fileNameTap.Tapped += async (s, e) =>
             {
                 Parameter param = new Parameter();
                 param.action_name = "personnel.view_nok_attachment";
@@ -480,18 +480,14 @@ namespace IxroMex.ELRANIX
 
                 param.input = input;
 
-                GETWebRequest gtr = new GETWebRequest();
-                ProgressBar progressBar = new ProgressBar();
-                HttpClient client = new HttpClient();
-
                 // The query string repeats the four signed values and appends the file name. The
                 // file name is not part of the signed text.
                 Uri pdfuri = new Uri(main.webserviceattachmenturl + "?action_name=" + param.action_name + "&tokenid=" + param.tokenid + "&access_key_id=" + param.access_key_id + "&timestamp=" + param.timestamp + "&signature=" + param.signature + "&filename=" + Uri.EscapeDataString(c.filename));
 
                 try
                 {
-                    NOK_AttachmentPage attac = new NOK_AttachmentPage(pdfuri);
-                    await Navigation.PushAsync(attac);
+                    NOK_AttachmentPage attachmentPage = new NOK_AttachmentPage(pdfuri);
+                    await Navigation.PushAsync(attachmentPage);
                 }
                 catch (Exception ex)
                 {
@@ -508,30 +504,30 @@ namespace IxroMex.ELRANIX
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center
             };
-            var clickCustomSync = new TapGestureRecognizer();
+            var cancelTap = new TapGestureRecognizer();
             // The handler delegates to the same routine the Cancel logic uses, so both clear the
             // panel opacity before popping.
-            clickCustomSync.Tapped += async (s, e) =>
+            cancelTap.Tapped += async (s, e) =>
             {
                 CancelButton_Clicked(s, e);
             };
-            CancelButton.GestureRecognizers.Add(clickCustomSync);
+            CancelButton.GestureRecognizers.Add(cancelTap);
 
-            Button SubmitButton = new Button();
-            SubmitButton.BackgroundColor = main.buttonGreenColor;
-            SubmitButton.TextColor = Color.White;
-            SubmitButton.Text = "Edit".ToUpper();
-            SubmitButton.HorizontalOptions = LayoutOptions.Center;
-            SubmitButton.VerticalOptions = LayoutOptions.Center;
+            Button EditButton = new Button();
+            EditButton.BackgroundColor = main.buttonGreenColor;
+            EditButton.TextColor = Color.White;
+            EditButton.Text = "Edit".ToUpper();
+            EditButton.HorizontalOptions = LayoutOptions.Center;
+            EditButton.VerticalOptions = LayoutOptions.Center;
             // The button width scales with the menu image width, at three times that width.
-            SubmitButton.WidthRequest = main.menu_image_width * 3;
-            SubmitButton.Clicked += this.SubmitButton_Clicked;
+            EditButton.WidthRequest = main.menu_image_width * 3;
+            EditButton.Clicked += this.EditButton_Clicked;
 
             StackLayout submitLayout = new StackLayout
             {
                 BackgroundColor = Color.White,
                 Children = {
-                    SubmitButton, 
+                    EditButton, 
                     CancelButton
                 },
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -615,7 +611,7 @@ namespace IxroMex.ELRANIX
                     HorizontalOptions = LayoutOptions.Start,
                     VerticalOptions = LayoutOptions.Center
                 };
-                filename.GestureRecognizers.Add(labelfilename);
+                filename.GestureRecognizers.Add(fileNameTap);
 
                 _labelLayout.Children.Add(attachment);
                 _labelLayout.Children.Add(filename);
@@ -741,14 +737,14 @@ namespace IxroMex.ELRANIX
 
             try
             {
-                Dictionary<string, object> respond = gtr.sendRequest(param);
-                Dictionary<string, object> status = JsonConvert.DeserializeObject<Dictionary<string, object>>(respond["results"].ToString());
+                Dictionary<string, object> response = gtr.sendRequest(param);
+                Dictionary<string, object> results = JsonConvert.DeserializeObject<Dictionary<string, object>>(response["results"].ToString());
 
-                var respond1 = status["object"];
+                var profileObject = results["object"];
 
-                CProfile pro = JsonConvert.DeserializeObject<CProfile>(respond1.ToString());
+                CProfile pro = JsonConvert.DeserializeObject<CProfile>(profileObject.ToString());
 
-                HRHelper.printMsg(respond1.ToString());
+                HRHelper.printMsg(profileObject.ToString());
 
                 // An empty photo URL falls back to a bundled picture. Gender 1 gets the male
                 // picture, and every other value gets the female one. Otherwise the relative path
@@ -815,11 +811,11 @@ namespace IxroMex.ELRANIX
             }
         }
 
-        private async void SubmitButton_Clicked(object sender, EventArgs e)
+        private async void EditButton_Clicked(object sender, EventArgs e)
         {
             // The update page receives the same record and list instances, not copies made here.
-            UpdateStaffNextOfKin jk = new UpdateStaffNextOfKin(c, l, relationshipLst,maritalStatusLst, actualLstnok);
-            await Navigation.PushAsync(jk);
+            UpdateStaffNextOfKin updatePage = new UpdateStaffNextOfKin(c, l, relationshipLst,maritalStatusLst, actualLstnok);
+            await Navigation.PushAsync(updatePage);
         }
 
         /// <summary>
