@@ -91,7 +91,7 @@ namespace IxroMex.ELRANIX
 				HorizontalOptions = LayoutOptions.FillAndExpand
 			};
 
-            var alertCancelButton = new Button
+            var cancelButton = new Button
             {
                 TextColor = Color.White,
                 Text = "Cancel".ToUpper(),
@@ -102,9 +102,9 @@ namespace IxroMex.ELRANIX
                 BackgroundColor = main.outlineColor,
                 HorizontalOptions = LayoutOptions.Start,
             };
-			alertCancelButton.Clicked += CancelButton_Clicked;
+			cancelButton.Clicked += CancelButton_Clicked;
 
-			var alertSaveButton = new Button
+			var searchButton = new Button
 			{
 				TextColor = Color.White,
 				Text = "Search".ToUpper(),
@@ -115,11 +115,11 @@ namespace IxroMex.ELRANIX
 				BackgroundColor = main.outlineColor,
 				HorizontalOptions = LayoutOptions.End,
 			};
-			alertSaveButton.Clicked += SubmitButton_Clicked;
+			searchButton.Clicked += SearchButton_Clicked;
 
 			// Three equal columns with the buttons in the outer two leave the middle column empty
 			// as a gap.
-			var alertButtonGrid = new Grid
+			var buttonGrid = new Grid
 			{
 				ColumnSpacing = 0,
 				RowSpacing = 0,
@@ -131,8 +131,8 @@ namespace IxroMex.ELRANIX
 				},
 				Children =
 				{
-					{ alertCancelButton, 0, 0 },
-					{ alertSaveButton, 2, 0 }
+					{ cancelButton, 0, 0 },
+					{ searchButton, 2, 0 }
 				}
 			};
 
@@ -155,7 +155,7 @@ namespace IxroMex.ELRANIX
 			var childSection = new StackLayout
 			{
 				VerticalOptions = LayoutOptions.StartAndExpand,
-                Children = { fieldLabel, textFrame, alertButtonGrid }
+                Children = { fieldLabel, textFrame, buttonGrid }
 			};
 
 			var stackSection = new StackLayout
@@ -255,7 +255,7 @@ namespace IxroMex.ELRANIX
 			Content = relative;
 		}
 
-		async void SubmitButton_Clicked(object sender, EventArgs e)
+		async void SearchButton_Clicked(object sender, EventArgs e)
 		{
 			string _name = myEditor.Text;
 
@@ -333,9 +333,7 @@ namespace IxroMex.ELRANIX
 				// entry's profiles remain after the loop.
 				foreach (var _resDic in _responseDics)
 				{
-					List<CProfile> _lstP = new List<CProfile>();
-					_lstP = Newtonsoft.Json.JsonConvert.DeserializeObject<List<CProfile>>(_resDic.Value.ToString());
-					_lstProfile = _lstP;
+					_lstProfile = Newtonsoft.Json.JsonConvert.DeserializeObject<List<CProfile>>(_resDic.Value.ToString());
 				}
 
 				// The sort is by staffname; the count check below uses the unsorted list, which
