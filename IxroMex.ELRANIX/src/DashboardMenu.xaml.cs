@@ -158,19 +158,19 @@ namespace IxroMex.ELRANIX
             public textViewCell()
             {
                 var cellWrapper = new StackLayout { Padding = new Thickness(0, 10, 0, 10), BackgroundColor = Color.Transparent, HeightRequest = 80 };
-                var where = new Label();
-                where.SetBinding(Label.TextProperty, ".");
+                var itemLabel = new Label();
+                itemLabel.SetBinding(Label.TextProperty, ".");
 
-                where.FontSize = 20;
-                where.TextColor = Color.Black;
-                where.BackgroundColor = Color.Transparent;
-                where.HorizontalTextAlignment = TextAlignment.Center;
-                where.VerticalTextAlignment = TextAlignment.Center;
-                where.HeightRequest = 80;
-                where.HorizontalOptions = LayoutOptions.Center;
-                where.VerticalOptions = LayoutOptions.Center;
+                itemLabel.FontSize = 20;
+                itemLabel.TextColor = Color.Black;
+                itemLabel.BackgroundColor = Color.Transparent;
+                itemLabel.HorizontalTextAlignment = TextAlignment.Center;
+                itemLabel.VerticalTextAlignment = TextAlignment.Center;
+                itemLabel.HeightRequest = 80;
+                itemLabel.HorizontalOptions = LayoutOptions.Center;
+                itemLabel.VerticalOptions = LayoutOptions.Center;
 
-                cellWrapper.Children.Add(where);
+                cellWrapper.Children.Add(itemLabel);
                 View = cellWrapper;
             }
         }

@@ -14,11 +14,11 @@ namespace IxroMex.ELRANIX
 		public int currentYear { get; set; }
 		public StackLayout masterStack { get; set; }
 		/// <summary>
-		/// lst must not be null. Its appraisallist, and every scorelist inside it, must also be
+		/// appraisal must not be null. Its appraisallist, and every scorelist inside it, must also be
 		/// non-null. Within each entry, rating and score are read as strings. If the list is empty,
 		/// only the headers are shown.
 		/// </summary>
-		public SubAppraisalHistory(CAppraisal lst)
+		public SubAppraisalHistory(CAppraisal appraisal)
 		{
 			Title = main.pageTitle;
 
@@ -60,7 +60,7 @@ namespace IxroMex.ELRANIX
 			Label nameLabel = new Label
 			{
 				FontSize = 20,
-                Text = lst.staffno + " - " + lst.staffname,
+                Text = appraisal.staffno + " - " + appraisal.staffname,
 				TextColor = main.inputTextColor,
 				HorizontalTextAlignment = TextAlignment.Start,
 				VerticalTextAlignment = TextAlignment.Center,
@@ -157,7 +157,7 @@ namespace IxroMex.ELRANIX
 			// Rows are sorted by year, newest first. The list is copied with ToList, so later
 			// changes to appraisallist do not affect this pass. Each year gives one row per entry
 			// in its scorelist, so a year with several entries shows up several times.
-			foreach (var y in lst.appraisallist.OrderByDescending(r => r.year).ToList())
+			foreach (var y in appraisal.appraisallist.OrderByDescending(r => r.year).ToList())
 			{
 				foreach (var x in y.scorelist.ToList()) {
 					// An entry is skipped only when the rating is "0" and the score is "0.0". This

@@ -25,10 +25,10 @@ namespace IxroMex.ELRANIX
             set { SubColorInline = value; }
         }
 
-        public ViewModelDashboard(String a, Color b)
+        public ViewModelDashboard(String subject, Color color)
         {
-            Subject = a;
-            ColorInline = b;
+            Subject = subject;
+            ColorInline = color;
         }
 
         public ViewModelDashboard() { }
