@@ -676,7 +676,6 @@ namespace IxroMex.ELRANIX
                 {
                     if (kvp.Key.ToString() == "leave_application")
                     {
-                        applications = new List<CLeave>();
                         applications = JsonConvert.DeserializeObject<List<CLeave>>(kvp.Value.ToString());
                     }
                 }
@@ -1004,8 +1003,8 @@ namespace IxroMex.ELRANIX
                         id = Convert.ToInt32(application.leaveno),
                         VerticalOptions = LayoutOptions.Center,
                         HorizontalOptions = LayoutOptions.Center,
-                        WidthRequest = 25,
-                        HeightRequest = 25,
+                        WidthRequest = main.checkboxWidth,
+                        HeightRequest = main.checkboxHeight,
                         Checked = false,
                         Margin = new Thickness(0, 0, 0, 0)
                     };
@@ -1085,9 +1084,9 @@ namespace IxroMex.ELRANIX
                     // 5/22), which add up to the full width. With a fullWidth of 440 the parts are
                     // 40, 300 and 100. fullWidth is this.Width as read when the page appears, so
                     // the split is not recomputed if the page is resized later.
-                    checkboxLayout.WidthRequest = 0.09090909090909091 * fullWidth;
-                    contentsLayout.WidthRequest = 0.6818181818181818 * fullWidth;
-                    actionsLayout.WidthRequest = 0.22727272727272727 * fullWidth;
+                    checkboxLayout.WidthRequest = 1.0 / 11 * fullWidth;
+                    contentsLayout.WidthRequest = 15.0 / 22 * fullWidth;
+                    actionsLayout.WidthRequest = 5.0 / 22 * fullWidth;
 
 
                     StackLayout tbLayout = new StackLayout
