@@ -1303,11 +1303,8 @@ namespace IxroMex.ELRANIX
 
                     try
                     {
-                        Dictionary<string, object> resultSubmit = new Dictionary<string, object>();
-
-                        resultSubmit = crt.sendRequest(m_Param);
-                        Dictionary<string, object> dict = new Dictionary<string, object>();
-                        dict = resultSubmit;
+                        Dictionary<string, object> resultSubmit = crt.sendRequest(m_Param);
+                        Dictionary<string, object> dict = resultSubmit;
                         HRHelper.printMsg(resultSubmit.ToString());
                         Object o = "";
                         // The payload is taken from "results" and parsed as a JSON object. Without

@@ -357,8 +357,7 @@ namespace IxroMex.ELRANIX
                 // ignored, and the display order follows the order of the members in the reply.
                 foreach (KeyValuePair<string, Object> aresult in result)
                 {
-                    CAnnouncements announcement = new CAnnouncements();
-                    announcement = JsonConvert.DeserializeObject<CAnnouncements>(aresult.Value.ToString());
+                    CAnnouncements announcement = JsonConvert.DeserializeObject<CAnnouncements>(aresult.Value.ToString());
                     cMaster.Add(announcement);
                 }
                 int ZCountValue = cMaster.Count;

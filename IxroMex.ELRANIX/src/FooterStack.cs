@@ -303,8 +303,7 @@ namespace IxroMex.ELRANIX
                     // them; the keys themselves are not kept.
                     foreach (KeyValuePair<string, object> entry2 in results)
                     {
-                        CLeave cl = new CLeave();
-                        cl = JsonConvert.DeserializeObject<CLeave>(entry2.Value.ToString());
+                        CLeave cl = JsonConvert.DeserializeObject<CLeave>(entry2.Value.ToString());
                         lstleave.Add(cl);                        
                     }                    
                     LeaveMenuDashboard dh = new LeaveMenuDashboard(lstleave);

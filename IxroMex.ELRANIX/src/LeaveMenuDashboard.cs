@@ -604,9 +604,7 @@ namespace IxroMex.ELRANIX
                 // and the list keeps the object's order.
                 foreach (var obj in returnObjects)
                 {
-                    CLeave att = new CLeave();
-                    string key = obj.Key;
-                    att = JsonConvert.DeserializeObject<CLeave>(obj.Value.ToString());
+                    CLeave att = JsonConvert.DeserializeObject<CLeave>(obj.Value.ToString());
                     
                     getleaveDetails.Add(att);
                 }

@@ -54,7 +54,6 @@ namespace IxroMex.ELRANIX
                 ret = JsonConvert.DeserializeObject<Dictionary<string, object>>(results.ToString());
                 foreach (KeyValuePair<string, object> ss in ret)
                 {
-                    string key = ss.Key;
                     // Each value of the results object becomes one dashboard item; its key is not
                     // used.
                     CDashboard cs = JsonConvert.DeserializeObject<CDashboard>(ss.Value.ToString());

@@ -97,8 +97,7 @@ namespace IxroMex.ELRANIX
                 stateReply = JsonConvert.DeserializeObject<Dictionary<string, object>>(data.ToString());
                 foreach (KeyValuePair<string, object> entry in stateReply)
                 {
-                    List<CState> lst = new List<CState>();
-                    lst = JsonConvert.DeserializeObject<List<CState>>(entry.Value.ToString());
+                    List<CState> lst = JsonConvert.DeserializeObject<List<CState>>(entry.Value.ToString());
                     // Each entry replaces the whole list rather than appending, so the picker ends
                     // up showing only the states from the last key in the results object, sorted
                     // by name.

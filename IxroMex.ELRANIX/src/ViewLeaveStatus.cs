@@ -487,9 +487,7 @@ namespace IxroMex.ELRANIX {
                     response = JsonConvert.DeserializeObject<Dictionary<string, object>>(obj.ToString());
                     // Each value in the results object is one leave record. The keys are not used.
                     foreach (KeyValuePair<string, object> e in response) {
-                        CLeave cl = new CLeave();
-                        string key = e.Key;
-                        cl = JsonConvert.DeserializeObject<CLeave>(e.Value.ToString());
+                        CLeave cl = JsonConvert.DeserializeObject<CLeave>(e.Value.ToString());
 
                         lleave.Add(cl);
 
